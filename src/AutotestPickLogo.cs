@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// Picks a random logo and, half the time, presses the confirm button afterwards.
+/// </summary>
+public class AutotestPickLogo : AutotestTask {
+	public SelectableLogo[] logos;
+	public string confirmButtonName;
+
+	public override void queueTasks() {
+		SingletonMono<AutotestController>.instance.queueTask(pickLogo);
+		SingletonMono<AutotestController>.instance.queueWait();
+		if(UnityEngine.Random.value < 0.5f) {
+			SingletonMono<AutotestController>.instance.queueTask(pressConfirmButton);
+		}
+	}
+
+	public override void fillActionList() {
+		fillLists();
+	}
+
+	void pickLogo() {
+		// An unset or empty array is refilled from the scene. If the scene has no logos either,
+		// Random.Range returns 0 and the index goes out of range.
+		if(logos == null || logos.Length == 0) {
+			fillLists();
+		}
+		int logoNumber = UnityEngine.Random.Range(0, logos.Length);
+		SelectableLogo logo = logos[logoNumber];
+		// The finger moves first, and the logo is pressed only once it arrives.
+		SingletonMono<AutotestController>.instance.moveFingerToPosition(logo.gameObject.transform.position, null, () => {
+			SingletonMono<AutotestController>.instance.downFinger();
+			logo.logoWasPressed();
+		});
+	}
+
+	void fillLists() {
+		logos = UnityEngine.Object.FindObjectsOfType<SelectableLogo>();
+	}
+
+	void pressConfirmButton() {
+		pressButtonWithName(confirmButtonName);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DemoController : SingletonMono<DemoController>
+{
+    public bool isDemoVersion;
+}

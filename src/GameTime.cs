@@ -1,0 +1,7 @@
+/// <summary>
+/// Clock time split into an hour and a separate meridiem string.
+/// </summary>
+public class GameTime {
+	public int hour;
+	public string meridiem;
+}

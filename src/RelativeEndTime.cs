@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum RelativeEndTime
+{
+    FirstUseInRound,
+    NextAttackDefencePhase,
+    NextAttackPhase,
+    NextStrategyPhase,
+    ThisRound,
+    FullRound,
+    NextAttackPhaseNextInitiative
+}

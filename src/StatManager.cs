@@ -1,0 +1,1198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StatManager : SingletonMono<StatManager>, IBootable
+{
+	[Header("For Stat Generation")]
+	public List<StatMetricRange> statMetricRanges = new List<StatMetricRange>();
+
+	public List<TagColouring> tagColours = new List<TagColouring>();
+
+	[Tooltip("Curves for when rolling certain stats! Not all stats need to be in here, just the ones you want a custom curve for.")]
+	public List<StatCurves> statRollCurves = new List<StatCurves>();
+
+	public StatCurves defaultStatRollCurve;
+
+	public List<SalaryModifer> salaryModifiers = new List<SalaryModifer>();
+
+	private List<StatCheck> finalStatChecks = new List<StatCheck>();
+
+	private List<StatCheck> ongoingStatChecks = new List<StatCheck>();
+
+	private MappedList<StatusTag> statusTags = new MappedList<StatusTag>();
+
+	private List<HeadspaceEvent> headspaceEvents = new List<HeadspaceEvent>();
+
+	private MappedList<WantStatMultiplierRange> wantStatMultiplierRanges = new MappedList<WantStatMultiplierRange>();
+
+	private MappedList<PointsHolder> lanePointsHolder = new MappedList<PointsHolder>();
+
+	private MappedList<PointsHolder> classPointsHolder = new MappedList<PointsHolder>();
+
+	private List<RelationshipModifier> relationshipModifiers = new List<RelationshipModifier>();
+
+	private List<string> statsForRelationshipCalculation = new List<string>();
+
+	private MappedList<AthleteStatMeta> statMetaMap = new MappedList<AthleteStatMeta>();
+
+	private bool updateAthleteStats;
+
+	private float secondsPerStatUpdateTick;
+
+	private static Dictionary<string, StatMetric> metricParse;
+
+	private static Dictionary<string, AAB> aabParse;
+
+	private static Dictionary<string, StatPronoun> statPronounParse;
+
+	private static Dictionary<string, Style> styleParse;
+
+	private static Dictionary<string, Sexuality> sexualityParse;
+
+	private static Dictionary<string, EthnicIdentity> ethnicIdentityParse;
+
+	private static Dictionary<string, Gender> genderParse;
+
+	private static Dictionary<string, AthleteLane> athleteLaneParse;
+
+	public void bootstrap(Action completion)
+	{
+		CommandDispatch.dispatcher.registerFunction("defineStat", defineStat);
+		CommandDispatch.dispatcher.registerFunction("defineStatMetricValues", defineStatMetricValues);
+		CommandDispatch.dispatcher.registerFunction("defineSalaryModifier", defineSalaryModifier);
+		CommandDispatch.dispatcher.registerFunction("defineFinalCheck", defineFinalStatChecks);
+		CommandDispatch.dispatcher.registerFunction("defineOngoingChecks", defineOngoingStatChecks);
+		CommandDispatch.dispatcher.registerFunction("defineStatusTag", defineStatusTags);
+		CommandDispatch.dispatcher.registerFunction("defineWantStatMultiplier", defineWantStatMultiplier);
+		CommandDispatch.dispatcher.registerFunction("defineHeadspaceEvent", defineHeadspaceEvent);
+		CommandDispatch.dispatcher.registerFunction("defineLanePointsHolder", defineLanePointsHolder);
+		CommandDispatch.dispatcher.registerFunction("defineClassPointsHolder", defineClassPointsHolder);
+		CommandDispatch.dispatcher.registerFunction("defineRelationshipModifier", defineRelationshipModifier);
+		NotificationServer.instance.addObserver(base.gameObject, "LoadGame", startGame);
+		NotificationServer.instance.addObserver(base.gameObject, "WellbeingEvent", checkWellbeing);
+		NotificationServer.instance.addObserver(base.gameObject, "HourHasChanged", checkHeadspaceThreshold);
+		completion();
+	}
+
+	public bool shouldCallBootstrapDidComplete()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// Runs after every bootable has registered, so environment values can be read here.
+	/// </summary>
+	public void bootstrapDidComplete(Action completion)
+	{
+		secondsPerStatUpdateTick = EnvironmentController.floatForKey("gameStatUpdateTick");
+		fillupRelationshipCalculationList();
+		completion();
+	}
+
+	private void startGame()
+	{
+		startCheckingStats();
+	}
+
+	private void defineStat(Command theCommand)
+	{
+		AthleteStatMeta athleteStatMeta = new AthleteStatMeta(theCommand);
+		statMetaMap.Add(athleteStatMeta, athleteStatMeta.statID);
+	}
+
+	/// <summary>
+	/// Arguments after the command name, in order: metric key, lower limit, upper limit, stat id.
+	/// An unknown metric key falls back to average.
+	/// </summary>
+	private void defineStatMetricValues(Command theCommand)
+	{
+		StatMetricRange statMetricRange = new StatMetricRange();
+		int index = 1;
+		string metricString = theCommand[index++];
+		statMetricRange.statMetric = fastParseMetric(metricString);
+		statMetricRange.lowerRangeLimit = theCommand.floatForArg(index++);
+		statMetricRange.upperRangeLimit = theCommand.floatForArg(index++);
+		statMetricRange.statId = theCommand[index++];
+		statMetricRanges.Add(statMetricRange);
+	}
+
+	private void defineSalaryModifier(Command theCommand)
+	{
+		SalaryModifer salaryModifer = new SalaryModifer();
+		int index = 1;
+		salaryModifer.statId = theCommand[index++];
+		salaryModifer.lowerRange = theCommand.floatForArg(index++);
+		salaryModifer.upperRange = theCommand.floatForArg(index++);
+		salaryModifiers.Add(salaryModifer);
+	}
+
+	/// <summary>
+	/// Arguments in order: tag id, affected stats as comma-separated "target:stat[:amount]" or
+	/// "none", "command:value", comma-separated exclusions or "none", hidden flag, column, expiry,
+	/// icon key. An entry without a colon is still added with empty fields.
+	/// </summary>
+	private void defineStatusTags(Command theCommand)
+	{
+		StatusTag statusTag = new StatusTag();
+		int index = 1;
+		statusTag.tagId = theCommand[index++];
+		statusTag.affectedStats = new List<AffectedStatCommand>();
+		string affectedStatsString = theCommand[index++];
+		if (affectedStatsString != "none")
+		{
+			string[] array = affectedStatsString.Split(',');
+			for (int i = 0; i < array.Length; i++)
+			{
+				AffectedStatCommand affectedStatCommand = new AffectedStatCommand();
+				string text = array[i].Trim();
+				string[] array2 = text.Split(':');
+				if (array2.Length > 1)
+				{
+					affectedStatCommand.target = array2[0];
+					affectedStatCommand.statAffected = array2[1];
+					if (array2.Length > 2)
+					{
+						affectedStatCommand.incrementAmount = float.Parse(array2[2]);
+					}
+				}
+				statusTag.affectedStats.Add(affectedStatCommand);
+			}
+		}
+		// With no colon here the tag has no command and does nothing each tick.
+		string[] array3 = theCommand[index++].Split(':');
+		if (array3.Length > 1)
+		{
+			statusTag.affectCommand = array3[0];
+			statusTag.affectValue = float.Parse(array3[1]);
+		}
+		statusTag.tagExclusions = new List<string>();
+		string exclusionsString = theCommand[index++];
+		if (exclusionsString != "none")
+		{
+			string[] array4 = exclusionsString.Split(',');
+			for (int j = 0; j < array4.Length; j++)
+			{
+				string item = array4[j].Trim();
+				statusTag.tagExclusions.Add(item);
+			}
+		}
+		statusTag.isHiddenTag = theCommand.boolForArg(index++);
+		statusTag.showInColumn = theCommand[index++];
+		statusTag.expires = theCommand.intForArg(index++);
+		statusTag.statusIconKey = theCommand[index++];
+		statusTags.Add(statusTag, statusTag.tagId);
+	}
+
+	/// <summary>
+	/// Arguments: stat id, comma-separated source stats, "grouping:action", value. The second part
+	/// needs a colon or reading it throws.
+	/// </summary>
+	private void defineFinalStatChecks(Command theCommand)
+	{
+		StatCheck statCheck = new StatCheck();
+		int index = 1;
+		statCheck.statID = theCommand[index++];
+		statCheck.statsAffectedBy = new List<string>();
+		string[] array = theCommand[index++].Split(',');
+		for (int i = 0; i < array.Length; i++)
+		{
+			string item = array[i].Trim();
+			statCheck.statsAffectedBy.Add(item);
+		}
+		string[] array2 = theCommand[index++].Split(':');
+		statCheck.actionGrouping = array2[0];
+		statCheck.action = array2[1];
+		statCheck.affectValue = theCommand.floatForArg(index++);
+		finalStatChecks.Add(statCheck);
+	}
+
+	private void defineOngoingStatChecks(Command theCommand)
+	{
+		StatCheck statCheck = new StatCheck();
+		int index = 1;
+		statCheck.statID = theCommand[index++];
+		statCheck.statsAffectedBy = new List<string>();
+		string[] array = theCommand[index++].Split(',');
+		for (int i = 0; i < array.Length; i++)
+		{
+			string item = array[i].Trim();
+			statCheck.statsAffectedBy.Add(item);
+		}
+		string[] array2 = theCommand[index++].Split(':');
+		statCheck.actionGrouping = array2[0];
+		statCheck.action = array2[1];
+		statCheck.affectValue = theCommand.floatForArg(index++);
+		ongoingStatChecks.Add(statCheck);
+	}
+
+	private void defineHeadspaceEvent(Command theCommand)
+	{
+		HeadspaceEvent headspaceEvent = new HeadspaceEvent();
+		int index = 1;
+		headspaceEvent.wantStatId = theCommand[index++];
+		headspaceEvent.activityId = theCommand[index++];
+		headspaceEvent.activityGroup = theCommand[index++];
+		headspaceEvent.wellbeingEffect = theCommand.floatForArg(index++);
+		headspaceEvent.distressEffect = theCommand.floatForArg(index++);
+		headspaceEvent.ongoing = theCommand.boolForArg(index++);
+		headspaceEvents.Add(headspaceEvent);
+	}
+
+	private void defineWantStatMultiplier(Command theCommand)
+	{
+		WantStatMultiplierRange wantStatMultiplierRange = new WantStatMultiplierRange();
+		int index = 1;
+		wantStatMultiplierRange.wantStatId = theCommand[index++];
+		wantStatMultiplierRange.lowerRange = theCommand.floatForArg(index++);
+		wantStatMultiplierRange.higherRange = theCommand.floatForArg(index++);
+		wantStatMultiplierRanges.Add(wantStatMultiplierRange, wantStatMultiplierRange.wantStatId);
+	}
+
+	/// <summary>
+	/// Arguments 2 to 6 are the weights, in fixed order, for professionalism, grit, wits,
+	/// friendliness and physicality.
+	/// </summary>
+	private void defineLanePointsHolder(Command theCommand)
+	{
+		PointsHolder pointsHolder = new PointsHolder();
+		string key = theCommand[1];
+		PointsModifer pointsModifer = new PointsModifer();
+		pointsModifer.statId = "professionalism";
+		pointsModifer.modifier = theCommand.intForArg(2);
+		pointsHolder.modifiers.Add(pointsModifer);
+		PointsModifer pointsModifer2 = new PointsModifer();
+		pointsModifer2.statId = "grit";
+		pointsModifer2.modifier = theCommand.intForArg(3);
+		pointsHolder.modifiers.Add(pointsModifer2);
+		PointsModifer pointsModifer3 = new PointsModifer();
+		pointsModifer3.statId = "wits";
+		pointsModifer3.modifier = theCommand.intForArg(4);
+		pointsHolder.modifiers.Add(pointsModifer3);
+		PointsModifer pointsModifer4 = new PointsModifer();
+		pointsModifer4.statId = "friendliness";
+		pointsModifer4.modifier = theCommand.intForArg(5);
+		pointsHolder.modifiers.Add(pointsModifer4);
+		PointsModifer pointsModifer5 = new PointsModifer();
+		pointsModifer5.statId = "physicality";
+		pointsModifer5.modifier = theCommand.intForArg(6);
+		pointsHolder.modifiers.Add(pointsModifer5);
+		lanePointsHolder.Add(pointsHolder, key);
+	}
+
+	private void defineClassPointsHolder(Command theCommand)
+	{
+		PointsHolder pointsHolder = new PointsHolder();
+		string key = theCommand[1];
+		PointsModifer pointsModifer = new PointsModifer();
+		pointsModifer.statId = "professionalism";
+		pointsModifer.modifier = theCommand.intForArg(2);
+		pointsHolder.modifiers.Add(pointsModifer);
+		PointsModifer pointsModifer2 = new PointsModifer();
+		pointsModifer2.statId = "grit";
+		pointsModifer2.modifier = theCommand.intForArg(3);
+		pointsHolder.modifiers.Add(pointsModifer2);
+		PointsModifer pointsModifer3 = new PointsModifer();
+		pointsModifer3.statId = "wits";
+		pointsModifer3.modifier = theCommand.intForArg(4);
+		pointsHolder.modifiers.Add(pointsModifer3);
+		PointsModifer pointsModifer4 = new PointsModifer();
+		pointsModifer4.statId = "friendliness";
+		pointsModifer4.modifier = theCommand.intForArg(5);
+		pointsHolder.modifiers.Add(pointsModifer4);
+		PointsModifer pointsModifer5 = new PointsModifer();
+		pointsModifer5.statId = "physicality";
+		pointsModifer5.modifier = theCommand.intForArg(6);
+		pointsHolder.modifiers.Add(pointsModifer5);
+		classPointsHolder.Add(pointsHolder, key);
+	}
+
+	private void defineRelationshipModifier(Command theCommand)
+	{
+		int index = 1;
+		RelationshipModifier relationshipModifier = new RelationshipModifier();
+		relationshipModifier.modifier = theCommand.floatForArg(index++);
+		relationshipModifier.differenceLowerRange = theCommand.floatForArg(index++);
+		relationshipModifier.differenceUpperRange = theCommand.floatForArg(index++);
+		relationshipModifiers.Add(relationshipModifier);
+	}
+
+	private void fillupRelationshipCalculationList()
+	{
+		string text = EnvironmentController.stringForKey("statsForRelationshipCalculation");
+		string[] array = text.Split(',');
+		for (int i = 0; i < array.Length; i++)
+		{
+			statsForRelationshipCalculation.Add(array[i].Trim());
+		}
+	}
+
+	/// <summary>
+	/// Adds every defined stat in definition order, then runs the final checks over them.
+	/// </summary>
+	public Athlete setupAthleteStats(Athlete athlete, bool rosterGeneration = false)
+	{
+		for (int i = 0; i < statMetaMap.Count; i++)
+		{
+			athlete = addNewStat(statMetaMap[i], athlete);
+		}
+		athlete = finalStatCheck(athlete, rosterGeneration);
+		return athlete;
+	}
+
+	/// <summary>
+	/// "roll" only rolls when its value is "random"; any other value, and "none", leave the stat at
+	/// 0. "assign" parses the value as a float and throws on text that is not a number.
+	/// </summary>
+	private Athlete addNewStat(AthleteStatMeta statMeta, Athlete athlete)
+	{
+		float value = 0f;
+		if (statMeta.rollCommand == "roll")
+		{
+			if (statMeta.rollValue == "random")
+			{
+				value = getRollForStat(statMeta);
+			}
+		}
+		else if (statMeta.rollCommand == "rollmetric")
+		{
+			StatMetric metric = fastParseMetric(statMeta.rollValue);
+			value = getRollForStatWithinMetric(metric, statMeta);
+		}
+		else if (statMeta.rollCommand == "assign")
+		{
+			value = float.Parse(statMeta.rollValue);
+		}
+		else if (statMeta.rollCommand != "none")
+		{
+			MDebug.LogError("No roll command assigned for " + statMeta.statID + " so the stat is defaulting to zero");
+		}
+		athlete.addStat(statMeta.statID, value);
+		return athlete;
+	}
+
+	public Athlete setCustomStats(Athlete athlete)
+	{
+		athlete.wins = 0;
+		athlete.losses = 0;
+		athlete.mvpAwards = 0;
+		athlete.assignEnumStats();
+		return athlete;
+	}
+
+	/// <summary>
+	/// Order matters: standing and attitude are skipped while generating a roster, and stat checks
+	/// run before lane and class are picked because those read the stats. Class is assigned before
+	/// the champion, which is looked up from it.
+	/// </summary>
+	public Athlete finalStatCheck(Athlete athlete, bool rosterGeneration = false)
+	{
+		if (!rosterGeneration)
+		{
+			athlete.calculateTeamStanding();
+			athlete.calculateAttitudeTowardsTeam();
+		}
+		calculateStatChecks(athlete, finalStatChecks);
+		athlete.lanePosition = getLaneForAthlete(athlete);
+		athlete.championClass = getChampionClassForAthlete(athlete);
+		athlete.champion = getChampionForAthlete(athlete);
+		return athlete;
+	}
+
+	/// <summary>
+	/// Lane key names must match those given to defineLanePointsHolder; a missing holder logs and
+	/// scores 0, which can never win.
+	/// </summary>
+	public AthleteLane getLaneForAthlete(Athlete athlete)
+	{
+		MappedList<float> mappedList = new MappedList<float>();
+		float value = getPointsForLane("top", athlete);
+		mappedList.Add(value, "top");
+		float value2 = getPointsForLane("mid", athlete);
+		mappedList.Add(value2, "mid");
+		float value3 = getPointsForLane("bottom", athlete);
+		mappedList.Add(value3, "bottom");
+		// Both "bottomsupport" and "support" parse to the support lane.
+		float value4 = getPointsForLane("bottomsupport", athlete);
+		mappedList.Add(value4, "bottomsupport");
+		float value5 = getPointsForLane("roam", athlete);
+		mappedList.Add(value5, "roam");
+		string key = returnKeyWithHighestPoints(mappedList);
+		AthleteLane result = fastParseAthleteLane(key);
+		return result;
+	}
+
+	public ChampionClass getChampionClassForAthlete(Athlete athlete)
+	{
+		MappedList<float> mappedList = new MappedList<float>();
+		float value = getPointsForClass("fighter", athlete);
+		mappedList.Add(value, "fighter");
+		float value2 = getPointsForClass("carry", athlete);
+		mappedList.Add(value2, "carry");
+		float value3 = getPointsForClass("support", athlete);
+		mappedList.Add(value3, "support");
+		float value4 = getPointsForClass("tank", athlete);
+		mappedList.Add(value4, "tank");
+		string key = returnKeyWithHighestPoints(mappedList);
+		ChampionClass result = ChampionManager.fastChampionClassParse(key);
+		return result;
+	}
+
+	public static Champion getChampionForAthlete(Athlete athlete)
+	{
+		ChampionClass championClass = athlete.championClass;
+		return SingletonMono<ChampionManager>.instance.getChampionForClass(championClass);
+	}
+
+	/// <summary>
+	/// Score is the sum of each stat times its integer weight from the holder.
+	/// </summary>
+	private float getPointsForLane(string key, Athlete athlete)
+	{
+		PointsHolder pointsHolder = lanePointsHolder.itemWithKey(key);
+		if (pointsHolder == null)
+		{
+			MDebug.LogError("Couldn't find a holder with the key " + key);
+			return 0f;
+		}
+		float num = 0f;
+		for (int i = 0; i < pointsHolder.modifiers.Count; i++)
+		{
+			num += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
+		}
+		return num;
+	}
+
+	private float getPointsForClass(string key, Athlete athlete)
+	{
+		PointsHolder pointsHolder = classPointsHolder.itemWithKey(key);
+		if (pointsHolder == null)
+		{
+			MDebug.LogError("Couldn't find a holder with the key " + key);
+			return 0f;
+		}
+		float num = 0f;
+		for (int i = 0; i < pointsHolder.modifiers.Count; i++)
+		{
+			num += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
+		}
+		return num;
+	}
+
+	public StatusTag getStatusTagMeta(string tagId)
+	{
+		StatusTag statusTag = statusTags.itemWithKey(tagId);
+		return statusTag;
+	}
+
+	/// <summary>
+	/// An unknown tag counts as hidden.
+	/// </summary>
+	public bool isStatusTagHidden(string tagId)
+	{
+		StatusTag statusTag = statusTags.itemWithKey(tagId);
+		if (statusTag == null)
+		{
+			return true;
+		}
+		return statusTag.isHiddenTag;
+	}
+
+	/// <summary>
+	/// Picks the key with the greatest points; on a tie with the current best, a coin flip decides,
+	/// so later equal keys do not always win. The best starts at 0, so keys scoring 0 or less never
+	/// win and an empty string is returned when every score is at most 0.
+	/// </summary>
+	private string returnKeyWithHighestPoints(MappedList<float> points)
+	{
+		string result = string.Empty;
+		float num = 0f;
+		for (int i = 0; i < points.keys().Count; i++)
+		{
+			float num2 = points.itemWithKey(points.keys()[i]);
+			if (num2 > num)
+			{
+				num = num2;
+				result = points.keys()[i];
+			}
+			else if (num2 == num)
+			{
+				// Tie-break per key, not uniform: with three equal scores the last key wins half
+				// the time, the second a quarter and the first a quarter.
+				float value = UnityEngine.Random.Range(0f, 1f);
+				if (value > 0.5f)
+				{
+					num = num2;
+					result = points.keys()[i];
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Fills in only stats the athlete lacks, leaving existing values untouched, then saves.
+	/// </summary>
+	public void addNewStatsToExistingAthletes()
+	{
+		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+		for (int i = 0; i < statMetaMap.Count; i++)
+		{
+			for (int j = 0; j < list.Count; j++)
+			{
+				if (!list[j].hasStat(statMetaMap[i]))
+				{
+					list[j] = addNewStat(statMetaMap[i], list[j]);
+				}
+			}
+		}
+		SingletonMono<GameSaveController>.instance.saveState();
+	}
+
+	/// <summary>
+	/// Returns the modifier of the first range that contains the value, so overlapping ranges
+	/// resolve in definition order; a value in no range adds 0.
+	/// </summary>
+	private float getRelationshipModiferForValue(float value)
+	{
+		for (int i = 0; i < relationshipModifiers.Count; i++)
+		{
+			if (relationshipModifiers[i].isInRange(value))
+			{
+				return relationshipModifiers[i].modifier;
+			}
+		}
+		return 0f;
+	}
+
+	/// <summary>
+	/// Starting score from this athlete towards otherAthlete; the other's friendliness shrinks
+	/// every stat gap, so the score is not symmetric between the two.
+	/// </summary>
+	public float getStartingRelationshipScoreForAthlete(Athlete athlete, Athlete otherAthlete)
+	{
+		float num = 0f;
+		float num2 = 0f;
+		// Gap scale: friendliness 0 keeps gaps whole, 100 halves them, 200 zeroes them. Example:
+		// friendliness 50 gives 1 - 0.25 = 0.75.
+		float num3 = 1f - otherAthlete.valueForStat("friendliness") / 200f;
+		for (int i = 0; i < statsForRelationshipCalculation.Count; i++)
+		{
+			// The scaled gap is made positive after scaling, so only distance counts, not which
+			// athlete is higher.
+			float num4 = (athlete.valueForStat(statsForRelationshipCalculation[i]) - otherAthlete.valueForStat(statsForRelationshipCalculation[i])) * num3;
+			num4 = Mathf.Abs(num4);
+			float relationshipModiferForValue = getRelationshipModiferForValue(num4);
+			num += num4;
+			num2 += relationshipModiferForValue;
+		}
+		// Example: two stats with scaled gaps 20 and 40 and modifiers 5 and 10 give 60 / 10 = 6,
+		// then 100 - (6 + 15) = 79.
+		float num5 = num / 10f;
+		float num6 = 100f - (num5 + num2);
+		// The result is kept within -80 to 100; identical stats with no matching modifier give the
+		// full 100.
+		num6 = Mathf.Clamp(num6, -80f, 100f);
+		return num6;
+	}
+
+	public string tagForValue(string statID, float value)
+	{
+		AthleteStatMeta athleteStatMeta = statMetaMap.itemWithKey(statID);
+		if (athleteStatMeta == null)
+		{
+			return null;
+		}
+		if (athleteStatMeta.showsAsTag)
+		{
+			return athleteStatMeta.tagForValue(value);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The enum conversions round to the nearest integer and cast without a range check.
+	/// </summary>
+	public static StatPronoun pronounForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		StatPronoun result = (StatPronoun)index;
+		return result;
+	}
+
+	public static Sexuality sexualityForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		Sexuality result = (Sexuality)index;
+		return result;
+	}
+
+	public static Style styleForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		Style result = (Style)index;
+		return result;
+	}
+
+	public static Gender genderForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		Gender result = (Gender)index;
+		return result;
+	}
+
+	public static EthnicIdentity ethnicIdentityForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		EthnicIdentity result = (EthnicIdentity)index;
+		return result;
+	}
+
+	public static AAB aabForStatValue(float value)
+	{
+		int index = Mathf.RoundToInt(value);
+		AAB result = (AAB)index;
+		return result;
+	}
+
+	/// <summary>
+	/// Linear search; the first stat with a matching id wins.
+	/// </summary>
+	public static AthleteStatMeta getStatMeta(string id)
+	{
+		for (int i = 0; i < SingletonMono<StatManager>.instance.statMetaMap.Count; i++)
+		{
+			if (id == SingletonMono<StatManager>.instance.statMetaMap[i].statID)
+			{
+				return SingletonMono<StatManager>.instance.statMetaMap[i];
+			}
+		}
+		return null;
+	}
+
+	public static List<string> getStatIdsForGrouping(string groupingID)
+	{
+		List<string> list = new List<string>();
+		for (int i = 0; i < SingletonMono<StatManager>.instance.statMetaMap.Count; i++)
+		{
+			if (groupingID == SingletonMono<StatManager>.instance.statMetaMap[i].grouping)
+			{
+				list.Add(SingletonMono<StatManager>.instance.statMetaMap[i].statID);
+			}
+		}
+		return list;
+	}
+
+	public static Color getTagColour(StatMetric metric)
+	{
+		for (int i = 0; i < SingletonMono<StatManager>.instance.tagColours.Count; i++)
+		{
+			if (metric == SingletonMono<StatManager>.instance.tagColours[i].metricTag)
+			{
+				return SingletonMono<StatManager>.instance.tagColours[i].colouring;
+			}
+		}
+		return Color.white;
+	}
+
+	/// <summary>
+	/// Falls back to the ranges whose stat id is "default" when none are defined for the stat.
+	/// </summary>
+	public List<StatMetricRange> getStatMetricRangesForStat(string statId)
+	{
+		List<StatMetricRange> list = new List<StatMetricRange>();
+		for (int i = 0; i < statMetricRanges.Count; i++)
+		{
+			if (statMetricRanges[i].statId == statId)
+			{
+				list.Add(statMetricRanges[i]);
+			}
+		}
+		if (list.Count == 0)
+		{
+			list = defaultStatMetricRanges();
+		}
+		return list;
+	}
+
+	private List<StatMetricRange> defaultStatMetricRanges()
+	{
+		List<StatMetricRange> list = new List<StatMetricRange>();
+		for (int i = 0; i < statMetricRanges.Count; i++)
+		{
+			if (statMetricRanges[i].statId == "default")
+			{
+				list.Add(statMetricRanges[i]);
+			}
+		}
+		if (list.Count == 0)
+		{
+			MDebug.LogError("We seem to have no default ranges??");
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Rolls once, then remaps the roll through the first range defined for this metric; ranges of
+	/// any statId match here, since only the metric is compared. With no range for the metric the
+	/// plain roll is returned.
+	/// </summary>
+	public float getRollForStatWithinMetric(StatMetric metric, AthleteStatMeta statMeta)
+	{
+		float num = getRollForStat(statMeta);
+		float result = num;
+		for (int i = 0; i < statMetricRanges.Count; i++)
+		{
+			if (metric == statMetricRanges[i].statMetric)
+			{
+				result = statMetricRanges[i].mapValueToMetric(statMeta, num);
+				break;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Unity's float Random.Range includes both ends of the range.
+	/// </summary>
+	public float getRollForStat(AthleteStatMeta statMeta)
+	{
+		float num = UnityEngine.Random.Range(statMeta.lowerRangeValue, statMeta.upperRangeValue);
+		float valueFromCurve = getValueFromCurve(statMeta, num, statMeta.lowerRangeValue, statMeta.upperRangeValue);
+		return valueFromCurve;
+	}
+
+	/// <summary>
+	/// Maps the roll to 0..1, shapes it through a curve and maps back into the stat's own range.
+	/// </summary>
+	public float getValueFromCurve(AthleteStatMeta statMeta, float value, float lowerRangeValue, float upperRangeValue)
+	{
+		float value2 = MathfExtensions.Map(value, lowerRangeValue, upperRangeValue, 0f, 1f);
+		AnimationCurve curve = defaultStatRollCurve.curve;
+		// A curve whose id matches the stat's grouping is applied after the per-stat match, so a
+		// grouping curve overrides a stat-specific one. Ids are lowered before comparing, while
+		// statID and grouping are compared as they stand.
+		for (int i = 0; i < statRollCurves.Count; i++)
+		{
+			if (statMeta.statID == statRollCurves[i].id.ToLower())
+			{
+				curve = statRollCurves[i].curve;
+			}
+		}
+		for (int j = 0; j < statRollCurves.Count; j++)
+		{
+			if (statMeta.grouping == statRollCurves[j].id.ToLower())
+			{
+				curve = statRollCurves[j].curve;
+			}
+		}
+		float value3 = curve.Evaluate(value2);
+		float result = MathfExtensions.Map(value3, 0f, 1f, lowerRangeValue, upperRangeValue);
+		return result;
+	}
+
+	private string determineSalaryTier(Athlete athlete)
+	{
+		return "rookie";
+	}
+
+	/// <summary>
+	/// Stops any running loop first, so loading repeatedly never runs two loops at once.
+	/// </summary>
+	public void startCheckingStats()
+	{
+		updateAthleteStats = true;
+		StopCoroutine("doAthleteStatChecks");
+		StartCoroutine("doAthleteStatChecks");
+	}
+
+	private IEnumerator doAthleteStatChecks()
+	{
+		// The wait is built once, so a tick length changed later takes effect only when the loop
+		// restarts.
+		WaitForSeconds statCheckWait = new WaitForSeconds(secondsPerStatUpdateTick);
+		while (updateAthleteStats)
+		{
+			// Ticks while paused or before the roster is ready are skipped, not queued.
+			if (!TimeController.instance.gamePaused && SingletonMono<TeamController>.instance.isReady)
+			{
+				performStatCheck();
+			}
+			yield return statCheckWait;
+		}
+	}
+
+	private void performStatCheck()
+	{
+		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+		for (int i = 0; i < list.Count; i++)
+		{
+			calculateStatChecks(list[i], ongoingStatChecks);
+			calculateStatusTagAffects(list[i]);
+			list[i].calculateTeamStanding();
+			list[i].calculateAttitudeTowardsTeam();
+		}
+	}
+
+	/// <summary>
+	/// Only checks grouped as "newvalue" run; other groupings and actions are ignored. Checks run
+	/// in definition order, so a check may read a stat that an earlier check in the same pass has
+	/// just written.
+	/// </summary>
+	private void calculateStatChecks(Athlete athlete, List<StatCheck> statChecks)
+	{
+		for (int i = 0; i < statChecks.Count; i++)
+		{
+			if (statChecks[i].actionGrouping == "newvalue")
+			{
+				if (statChecks[i].action == "subtraction")
+				{
+					subtractionAction(statChecks[i], athlete);
+				}
+				else if (statChecks[i].action == "average")
+				{
+					averageAction(statChecks[i], athlete);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Runs each tick; tag ids the athlete holds that have no definition are skipped. The tag's one
+	/// command and value apply to every affected stat, while the per-stat increment amount is not
+	/// used here.
+	/// </summary>
+	private void calculateStatusTagAffects(Athlete athlete)
+	{
+		for (int i = 0; i < athlete.statusTags.Count; i++)
+		{
+			StatusTag statusTag = statusTags.itemWithKey(athlete.statusTags[i]);
+			if (statusTag == null)
+			{
+				continue;
+			}
+			for (int j = 0; j < statusTag.affectedStats.Count; j++)
+			{
+				if (statusTag.affectCommand == "increment")
+				{
+					MDebug.LogCarnation("[Stat Incrementing] we're trying to update via a status tag " + statusTag.tagId + " for " + athlete.conjurerName);
+					incrementAction(statusTag.affectedStats[j].statAffected, statusTag.affectValue, athlete, statusTag.affectedStats[j].target);
+				}
+				else if (statusTag.affectCommand == "aligntowards")
+				{
+					alignTowardsAction(statusTag.affectedStats[j].statAffected, statusTag.affectValue, athlete, statusTag.affectedStats[j].target);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Scans every tag, so with a duplicated id the last match wins; an unknown tag yields an empty
+	/// string.
+	/// </summary>
+	public string getStatusIconKeyForTag(string statusTag)
+	{
+		string result = string.Empty;
+		for (int i = 0; i < statusTags.Count; i++)
+		{
+			if (statusTag == statusTags[i].tagId)
+			{
+				result = statusTags[i].statusIconKey;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// "others" recurses once per teammate with the default target "self", so it never fans out
+	/// further; any other target does nothing.
+	/// </summary>
+	private void incrementAction(string statToUpdate, float increment, Athlete athlete, string target = "self")
+	{
+		if (target == "self")
+		{
+			MDebug.LogCarnation("[Stat Incrementing] we're trying to update " + statToUpdate + " for " + athlete.conjurerName);
+			athlete.incrementStat(statToUpdate, increment);
+		}
+		else if (target == "others")
+		{
+			List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+			for (int i = 0; i < list.Count; i++)
+			{
+				// Reference comparison, so only this same athlete object is skipped.
+				if ((object)list[i] != athlete)
+				{
+					incrementAction(statToUpdate, increment, list[i]);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Moves every other teammate's stat by one step towards this athlete's value: down when above,
+	/// up when below, not at all when equal. The step is fixed, so a teammate closer than the step
+	/// passes the value.
+	/// </summary>
+	private void alignTowardsAction(string statToUpdate, float increment, Athlete athlete, string target = "others")
+	{
+		if (target == "others")
+		{
+			float num = athlete.valueForStat(statToUpdate);
+			List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+			for (int i = 0; i < list.Count; i++)
+			{
+				if ((object)list[i] != athlete)
+				{
+					float num2 = list[i].valueForStat(statToUpdate);
+					float step = increment;
+					if (num2 > num)
+					{
+						step = 0f - increment;
+					}
+					else if (num2 == num)
+					{
+						step = 0f;
+					}
+					incrementAction(statToUpdate, step, list[i]);
+				}
+			}
+		}
+		else
+		{
+			MDebug.LogError("We're not setup to do an align towards action for " + statToUpdate + " with a target of " + target);
+		}
+	}
+
+	/// <summary>
+	/// Sets the stat to the first listed stat minus the second; any further listed stats are
+	/// ignored.
+	/// </summary>
+	private void subtractionAction(StatCheck statcheckData, Athlete athlete)
+	{
+		if (statcheckData.statsAffectedBy == null || statcheckData.statsAffectedBy.Count < 2)
+		{
+			MDebug.LogError("We can't do the subtract action in the stat check for " + statcheckData.statID);
+			return;
+		}
+		float num = athlete.valueForStat(statcheckData.statsAffectedBy[0]);
+		float num2 = athlete.valueForStat(statcheckData.statsAffectedBy[1]);
+		float value = num - num2;
+		athlete.setStat(statcheckData.statID, value);
+	}
+
+	/// <summary>
+	/// Sets the stat to the plain mean of all listed stats; the empty case is stopped first to
+	/// avoid dividing by zero.
+	/// </summary>
+	private void averageAction(StatCheck statcheckData, Athlete athlete)
+	{
+		if (statcheckData.statsAffectedBy == null || statcheckData.statsAffectedBy.Count == 0)
+		{
+			MDebug.LogError("We can't do the average action in the stat check for " + statcheckData.statID);
+			return;
+		}
+		float num = 0f;
+		for (int i = 0; i < statcheckData.statsAffectedBy.Count; i++)
+		{
+			string stat = statcheckData.statsAffectedBy[i];
+			num += athlete.valueForStat(stat);
+		}
+		float value = num / (float)statcheckData.statsAffectedBy.Count;
+		athlete.setStat(statcheckData.statID, value);
+	}
+
+	private void checkWellbeing(object note)
+	{
+		HeadspaceNotification headspaceNotification = (HeadspaceNotification)note;
+		for (int i = 0; i < headspaceNotification.athletesAffected.Count; i++)
+		{
+			applyHeadspaceEvents(headspaceNotification.theEvent, headspaceNotification.athletesAffected[i]);
+		}
+	}
+
+	/// <summary>
+	/// Applies every headspace event matching the activity id, not only the first.
+	/// </summary>
+	private void applyHeadspaceEvents(string activityId, Athlete athlete)
+	{
+		for (int i = 0; i < headspaceEvents.Count; i++)
+		{
+			if (!(activityId == headspaceEvents[i].activityId))
+			{
+				continue;
+			}
+			string wantStatId = headspaceEvents[i].wantStatId;
+			float num = headspaceEvents[i].wellbeingEffect;
+			float num2 = headspaceEvents[i].distressEffect;
+			// A "general" want stat keeps a multiplier of 1; otherwise the athlete's want stat,
+			// placed within its own range, is mapped onto the configured multiplier range.
+			// Example: stat range 0..100, value 75, multiplier range 0.5..1.5 gives 1.25.
+			float num3 = 1f;
+			if (wantStatId != "general")
+			{
+				WantStatMultiplierRange wantStatMultiplierRange = wantStatMultiplierRanges.itemWithKey(wantStatId);
+				AthleteStatMeta statMeta = getStatMeta(wantStatId);
+				if (statMeta == null)
+				{
+					MDebug.LogWarning("The stat " + wantStatId + " doesn't seem to exist!!");
+					// This returns from the whole method, so later matching events are skipped for
+					// this athlete as well.
+					return;
+				}
+				float value = athlete.valueForStat(wantStatId);
+				num3 = MathfExtensions.Map(value, statMeta.lowerRangeValue, statMeta.upperRangeValue, wantStatMultiplierRange.lowerRange, wantStatMultiplierRange.higherRange);
+			}
+			// Wellbeing and distress are scaled by the same multiplier.
+			num *= num3;
+			num2 *= num3;
+			athlete.adjustWellbeingPoints(num, headspaceEvents[i].activityGroup);
+			athlete.adjustDistressPoints(num2, headspaceEvents[i].activityGroup);
+			athlete.addWellbeingTrackingPoints(num, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
+			athlete.addDistressTrackingPoints(num2, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
+		}
+	}
+
+	private void checkHeadspaceThreshold()
+	{
+		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+		for (int i = 0; i < list.Count; i++)
+		{
+			list[i].checkWellbeingTrackingPoints();
+			list[i].checkDistressTrackingPoints();
+		}
+	}
+
+	/// <summary>
+	/// Unknown keys return a fixed default instead of failing, so a misspelt key goes unnoticed.
+	/// </summary>
+	public static StatMetric fastParseMetric(string raw)
+	{
+		if (metricParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return StatMetric.average;
+	}
+
+	public static AAB fastParseAAB(string raw)
+	{
+		if (aabParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return AAB.afab;
+	}
+
+	public static StatPronoun fastPronounParse(string raw)
+	{
+		if (statPronounParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return StatPronoun.neutral;
+	}
+
+	public static Style fastStyleParse(string raw)
+	{
+		if (styleParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return Style.androgynous;
+	}
+
+	public static Sexuality fastSexualityParse(string raw)
+	{
+		if (sexualityParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return Sexuality.homosexual;
+	}
+
+	public static EthnicIdentity fastEthnicIdentityParse(string raw)
+	{
+		if (ethnicIdentityParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return EthnicIdentity.indigenous;
+	}
+
+	public static Gender fastGenderParse(string raw)
+	{
+		if (genderParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return Gender.nonbinary;
+	}
+
+	public static AthleteLane fastParseAthleteLane(string raw)
+	{
+		if (athleteLaneParse.TryGetValue(raw, out var value))
+		{
+			return value;
+		}
+		return AthleteLane.top;
+	}
+
+	static StatManager()
+	{
+		Dictionary<string, StatMetric> dictionary = new Dictionary<string, StatMetric>();
+		dictionary.Add("veryneg", StatMetric.veryNegative);
+		dictionary.Add("neg", StatMetric.negative);
+		dictionary.Add("avg", StatMetric.average);
+		dictionary.Add("pos", StatMetric.positive);
+		dictionary.Add("verypos", StatMetric.veryPositive);
+		metricParse = dictionary;
+		Dictionary<string, AAB> dictionary2 = new Dictionary<string, AAB>();
+		dictionary2.Add("afab", AAB.afab);
+		dictionary2.Add("amab", AAB.amab);
+		dictionary2.Add("intersex", AAB.intersex);
+		aabParse = dictionary2;
+		Dictionary<string, StatPronoun> dictionary3 = new Dictionary<string, StatPronoun>();
+		dictionary3.Add("neutral", StatPronoun.neutral);
+		dictionary3.Add("feminine", StatPronoun.feminine);
+		dictionary3.Add("masc", StatPronoun.masc);
+		statPronounParse = dictionary3;
+		Dictionary<string, Style> dictionary4 = new Dictionary<string, Style>();
+		dictionary4.Add("feminine", Style.feminine);
+		dictionary4.Add("masc", Style.masc);
+		dictionary4.Add("androgynous", Style.androgynous);
+		styleParse = dictionary4;
+		Dictionary<string, Sexuality> dictionary5 = new Dictionary<string, Sexuality>();
+		dictionary5.Add("asexual", Sexuality.asexual);
+		dictionary5.Add("aromantic", Sexuality.aromantic);
+		dictionary5.Add("bisexual", Sexuality.bisexual);
+		dictionary5.Add("homosexual", Sexuality.homosexual);
+		dictionary5.Add("pansexual", Sexuality.pansexual);
+		dictionary5.Add("heterosexual", Sexuality.heterosexual);
+		sexualityParse = dictionary5;
+		Dictionary<string, EthnicIdentity> dictionary6 = new Dictionary<string, EthnicIdentity>();
+		dictionary6.Add("indigenous", EthnicIdentity.indigenous);
+		dictionary6.Add("white", EthnicIdentity.white);
+		dictionary6.Add("asian", EthnicIdentity.asian);
+		dictionary6.Add("islander", EthnicIdentity.islander);
+		dictionary6.Add("black", EthnicIdentity.black);
+		dictionary6.Add("middleEastern", EthnicIdentity.middleEastern);
+		dictionary6.Add("jewish", EthnicIdentity.jewish);
+		dictionary6.Add("muslim", EthnicIdentity.muslim);
+		ethnicIdentityParse = dictionary6;
+		Dictionary<string, Gender> dictionary7 = new Dictionary<string, Gender>();
+		dictionary7.Add("nonbinary", Gender.nonbinary);
+		dictionary7.Add("female", Gender.female);
+		dictionary7.Add("male", Gender.male);
+		genderParse = dictionary7;
+		Dictionary<string, AthleteLane> dictionary8 = new Dictionary<string, AthleteLane>();
+		dictionary8.Add("top", AthleteLane.top);
+		dictionary8.Add("mid", AthleteLane.mid);
+		dictionary8.Add("bottom", AthleteLane.bottom);
+		dictionary8.Add("support", AthleteLane.support);
+		dictionary8.Add("bottomsupport", AthleteLane.support);
+		dictionary8.Add("roam", AthleteLane.roam);
+		athleteLaneParse = dictionary8;
+	}
+}
