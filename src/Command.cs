@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+/// <summary>
+/// One parsed command: argument 0 is the command's name, the fields follow from 1. A data line splits on
+/// tabs; a narrative command "name:args" keeps the colon on its name and splits its arguments on spaces.
+/// </summary>
+public class Command {
+
+	List<string> args = new List<string>();
+
+	public Command(string rawLine) {
+		if (rawLine != null) {
+			args.AddRange(rawLine.Split('\t'));
+			for (int i = 0; i < args.Count; i++) {
+				args[i] = args[i].Trim();
+			}
+		}
+	}
+
+	public void setNarrativeCommand(string text) {
+		args.Clear();
+		int colon = text.IndexOf(':');
+		args.Add(text.Substring(0, colon + 1));
+		args.AddRange(text.Substring(colon + 1).Split(new[] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+	}
+
+	public int argCount {
+		get { return args.Count; }
+	}
+
+	public string this[int index] {
+		get { return index >= 0 && index < args.Count ? args[index] : string.Empty; }
+	}
+
+	public int intForArg(int index) {
+		return this[index].parseInt(0);
+	}
+
+	public float floatForArg(int index) {
+		return MathfExtensions.parseFloat(this[index], 0f);
+	}
+
+	public bool boolForArg(int index) {
+		return MathfExtensions.parseBool(this[index]);
+	}
+
+	/// <summary>The arguments from the index on, joined by the data line's separator.</summary>
+	public string joinedArgs(int fromIndex) {
+		return fromIndex >= args.Count ? string.Empty : string.Join("\t", args.GetRange(fromIndex, args.Count - fromIndex));
+	}
+
+	public override string ToString() {
+		return string.Join("\t", args);
+	}
+}
