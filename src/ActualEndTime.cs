@@ -13,7 +13,7 @@ public struct ActualEndTime
     public bool endAfterInitiativeRoll;  // used for "focus casting initiative" as it lasts until the next initiative roll
     public int numPhases;
 
-    public ActualEndTime(int round, Phase endAfterPhase, bool endWhenApplied, int numPhases = 3, bool endOnTeamAttackPhase = false, bool endAfterInitiativeRoll = false)
+    public ActualEndTime(int round, Phase endAfterPhase, bool endWhenApplied = false, int numPhases = 3, bool endOnTeamAttackPhase = false, bool endAfterInitiativeRoll = false)
     {
         this.round = round;
         this.endAfterPhase = endAfterPhase;
@@ -37,7 +37,7 @@ public struct ActualEndTime
         {
             case RelativeEndTime.FirstUseInRound: break;
             case RelativeEndTime.NextAttackDefencePhase:
-                if (TournamentMatch.current.phase == Phase.Defense)
+                if (TournamentMatch.current.phase == Phase.FirstAttack)
                 {
                     this.endAfterPhase = Phase.CounterAttack;
                     this.round = TournamentMatch.current.roundNum;
@@ -48,7 +48,7 @@ public struct ActualEndTime
                 }
                 break;
             case RelativeEndTime.NextAttackPhase:
-                if (TournamentMatch.current.phase == Phase.Defense)
+                if (TournamentMatch.current.phase == Phase.FirstAttack)
                 {
                     this.endAfterPhase = Phase.CounterAttack;
                     this.round = TournamentMatch.current.roundNum;
@@ -60,9 +60,9 @@ public struct ActualEndTime
                 this.endOnTeamAttackPhase = true;
                 break;
             case RelativeEndTime.NextAttackPhaseNextInitiative:
-                if (TournamentMatch.current.phase == Phase.Defense)
+                if (TournamentMatch.current.phase == Phase.FirstAttack)
                 {
-                    // Applied during Defense, the effect ends at the next initiative roll instead
+                    // Applied during FirstAttack, the effect ends at the next initiative roll instead
                     // of at a phase.
                     this.endAfterInitiativeRoll = true;
                 }
@@ -87,7 +87,7 @@ public struct ActualEndTime
         }
     }
 
-    public bool isCurrent(bool inTeamAttackPhase)
+    public bool isCurrent(bool inTeamAttackPhase = false)
     {
         // have to handle end of round because had one instance when setup phase for new round had not identified end of ending for this one yet
         if (this.round >= TournamentMatch.current.roundNum && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll
@@ -104,7 +104,7 @@ public struct ActualEndTime
         // phases 5 to 7.
         return currentPhase <= endPhase && currentPhase > endPhase-this.numPhases; 
     }
-    public bool IsPast(bool inTeamAttackPhase)
+    public bool IsPast(bool inTeamAttackPhase = false)
     {
         // have to handle end of round because had one instance when setup phase for new round had not identified end of ending for this one yet
         if (this.round >= TournamentMatch.current.fractionalRound && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll

@@ -1,11 +1,8 @@
 using UnityEngine;
-using LAS.CMS.Rules;
-using LAS.CMSPools;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Text;
-using MirrorFlip;
 using SVGImporter;
 
 /// <summary>
@@ -1323,7 +1320,7 @@ public class Athlete
 		{
 			recruitBiasModifiers.Add("micro negative");
 		}
-		else if(gender == Gender.female && style == Style.fem)
+		else if(gender == Gender.female && style == Style.feminine)
 		{
 			recruitBiasModifiers.Add("micro negative");
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SpriteFontProject;
 using SVGImporter;
 using System.Text;
 using System;

@@ -210,7 +210,7 @@ public class FeedbackManager : SingletonMono<FeedbackManager>, IBootable
     /// At most one icon per athlete and key: a repeat request is ignored while one is still listed,
     /// including while it shrinks until removeStatusIconFromList runs.
     /// </summary>
-    public void showStatusIcon(string statusIconKey, AthleteFigure athleteFigure, bool isTemporaryStatus, string tooltipHeaderKey = null, string tooltipMessageKey = null)
+    public void showStatusIcon(string statusIconKey, AthleteFigure athleteFigure, bool isTemporaryStatus = false, string tooltipHeaderKey = null, string tooltipMessageKey = null)
     {
         if(athleteFigure == null || athleteFigure.currentAthlete == null)
         {

@@ -1,5 +1,5 @@
 using HighlightUtils;
-using TournamentMatch;
+using static TournamentMatch;
 using UnityEngine;
 
 public class HighlightIcon : MonoBehaviour {

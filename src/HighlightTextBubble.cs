@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TournamentMatch;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using Echo;
 
 /// <summary>
 /// Handles the events used for tracking an LAS score

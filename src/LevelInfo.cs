@@ -1,5 +1,4 @@
 using UnityEngine;
-using MatchState;
 
 public enum ChampionStat {
   Damage,

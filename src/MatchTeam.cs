@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Conjure.Data;
 using HighlightUtils;
 using UnityEngine;
 

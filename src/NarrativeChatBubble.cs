@@ -216,19 +216,10 @@ public class NarrativeChatBubble : MonoBehaviour
         }
     }
 
-    public void setContent(string contentString, int colorIndex)
+    public void setContent(string contentString, int colorIndex = 0)
     {
         // Needs at least two text objects; both show the same text. colorIndex is not used.
         this.textObjects[0].text = contentString;
         this.textObjects[1].text = contentString;
     }
-}
-
-/// <summary>
-/// Pairs a narrative option with the action to run when it is chosen.
-/// </summary>
-public class OptionOutcome
-{
-    public NarrativeOption theOption;
-    public Action theOutcome;
 }

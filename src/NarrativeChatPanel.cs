@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using FSA;
 
 /// <summary>
 /// Chat-style story panel: reveals a section's bubbles a few at a time, then shows options, and

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Conjure;
 using UnityEngine;
 using Debug = MDebug;
 using Random = UnityEngine.Random;

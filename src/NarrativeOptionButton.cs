@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FSA;
 using System.Text.RegularExpressions;
 
 public class NarrativeOptionButton : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FSA;
 
 /// <summary>
 /// Commentary feed that adds color and explainer shouts to a scrolling list built from pooled

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Carnation.Utils;
-using I2.Loc;
-using MDebug;
 using Newtonsoft.Json;
 using SVGImporter;
 using UnityEngine;
@@ -92,7 +89,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 		}
 		else
 		{
-			MDebug.MDebug.LogError("[TeamController] attempted to process weekly salaries when they were not due!");
+			MDebug.LogError("[TeamController] attempted to process weekly salaries when they were not due!");
 		}
 	}
 
@@ -154,7 +151,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
     public void configurePlayerTeam(string team, string logoName)
     {
-        MDebug.MDebug.LogCarnation($"[Team Controller] We are setting up a new team: [{team}]");
+        MDebug.LogCarnation($"[Team Controller] We are setting up a new team: [{team}]");
 
         playersTeam = new Team();
         playersTeam.fixtureIndex = PlayerTeamFixtureIndex;
@@ -351,7 +348,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
     {
         if (theAthlete == null)
         {
-            MDebug.MDebug.LogError("[TeamController]Attempting to add a null athlete to the roster!");
+            MDebug.LogError("[TeamController]Attempting to add a null athlete to the roster!");
             return;
         }
 
@@ -385,7 +382,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
     {
         if (theAthlete == null)
         {
-            MDebug.MDebug.LogError("TRYING TO REMOVE A NULL ATHLETE!");
+            MDebug.LogError("TRYING TO REMOVE A NULL ATHLETE!");
             return;
         }
 
@@ -621,7 +618,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
         if (athletes.Count == 1)
         {
-            MDebug.MDebug.LogPurple($"[TeamController] returning most wins athlete on high win count: [{maxWins}]");
+            MDebug.LogPurple($"[TeamController] returning most wins athlete on high win count: [{maxWins}]");
             return athletes[0];
         }
 
@@ -630,7 +627,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
         if (athletes.Count == 1)
         {
-            MDebug.MDebug.LogPurple($"[TeamController] returning most wins athlete on lowest loss count:[{minLosses}]");
+            MDebug.LogPurple($"[TeamController] returning most wins athlete on lowest loss count:[{minLosses}]");
             return athletes[0];
         }
 
@@ -646,7 +643,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
             }
         }
 
-        MDebug.MDebug.LogPurple($"[TeamController] returning most wins athlete on highest lane skill: [{bestStat}]");
+        MDebug.LogPurple($"[TeamController] returning most wins athlete on highest lane skill: [{bestStat}]");
         return bestAthlete;
     }
 
@@ -727,7 +724,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
     public void fireAthlete(Athlete athlete)
     {
-        MDebug.MDebug.LogChatreuse($"[Team Controller] We are firing the athlete {athlete.conjurerName}");
+        MDebug.LogChatreuse($"[Team Controller] We are firing the athlete {athlete.conjurerName}");
         // This calls the private int overload, which goes through Team.removeAthleteFromTeam
         // rather than the public overload that notifies teammates.
         removeAthleteFromRoster(athlete.stateID);

@@ -31,7 +31,7 @@ public class Tooltips : SingletonMono<Tooltips>
     /// Ignored during room transitions or panel movement. Cancels any pending hide so that moving
     /// straight to another element keeps the tooltip up.
     /// </summary>
-    public void Show(string header, string message, Color color, GameObject context) {
+    public void Show(string header, string desc, Color colour, GameObject associatedObject) {
         if (SingletonMono<RoomTransition>.instance.isTransitioning) {
             return;
         }
@@ -54,12 +54,12 @@ public class Tooltips : SingletonMono<Tooltips>
             bottomTooltip.hide();
         }
 
-        showingTipForObject = context;
+        showingTipForObject = associatedObject;
 
         // A show that is already running is not restarted, so its text and colour stay as they
         // were when it started.
         if (currentTooltip.getCurrentFadeAlpha() < 1 && showRoutine == null) {
-			showRoutine = StartCoroutine(appear(header, message, color));
+			showRoutine = StartCoroutine(appear(header, desc, colour));
         }
 	}
 

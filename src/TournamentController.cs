@@ -199,7 +199,7 @@ public class TournamentController : SingletonMono<TournamentController>, IBootab
         // Runs one step per frame until the static in-progress flag clears; the callback then
         // records the winner on the fixture.
         while (TournamentMatch.inProgress) {
-            match.Update(isBackgroundMatch: true);
+            match.Update(nextRound: true);
             yield return null;
         }
 
@@ -275,7 +275,7 @@ public class TournamentController : SingletonMono<TournamentController>, IBootab
             if (won) {
                 theTournament.tournamentRound.playerDidWinRound(true);
 
-                TeamController.instance.getPaid(theTournament.winningPrize);
+                TeamController.instance.getPaid(theTournament.winningPrize, true);
                 FinanceRecords.RecordPrizePurseIncome(theTournament.winningPrize);
                 
                 headspaceNotification.athletesAffected = TeamController.instance.currentRoster();

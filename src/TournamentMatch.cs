@@ -1134,7 +1134,7 @@ public partial class TournamentMatch
 					narrativePause = false;
 					GameStateController.setPlayerBoolForKey("hasShownTournTute_02", true);
 				},
-				mustBeAtHome: true);
+				showOverPanel: true);
 		}
 	}
 	void showTuteFive()
@@ -1152,7 +1152,7 @@ public partial class TournamentMatch
 					narrativePause = false;
 					GameStateController.setPlayerBoolForKey("hasShownTournTute_05", true);
 				},
-				mustBeAtHome: true);
+				showOverPanel: true);
 		}
 	}
 

@@ -364,7 +364,7 @@ public class TournamentPanel : MonoBehaviour {
 				StopCoroutine (bar.markerCoroutines [i]);
 			}
 
-			if (champ.championState == ChampionInstance.ChampionState.Fainted) {
+			if (champ.championState == ChampionState.dead) {
 				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, 0.15f, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.Expo_easeInOut), (lerpValue) => {
 					travelMarker.localScale = Vector3.Lerp (popScale, Vector3.zero, lerpValue);
 				}, () => {

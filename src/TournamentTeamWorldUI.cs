@@ -160,7 +160,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
     }
     foreach(var champion in team.champions){
       if(this.respawnBarsBarsByChamp.ContainsKey(champion) == false) continue;
-      if(champion.championState == ChampionState.ko){
+      if(champion.championState == ChampionState.dead){
         // The icon check makes the pop animation play only once per knockout rather than every
         // frame.
         if(this.statusIconsByChamp[champion].vectorGraphics != this.deadIcon){
@@ -203,8 +203,8 @@ public class TournamentTeamWorldUI : MonoBehaviour{
 
         // Knocked-out champions still animate their bars down but keep the skull icon instead of
         // the sword.
-        if(champion.championState == ChampionState.engaged || champion.championState == ChampionState.ko){
-          if(champion.championState != ChampionState.ko){
+        if(champion.championState == ChampionState.engaged || champion.championState == ChampionState.dead){
+          if(champion.championState != ChampionState.dead){
             toughnessBarsByChamp[champion].color = toughnessBarColorsByChamp[champion];
             if(statusIconsByChamp[champion].vectorGraphics != this.engagedIcon){
               statusIconsByChamp[champion].rectTransform.localScale = Vector3.zero;
@@ -327,7 +327,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
   void DisableHighlights(){
     if(this.team?.champions == null) return;
     foreach(ChampionInstance champion in team.champions){
-      if(champion.championState == ChampionState.ko){
+      if(champion.championState == ChampionState.dead){
         // Only knocked-out champions have their highlights hidden; the others keep them.
         highlightIconsByChamp[champion].animator.CrossFade("Hidden", 0.05f);
         barHighlightsByChamp[champion].animator.CrossFade("Hidden", 0.05f);

@@ -35,7 +35,7 @@ public class TutorialNarrativeController : SingletonMono<TutorialNarrativeContro
     }
 
     // Called to call back to tutorial controller that a narrative event has finished, so that we can kick off the next tutorial event
-    public void kickOffNarrativeInTime(float timeTillNarrative, string fileId, string sectionId, Action completion, bool showOverPanel = false)
+    public void kickOffNarrativeInTime(float timeTillNarrative, string fileId, string sectionId, Action completion = null, bool showOverPanel = false)
     {
         // Make sure we aren't already waiting in a pending queue to display a narrative for this file & section (so that we don't hit pages multiple times with a lag)
         if (pendingNarratives.Contains(fileId + sectionId))

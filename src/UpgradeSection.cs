@@ -413,11 +413,11 @@ public class UpgradeSection : MonoBehaviour
                             // icon and gains nothing.
                             if (currentAthlete.hasMaxedStat(theStat))
                             {
-                                FeedbackManager.instance.showStatIcon(showStatParent, theStat, isMaxed: true);
+                                FeedbackManager.instance.showStatIcon(showStatParent, theStat, maxed: true);
                             }
                             else
                             {
-                                FeedbackManager.instance.showStatIcon(showStatParent, theStat, isMaxed: false);
+                                FeedbackManager.instance.showStatIcon(showStatParent, theStat, maxed: false);
                                 currentAthlete.incrementStat(statIncreases[statIndex].statAffected, amount);
                             }
                         }
@@ -443,7 +443,7 @@ public class UpgradeSection : MonoBehaviour
                             // the stat with no visual.
                             if(theStat == "distress")
                             {
-                                FeedbackManager.instance.showDecreasedStatIcon(showStatParent, theStat, animateIcon: false);
+                                FeedbackManager.instance.showDecreasedStatIcon(showStatParent, theStat, false);
                             }
                             currentAthlete.incrementStat(statDecreases[statIndex].statAffected, -statDecreases[statIndex].rateAffected);
                         }
