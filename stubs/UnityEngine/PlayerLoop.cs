@@ -285,6 +285,7 @@ namespace UnityEngine
             awoken.Clear(); started.Clear(); onEnabled.Clear();
             Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f;
             QuitRequested = false;
+            Input.Reset();
             Resources.ClearCache();
             PlayerPrefs.Reload();
         }

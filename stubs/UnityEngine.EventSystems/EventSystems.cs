@@ -1,0 +1,103 @@
+// Plain stand-in for the Unity engine (UnityEngine.EventSystems), not the engine: the pointer interfaces, the
+// pointer's data, and an event system whose RaycastAll finds the UI graphics under a screen point.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class UIBehaviour : MonoBehaviour { }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+        public bool used { get; private set; }
+        public void Use() => used = true;
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public int pointerId { get; set; }
+        public InputButton button { get; set; }
+        public int clickCount { get; set; }
+        public bool dragging { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public float distance;
+        public int index;
+        public Vector2 screenPosition;
+        public bool isValid => gameObject != null;
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem active;
+
+        /// <summary>The live event system; one is made when the scene has none.</summary>
+        public static EventSystem current
+        {
+            get
+            {
+                if (active == null) active = FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
+                return active;
+            }
+            set => active = value;
+        }
+
+        /// <summary>The active raycast-target graphics whose rectangle holds the point, topmost (drawn last) first.
+        /// Screen-space UI: a RectTransform's world position is in screen pixels.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            var drawn = new List<Graphic>();
+            foreach (var root in GameObject.Roots())
+                if (root.activeInHierarchy) drawn.AddRange(root.GetComponentsInChildren<Graphic>());
+            var corners = new Vector3[4];
+            int index = 0;
+            for (int i = drawn.Count - 1; i >= 0; i--)
+            {
+                var g = drawn[i];
+                if (!g.enabled || !g.raycastTarget || BlockedByGroup(g.transform)) continue;
+                g.rectTransform.GetWorldCorners(corners);
+                var p = eventData.position;
+                float minX = Mathf.Min(corners[0].x, corners[2].x), maxX = Mathf.Max(corners[0].x, corners[2].x);
+                float minY = Mathf.Min(corners[0].y, corners[2].y), maxY = Mathf.Max(corners[0].y, corners[2].y);
+                if (p.x < minX || p.x > maxX || p.y < minY || p.y > maxY) continue;
+                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, index = index++, screenPosition = p });
+            }
+        }
+
+        static bool BlockedByGroup(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && !group.blocksRaycasts) return true;
+                if (group != null && group.ignoreParentGroups) return false;
+            }
+            return false;
+        }
+    }
+}

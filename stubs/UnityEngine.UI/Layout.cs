@@ -1,0 +1,34 @@
+// Plain stand-in for the Unity engine's UI layout pieces (UnityEngine.UI), not the engine: LayoutElement,
+// CanvasScaler and RectMask2D keep their values; nothing is laid out or masked.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class LayoutElement : UIBehaviour
+    {
+        public bool ignoreLayout { get; set; }
+        public float minWidth { get; set; } = -1f;
+        public float minHeight { get; set; } = -1f;
+        public float preferredWidth { get; set; } = -1f;
+        public float preferredHeight { get; set; } = -1f;
+        public float flexibleWidth { get; set; } = -1f;
+        public float flexibleHeight { get; set; } = -1f;
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public ScaleMode uiScaleMode { get; set; }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        public float matchWidthOrHeight { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public class RectMask2D : UIBehaviour { }
+
+    public static class LayoutRebuilder
+    {
+        public static void MarkLayoutForRebuild(RectTransform rect) { }
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+    }
+}

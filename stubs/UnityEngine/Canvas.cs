@@ -1,0 +1,63 @@
+// Plain stand-in for the Unity engine (CanvasGroup, Canvas, RectTransformUtility, ColorUtility), not the engine.
+// Canvases are screen-space: a RectTransform's world position is in screen pixels.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1f;
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] bool m_BlocksRaycasts = true;
+        [SerializeField] bool m_IgnoreParentGroups;
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
+        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public Camera worldCamera { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>The screen point in the rectangle's own space (screen-space canvas: the camera is not needed).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            return true;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local);
+            return rect.rect.Contains(local);
+        }
+    }
+
+    public static class ColorUtility
+    {
+        static string Hex(float v) => ((int)Math.Round(Mathf.Clamp01(v) * 255f)).ToString("X2", CultureInfo.InvariantCulture);
+        public static string ToHtmlStringRGB(Color c) => Hex(c.r) + Hex(c.g) + Hex(c.b);
+        public static string ToHtmlStringRGBA(Color c) => Hex(c.r) + Hex(c.g) + Hex(c.b) + Hex(c.a);
+        public static bool TryParseHtmlString(string html, out Color color)
+        {
+            color = Color.white;
+            var hex = html.TrimStart('#');
+            if (hex.Length != 6 && hex.Length != 8) return false;
+            if (!uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _)) return false;
+            float B(int i) => int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber) / 255f;
+            color = new Color(B(0), B(2), B(4), hex.Length == 8 ? B(6) : 1f);
+            return true;
+        }
+    }
+}
