@@ -1089,7 +1089,7 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
             {
                 yield return null;
             }
-            else if (MenuController.anyPanelIsShowing(new[] {"SystemPanel", "TeamChatPanel", "PayDaySummaryPanel"}))
+            else if (MenuController.anyPanelIsShowing(new[] {"SystemPanel", "teamChatPanel", "PayDaySummaryPanel"}))
             {
                 yield return null;
             }

@@ -192,7 +192,7 @@ public class PreMatchReport : PanelBuilder
 	public void startMatch()
 	{
 		MenuController.hideUI("PreMatchReportPanel");
-		MenuController.showUI("TournamentsPanel");
+		MenuController.showUI("tournamentsPanel");
 	}
 
 	void fillBar(RectTransform bar, Text text, float value)

@@ -106,7 +106,7 @@ public class TutorialNarrativeController : SingletonMono<TutorialNarrativeContro
                 }
 
                 // If we are showing UI panels that we don't want to interupt, wait until those panels are gone
-                if (MenuController.anyPanelIsShowing(new string[] { "SystemPanel", "TeamChatPanel", "PayDaySummaryPanel" }) == true)
+                if (MenuController.anyPanelIsShowing(new string[] { "SystemPanel", "teamChatPanel", "PayDaySummaryPanel" }) == true)
                 {
                     yield return null;
                     continue;
