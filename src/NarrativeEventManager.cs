@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Conjure;
 using UnityEngine;
 using Debug = MDebug;
 using Random = UnityEngine.Random;
@@ -1089,7 +1088,7 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
             {
                 yield return null;
             }
-            else if (MenuController.anyPanelIsShowing(new[] {"SystemPanel", "TeamChatPanel", "PayDaySummaryPanel"}))
+            else if (MenuController.anyPanelIsShowing(new[] {"SystemPanel", "teamChatPanel", "PayDaySummaryPanel"}))
             {
                 yield return null;
             }
