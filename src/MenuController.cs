@@ -15,6 +15,8 @@ public class MenuController : SingletonMono<MenuController> {
 	const string mainMenuPanelName = "MainMenuPanel";
 	const string homeBasePanelName = "HomeBase";
 
+	public Camera uiCamera;
+
 	Dictionary<string, PanelMover> panels = new Dictionary<string, PanelMover>();
 	List<PanelMover> stack = new List<PanelMover>();
 
@@ -68,6 +70,10 @@ public class MenuController : SingletonMono<MenuController> {
 			panels[panel.panelName] = panel;
 			panel.gameObject.SetActive(false);
 		}
+	}
+
+	public Camera getUICamera() {
+		return uiCamera;
 	}
 
 	public PanelMover topPanel() {
@@ -186,6 +192,12 @@ public class MenuController : SingletonMono<MenuController> {
 
 	void send(PanelMover panel, string message, object value = null) {
 		panel.gameObject.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+	}
+
+	void Update() {
+		if (Input.GetKeyUp(KeyCode.Escape)) {
+			backButtonWasPressed();
+		}
 	}
 
 	/// <summary>
