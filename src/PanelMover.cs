@@ -45,6 +45,11 @@ public class PanelMover : MonoBehaviour {
 		}
 	}
 
+	// A coroutine dies with its object's deactivation: a move cut short that way ends there.
+	void OnDisable() {
+		finishMove();
+	}
+
 	void move(Vector3 fromOffset, Vector3 toOffset, Action completion) {
 		finishMove();
 		if (!hasShownPosition) {

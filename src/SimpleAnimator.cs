@@ -56,6 +56,11 @@ public class SimpleAnimator : MonoBehaviour {
 		return playing != null;
 	}
 
+	// A coroutine dies with its object's deactivation: so does the animation.
+	void OnDisable() {
+		stop();
+	}
+
 	Vector3 endPose() {
 		if (!hasEndPosition) {
 			endPosition = transform.localPosition;
