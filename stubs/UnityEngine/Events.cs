@@ -1,5 +1,6 @@
-// Plain stand-in for the Unity engine (UnityEngine.Events), not the engine: events that run their runtime listeners.
-// The listeners are [NonSerialized], so a clone of a control does not share them.
+// Plain stand-in for the Unity engine (UnityEngine.Events), not the engine: events that run their persistent calls
+// (set in a view, as the inspector sets them) and then their runtime listeners. The runtime listeners are
+// [NonSerialized], so a clone of a control does not share them; its persistent calls point into the clone.
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +9,29 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>A call set in a view: the method of that name on the target (a component, or every component of a
+    /// GameObject that has it), with the argument if there is one.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public UnityEngine.Object target;
+        public string methodName = "";
+        public string argument = "";
+        internal void Invoke()
+        {
+            if (target == null || methodName == "") return;
+            object arg = argument == "" ? null : argument;
+            if (target is GameObject go) Messages.Send(go, methodName, arg);
+            else Messages.Call(target, methodName, arg);
+        }
+    }
+
     public abstract class UnityEventBase
     {
+        [SerializeField] protected List<PersistentCall> calls = new List<PersistentCall>();
+        public int GetPersistentEventCount() => calls.Count;
+        public string GetPersistentMethodName(int index) => calls[index].methodName;
+        protected void InvokePersistent() { foreach (var c in calls.ToArray()) c.Invoke(); }
         public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
 
@@ -20,7 +42,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
+        public void Invoke() { InvokePersistent(); foreach (var l in listeners.ToArray()) l(); }
     }
 
     [Serializable]
@@ -30,6 +52,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0) { foreach (var l in listeners.ToArray()) l(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(); foreach (var l in listeners.ToArray()) l(arg0); }
     }
 }
