@@ -67,25 +67,22 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>The active raycast-target graphics whose rectangle holds the point, topmost (drawn last) first.
-        /// Screen-space UI: a RectTransform's world position is in screen pixels.</summary>
+        /// A graphic is seen through its root canvas's camera, or in screen pixels under an overlay canvas.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             var drawn = new List<Graphic>();
             foreach (var root in GameObject.Roots())
                 if (root.activeInHierarchy) drawn.AddRange(root.GetComponentsInChildren<Graphic>());
-            var corners = new Vector3[4];
             int index = 0;
             for (int i = drawn.Count - 1; i >= 0; i--)
             {
                 var g = drawn[i];
                 if (!g.enabled || !g.raycastTarget || BlockedByGroup(g.transform)) continue;
-                g.rectTransform.GetWorldCorners(corners);
-                var p = eventData.position;
-                float minX = Mathf.Min(corners[0].x, corners[2].x), maxX = Mathf.Max(corners[0].x, corners[2].x);
-                float minY = Mathf.Min(corners[0].y, corners[2].y), maxY = Mathf.Max(corners[0].y, corners[2].y);
-                if (p.x < minX || p.x > maxX || p.y < minY || p.y > maxY) continue;
-                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, index = index++, screenPosition = p });
+                var canvas = g.transform.root.GetComponent<Canvas>();
+                var cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam)) continue;
+                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, index = index++, screenPosition = eventData.position });
             }
         }
 

@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine (CanvasGroup, Canvas, RectTransformUtility, ColorUtility), not the engine.
-// Canvases are screen-space: a RectTransform's world position is in screen pixels.
+// An overlay canvas's world positions are screen pixels; a canvas with a camera is seen through that camera.
 using System;
 using System.Globalization;
 
@@ -30,18 +30,30 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        /// <summary>The screen point in the rectangle's own space (screen-space canvas: the camera is not needed).</summary>
+        /// <summary>The screen point in the rectangle's own space. With no camera (an overlay canvas) a world position
+        /// is in screen pixels; with a camera, the point is where the camera's ray meets the rectangle's plane.</summary>
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            localPoint = Vector2.zero;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var world)) return false;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            if (cam == null) return true;
+            var ray = cam.ScreenPointToRay(screenPoint);
+            var normal = rect.rotation * Vector3.back;
+            float facing = Vector3.Dot(ray.direction, normal);
+            if (Mathf.Abs(facing) < 1e-6f) return false;
+            float distance = Vector3.Dot(rect.position - ray.origin, normal) / facing;
+            worldPoint = ray.GetPoint(distance);
             return true;
         }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local);
-            return rect.rect.Contains(local);
-        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
     }
 
     public static class ColorUtility
