@@ -373,7 +373,7 @@ public class Athlete
 			for(int j = 0; j < pointsCount; j++)
 			{
 				HeadspaceHourlyPoints point = new HeadspaceHourlyPoints();
-				point.points = headspacePointsStateList.nextInt(0);
+				point.points = headspacePointsStateList.nextFloat();
 				point.hour = headspacePointsStateList.nextInt(0);
 				point.meridiem = headspacePointsStateList.nextString();
 				newTrackingPoint.points.Add(point);
@@ -391,7 +391,7 @@ public class Athlete
 			for(int j = 0; j < pointsCount; j++)
 			{
 				HeadspaceHourlyPoints point = new HeadspaceHourlyPoints();
-				point.points = headspacePointsStateList.nextInt(0);
+				point.points = headspacePointsStateList.nextFloat();
 				point.hour = headspacePointsStateList.nextInt(0);
 				point.meridiem = headspacePointsStateList.nextString();
 				newTrackingPoint.points.Add(point);
@@ -1153,7 +1153,6 @@ public class Athlete
 				HeadspaceHourlyPoints pointsToAdd = new HeadspaceHourlyPoints();
 				pointsToAdd.hour = hour;
 				pointsToAdd.meridiem = meridiem;
-				// value is a float, while loadState reads these points back with nextInt.
 				pointsToAdd.points = value;
 				wellbeingHourlyPoints[i].points.Add(pointsToAdd);
 				return;

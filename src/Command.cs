@@ -19,11 +19,22 @@ public class Command {
 		}
 	}
 
+	/// <summary>
+	/// Re-reads this command from a narrative command "name:args": argument 0 is the name with its
+	/// colon, the arguments split on spaces, and a run in double quotes stays one argument.
+	/// </summary>
 	public void setNarrativeCommand(string text) {
 		args.Clear();
 		int colon = text.IndexOf(':');
 		args.Add(text.Substring(0, colon + 1));
-		args.AddRange(text.Substring(colon + 1).Split(new[] { ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+		string[] quoted = text.Substring(colon + 1).Split('"');
+		for (int i = 0; i < quoted.Length; i++) {
+			if (i % 2 == 1) {
+				args.Add(quoted[i]);
+			} else {
+				args.AddRange(quoted[i].Split(new[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+			}
+		}
 	}
 
 	public int argCount {

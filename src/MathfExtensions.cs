@@ -23,6 +23,11 @@ public static class MathfExtensions {
 		return defaultValue;
 	}
 
+	/// <summary>A number that is already one: its whole part.</summary>
+	public static int parseInt(this float value, int defaultValue = 0) {
+		return (int)value;
+	}
+
 	public static float parseFloat(this string text, float defaultValue = 0f) {
 		if (text != null && float.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var result)) {
 			return result;

@@ -10,7 +10,6 @@ public class NotificationServer : SingletonMono<NotificationServer> {
 
 	class Observer {
 		public GameObject owner;
-		public object target;
 		public Action handler;
 		public Action<object> payloadHandler;
 	}
@@ -18,7 +17,7 @@ public class NotificationServer : SingletonMono<NotificationServer> {
 	Dictionary<string, List<Observer>> observers = new Dictionary<string, List<Observer>>();
 
 	public void addObserver(GameObject owner, string notificationName, Action handler) {
-		addObserver(owner, notificationName, new Observer { owner = owner, target = handler.Target, handler = handler });
+		addObserver(owner, notificationName, new Observer { owner = owner, handler = handler });
 	}
 
 	/// <summary>
@@ -26,7 +25,7 @@ public class NotificationServer : SingletonMono<NotificationServer> {
 	/// form above.
 	/// </summary>
 	public void addObserver(GameObject owner, string notificationName, Action<object> handler, bool withPayload = true) {
-		addObserver(owner, notificationName, new Observer { owner = owner, target = handler.Target, payloadHandler = handler });
+		addObserver(owner, notificationName, new Observer { owner = owner, payloadHandler = handler });
 	}
 
 	void addObserver(GameObject owner, string notificationName, Observer observer) {
@@ -34,8 +33,7 @@ public class NotificationServer : SingletonMono<NotificationServer> {
 			list = new List<Observer>();
 			observers[notificationName] = list;
 		}
-		// One observer per owner, name and receiving object: registering again replaces it.
-		list.RemoveAll(o => o.owner == owner && o.target == observer.target);
+		// Registering again stacks a second observer; callers remove first to avoid that.
 		list.Add(observer);
 	}
 
