@@ -4,7 +4,8 @@ using System.Globalization;
 
 /// <summary>
 /// One parsed command: argument 0 is the command's name, the fields follow from 1. A data line splits on
-/// tabs; a narrative command "name:args" keeps the colon on its name and splits its arguments on spaces.
+/// tabs; a narrative command "name:args" keeps the colon on its name and splits its arguments on spaces,
+/// a run in double quotes staying one argument.
 /// </summary>
 public class Command {
 
