@@ -20,6 +20,10 @@ public class Boot : MonoBehaviour {
 
 	IEnumerator runBoot() {
 		MDebug.LogGreen("[Boot] Booting");
+		GameFlowController flow = GetComponent<GameFlowController>() ?? gameObject.AddComponent<GameFlowController>();
+		// The scene's watcher of the application coming back from the background, which the flow expects.
+		gameObject.AddComponent<ApplicationPauseController>();
+		flow.preBoot();
 
 		List<IBootable> bootables = findBootables();
 		foreach (IBootable bootable in bootables) {
@@ -47,6 +51,7 @@ public class Boot : MonoBehaviour {
 		}
 
 		NotificationServer.instance.postNotification("BootstrapDidCompleteNotification");
+		flow.gameStartAfterLoad();
 		isComplete = true;
 		MDebug.LogGreen("[Boot] Boot complete");
 	}

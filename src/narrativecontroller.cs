@@ -372,8 +372,7 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
             {
                 continue;
             }
-            // The "file:" line itself falls through and is added to the new section's lines, so
-            // the first section after it starts with that line unless a "::" line follows.
+            // The "file:" line itself is kept in no section.
             if (lines[i].StartsWithFast("file:"))
             {
                 if (currentSectionLines.Count > 0)
@@ -385,6 +384,7 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
                 // Every "file:" line adds to this list, so reloading a file adds its ID again;
                 // fileIDIsFlat only asks whether it is present, so duplicates do no harm there.
                 flatFileIDs.Add(fileID);
+                continue;
             }
             else if (lines[i].StartsWithFast("//")) // comments
             {

@@ -24,11 +24,9 @@ public class BootTests
     [Fact]
     public void BootRunsEveryPhaseAndDispatchesDataLines()
     {
-        var resources = Path.Combine(GameHarness.NewDataDir(), "Resources");
-        Directory.CreateDirectory(Path.Combine(resources, "Data"));
-        File.WriteAllText(Path.Combine(resources, "settings.txt"), "bundleversion = 1.2\n");
+        var resources = GameHarness.CopyShippedResources(GameHarness.NewDataDir());
+        File.AppendAllText(Path.Combine(resources, "settings.txt"), "\nbundleversion = 1.2\n");
         File.WriteAllText(Path.Combine(resources, "Data", "probe.txt"), "# a comment\nprobeLine\tfirst field\tsecond, with commas\n");
-        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", resources);
         try
         {
             ProbeBootable.calls.Clear();

@@ -16,6 +16,21 @@ public static class GameHarness
         return dir;
     }
 
+    /// <summary>A copy of the shipped Resources in the data folder, for the game to read instead (GAME_RESOURCES_DIR).</summary>
+    public static string CopyShippedResources(string dataDir)
+    {
+        var shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+        var copy = Path.Combine(dataDir, "Resources");
+        foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(copy, Path.GetRelativePath(shipped, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", copy);
+        return copy;
+    }
+
     public static Boot BootGame(string dataDir = null)
     {
         if (dataDir == null) NewDataDir(); else Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
