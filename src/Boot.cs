@@ -58,7 +58,7 @@ public class Boot : MonoBehaviour {
 
 	/// <summary>
 	/// One of each bootable MonoBehaviour type in the game (and in any assembly built on it), leaving out a
-	/// type that a bootable subclass stands for: a singleton by its instance, any other found or made.
+	/// type that a bootable subclass stands for: the one in the scene, or one made (from its view when there is one).
 	/// </summary>
 	static List<IBootable> findBootables() {
 		Assembly game = typeof(IBootable).Assembly;
@@ -72,8 +72,7 @@ public class Boot : MonoBehaviour {
 
 		List<IBootable> bootables = new List<IBootable>();
 		foreach (Type type in types) {
-			PropertyInfo instance = type.GetProperty("instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
-			object found = instance != null ? instance.GetValue(null, null) : UnityEngine.Object.FindObjectOfType(type);
+			object found = UnityEngine.Object.FindObjectOfType(type);
 			if (found == null) {
 				GameObject view = Resources.Load<GameObject>("Views/" + type.Name);
 				GameObject holder = view != null ? Instantiate(view) : new GameObject(type.Name);

@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A panel whose buttons are built from its view: each definition (key, label key, message) becomes a copy of
-/// buttonTemplate, beside it, named by its key, marked with a ButtonKeyHolder, labelled with the localized label,
-/// and sending its message to the panel when clicked.
+/// A panel whose buttons are built from its view: each definition (key, label key, message, panel) becomes a copy
+/// of buttonTemplate, beside it, named by its key, marked with a ButtonKeyHolder, labelled with the localized label,
+/// and, when clicked, sending its message to the panel and showing its panel over this one.
 /// </summary>
 public class PanelBuilder : MonoBehaviour {
 
@@ -16,6 +16,7 @@ public class PanelBuilder : MonoBehaviour {
 		public string key;
 		public string label;
 		public string message;
+		public string panel;
 	}
 
 	public SVGButton buttonTemplate;
@@ -43,6 +44,10 @@ public class PanelBuilder : MonoBehaviour {
 			if (!string.IsNullOrEmpty(message)) {
 				button.onClick.AddListener(() => gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver));
 			}
+			string panel = definition.panel;
+			if (!string.IsNullOrEmpty(panel)) {
+				button.onClick.AddListener(() => MenuController.showUI(panel));
+			}
 			builtButtons.Add(button);
 		}
 		MDebug.Log("[PanelBuilder] Built " + builtButtons.Count + " buttons for " + name);
@@ -54,5 +59,12 @@ public class PanelBuilder : MonoBehaviour {
 	public void showPanel(string panelName) {
 		MenuController.hideUI(GetComponentInParent<PanelMover>());
 		MenuController.showUI(panelName);
+	}
+
+	/// <summary>
+	/// Takes this panel away; the one below it shows again.
+	/// </summary>
+	public void closePanel() {
+		MenuController.hideUI(GetComponentInParent<PanelMover>());
 	}
 }
