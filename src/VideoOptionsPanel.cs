@@ -219,9 +219,9 @@ public class VideoOptionsPanel : PanelBuilder
 
       UpdateResDisplay();
 
-    // SetFullscreen toggles its value, so the field is set here and then flipped by the call. The
-    // same applies to vSync further down.
-    fullScreen = Screen.fullScreen;
+    // SetFullscreen toggles its value, so the field is set to the opposite here and flipped back
+    // by the call, which shows it. The same applies to vSync further down.
+    fullScreen = !Screen.fullScreen;
     SetFullscreen();
     initialFullscreenSetting = Screen.fullScreen;
 
@@ -232,7 +232,7 @@ public class VideoOptionsPanel : PanelBuilder
     newAntialiasingIndex = VideoOptionsPanel.savedAntialiasingIndex;
     UpdateAntialiasingDisplay();
 
-    vSync = VideoOptionsPanel.savedVSyncSetting;
+    vSync = !VideoOptionsPanel.savedVSyncSetting;
     SetVsync();
 
       UpdateApplyButtonState();

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The options, the video options and quitting, pressed as a player presses them from the main menu.</summary>
+public class OptionsTests : IDisposable
+{
+	readonly List<string> errors = new List<string>();
+	readonly Action<LogType, string> sink = Debug.Sink;
+
+	public OptionsTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+
+	public void Dispose() => Debug.Sink = sink;
+
+	static void click(string name)
+	{
+		GameObject.Find(name).GetComponent<Button>().OnPointerClick(null);
+		PlayerLoop.RunFor(0.5f);
+	}
+
+	static string label(string button) => GameObject.Find(button).GetComponentInChildren<Text>().text;
+
+	[Fact]
+	public void MusicAndSoundTogglesAreKeptAcrossANewRun()
+	{
+		string dataDir = GameHarness.NewDataDir();
+		GameHarness.BootGame(dataDir);
+		click("MenuController/MainMenuPanel/Buttons/Options");
+		click("options_music");
+		click("options_sound");
+		Assert.Equal("Music: off", label("options_music"));
+
+		GameHarness.BootGame(dataDir);
+		click("MenuController/MainMenuPanel/Buttons/Options");
+		Assert.Equal("Music: off", label("options_music"));
+		Assert.Equal("Sound: off", label("options_sound"));
+		Assert.False(SoundController.isMusicOn() || SoundController.isSoundOn());
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AVideoSettingAppliedInThePanelIsAppliedAgainByTheBoot()
+	{
+		string dataDir = GameHarness.NewDataDir();
+		QualitySettings.vSyncCount = 1;
+		GameHarness.BootGame(dataDir);
+		click("MenuController/MainMenuPanel/Buttons/Options");
+		click("options_video");
+		Assert.Equal("ON", label("toggle_vsync"));
+		Assert.False(GameObject.Find("videooptions_apply").GetComponent<Button>().interactable);
+		click("toggle_vsync");
+		click("videooptions_apply");
+		Assert.Equal(0, QualitySettings.vSyncCount);
+
+		// A new run starts with the engine's own default again.
+		QualitySettings.vSyncCount = 1;
+		GameHarness.BootGame(dataDir);
+		Assert.Equal(0, QualitySettings.vSyncCount);
+		Assert.Empty(errors);
+	}
+}
