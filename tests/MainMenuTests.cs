@@ -24,7 +24,7 @@ public class MainMenuTests : IDisposable
     }
 
     /// <summary>From the main menu through the intro story, a name reroll, the third logo picked, and Next.</summary>
-    static (string name, string logo) startNewGame()
+    internal static (string name, string logo) startNewGame()
     {
         click("NewGame");
         click("NarrativeOption1");

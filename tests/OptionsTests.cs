@@ -60,4 +60,30 @@ public class OptionsTests : IDisposable
 		Assert.Equal(0, QualitySettings.vSyncCount);
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void WithTheSettingsOnAStartAfterTheEditorWasOpenedGoesToItAndAPickedNodeShowsItsProcessedText()
+	{
+		string dataDir = GameHarness.NewDataDir();
+		System.IO.File.AppendAllText(System.IO.Path.Combine(GameHarness.CopyShippedResources(dataDir), "settings.txt"), "\nallowsEditorMode = true\neditorTools = true\n");
+		try
+		{
+			GameHarness.BootGame(dataDir);
+			MainMenuTests.startNewGame();
+			MenuController.showUI("SystemPanel");
+			click("EditorButton");
+
+			GameHarness.BootGame(dataDir);
+			Assert.Equal("editorToolsMainPanel", MenuController.instance.topPanel().panelName);
+			click("LoadGameButton");
+			click("Select");
+			var editor = GameObject.Find("editorToolsMainPanel");
+			foreach (string button in new[] { "Resources", "progress.txt", "round_25" })
+				editor.SendMessage("fileButtonWasPressed", button);
+			Assert.Equal(" The grand final. The whole league is watching {name:t}.", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/RawContent").GetComponent<Text>().text);
+			Assert.Equal(" The grand final. The whole league is watching " + NarrativeController.toTitleCase(TeamController.instance.teamName()) + ".", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/Preview/Content").GetComponent<Text>().text);
+			Assert.Empty(errors);
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
+	}
 }
