@@ -964,11 +964,11 @@ public class Athlete
 				setStat (relationMap [i].statID, baseLine);
 				break;
 			}
-
-			setupTeamRelations ();
-			calculateTeamStanding ();
-			calculateAttitudeTowardsTeam ();
 		}
+
+		calculateTeamStanding ();
+		calculateAttitudeTowardsTeam ();
+		saveState ();
 	}
 
 	public void newFire(int newFireId)

@@ -530,14 +530,14 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
     }
 
     /// <summary>
-    /// Replaces the hired athlete's offer slot and saves at once. The new ID goes to the end, so
-    /// the lane order of the list is not kept.
+    /// Replaces the hired athlete's offer slot and saves at once. The new ID takes the hired one's
+    /// place, so the lane order of the list is kept and the superstar stays last.
     /// </summary>
     void swapOutAthlete(int hiredAthleteId, int replacementAthleteId)
     {
-        todaysRecruitIds.Remove(hiredAthleteId);
+        int hiredIndex = todaysRecruitIds.IndexOf(hiredAthleteId);
         MDebug.LogOrange($"[AthleteRoster] hiredAthlete stateID = [{hiredAthleteId}] replacementAthleteId = [{replacementAthleteId}] todaysRecruitIds count [{todaysRecruitIds.Count}]");
-        todaysRecruitIds.Add(replacementAthleteId);
+        todaysRecruitIds[hiredIndex] = replacementAthleteId;
 
         saveState();
     }
