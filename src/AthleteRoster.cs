@@ -134,6 +134,7 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
         }
 
         // todays recruits
+        todaysRecruitIds.Clear();
         int todaysRecruitCount = statelist.nextInt();
         for (int i = 0; i < todaysRecruitCount; i++)
         {
