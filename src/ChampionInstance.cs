@@ -49,7 +49,7 @@ public class ChampionInstance
 		optimalEgo = toughness * 2 - 100;
 		ego = toughness = athlete.valueForStat("ego");
 		float diff = toughness - optimalEgo;
-		highlightSelectionMultiplier = diff > 0 ? Mathf.Max(1 + diff / 50f, 3f) : Mathf.Min(1f + diff / 100, 0.3f);
+		highlightSelectionMultiplier = diff > 0 ? Mathf.Min(1 + diff / 50f, 3f) : Mathf.Max(1f + diff / 100, 0.3f);
 
 
 		// +1 for positive, -1 for negative

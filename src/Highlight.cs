@@ -119,12 +119,12 @@ public class AutoTarget : HighlightCommand {
 public class RollMod : HighlightCommand {
 	public readonly HighlightTable	table;
 	public readonly int				rollAddition;
-	public readonly float			rollMultiplication;
+	public readonly float			rollMultiplication = 1f;
 	public readonly string			rawCommand;
 
 	/// <summary>
 	/// Takes "+n", "-n" or "*f". Only the field named by the sign is set, so an additive mod leaves
-	/// the multiplier at 0 and a multiplicative one leaves the addition at 0.
+	/// the multiplier at 1 and a multiplicative one leaves the addition at 0.
 	/// </summary>
 	public RollMod (string commandText) {
 		rawCommand = commandText;

@@ -27,7 +27,7 @@ public class HighlightIcon : MonoBehaviour {
       svgImage.vectorGraphics = defenceIcon;
     } else if (info.table.IsStrategy() && !info.assist) {
       svgImage.vectorGraphics = strategyIcon;
-    } else if (!info.assist) {
+    } else if (info.assist) {
       svgImage.vectorGraphics = assistIcon;
     }
     

@@ -326,7 +326,7 @@ public class MatchTeam
         // no used-champion filter.
         if (highlightTable.IsTeamplay()) return activeChampions.PickRandom();
         return SelectChampionForStat(highlightTable.Stat(),
-                                     match.uniqueHighlightChampions && !highlightTable.IsTeamplay());
+                                     match.uniqueHighlightChampions && !highlightTable.IsTeamplay(), classRestriction);
     }
 
     private ChampionInstance SelectChampionForStat(ChampionStat stat, bool excludeUsed = false,

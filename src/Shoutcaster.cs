@@ -122,7 +122,7 @@ public class Shoutcaster : SingletonMono<Shoutcaster>
         {
             // Stacks under the previous bubble. With no previous bubble the position starts from
             // zero, so a 40-high bubble with spacing 10 sits at y = -50.
-            message.anchoredPosition = (messages.Last()?.anchoredPosition).GetValueOrDefault()
+            message.anchoredPosition = (messages.LastOrDefault()?.anchoredPosition).GetValueOrDefault()
                 + Vector2.down * (message.rect.height + spacing);
             messages.Add(message);
         });
