@@ -7,6 +7,9 @@ using UnityEngine;
 public class SingletonMono<T> : MonoBehaviour where T : MonoBehaviour {
 
 	static T sharedInstance;
+	// A holder made here with no view stands in until a view brings the real one (a panel's component,
+	// made when the panel first shows); that one then takes its place.
+	static bool sharedInstanceIsStandIn;
 
 	public static T instance {
 		get {
@@ -20,20 +23,27 @@ public class SingletonMono<T> : MonoBehaviour where T : MonoBehaviour {
 				if (sharedInstance == null) {
 					sharedInstance = holder.GetComponent<T>() ?? holder.AddComponent<T>();
 				}
+				sharedInstanceIsStandIn = view == null;
 			}
 			return sharedInstance;
 		}
 	}
 
 	protected virtual void Awake() {
+		if (sharedInstance != null && sharedInstanceIsStandIn && sharedInstance != this) {
+			Destroy(sharedInstance.gameObject);
+			sharedInstance = null;
+		}
 		if (sharedInstance == null) {
 			sharedInstance = this as T;
+			sharedInstanceIsStandIn = false;
 		}
 	}
 
 	protected virtual void OnDestroy() {
 		if (sharedInstance == this) {
 			sharedInstance = null;
+			sharedInstanceIsStandIn = false;
 		}
 	}
 }
