@@ -1,32 +1,65 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class LeagueTests : System.IDisposable
+public class LeagueTests : IDisposable
 {
-    /// <summary>Test-only views for what the shipped data does not hold yet: the room's camera.</summary>
+    /// <summary>Test-only views for what the shipped data does not hold yet: the room's camera and the athletes' looks.</summary>
     static readonly Dictionary<string, string> missingViews = new Dictionary<string, string>
     {
         ["RoomController"] = "RoomController\n  + RoomController\n  RoomCamera\n    .tag = RoomCamera\n    + Camera\n",
+        ["AthleteRoster"] = "AthleteRoster\n  + AthleteRoster\n    athletePortraits[0].portraitImage = res:Portraits/Head_01\n"
+            + "    teamShirts[0].teamName = TeamShirt01\n    teamShirts[0].portraitImage = res:Shirts/TeamShirt01\n"
+            + string.Concat(new[] { "gender", "sexuality", "style", "aab", "pronouns", "ethnic identity" }.Select(stat => $"    enumStats += {stat}\n"))
+            + string.Concat(Enumerable.Range(1, 7).Select(i => $"    statsToExclude += athlete_{i}\n")),
     };
 
-    public void Dispose() => System.Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+    public void Dispose() => Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
 
-    /// <summary>Boots with the shipped data and starts a new game in a fresh slot.</summary>
+    /// <summary>Boots with the shipped data and starts a new game in a fresh slot, with the league's athletes.</summary>
     static void StartNewGame()
     {
         string dataDir = GameHarness.NewDataDir();
-        string views = System.IO.Path.Combine(GameHarness.CopyShippedResources(dataDir), "Views");
+        string views = Path.Combine(GameHarness.CopyShippedResources(dataDir), "Views");
         foreach (var view in missingViews)
-            if (!System.IO.File.Exists(System.IO.Path.Combine(views, view.Key + ".view")))
-                System.IO.File.WriteAllText(System.IO.Path.Combine(views, view.Key + ".view"), view.Value);
+            if (!File.Exists(Path.Combine(views, view.Key + ".view")))
+                File.WriteAllText(Path.Combine(views, view.Key + ".view"), view.Value);
         GameHarness.BootGame(dataDir);
         UnityEngine.Random.InitState(7);
         bool created = false;
-        GameSaveController.instance.findFreeSaveSlot(() => GameSaveController.instance.createNewSave(() => created = true));
+        GameSaveController.instance.findFreeSaveSlot(() => GameSaveController.instance.createNewSave(() => {
+            AthleteRoster.instance.generateNewGameData();
+            created = true;
+        }));
         for (int i = 0; i < 100 && !created; i++) PlayerLoop.RunFrame();
         Assert.True(created, "the new game was not created");
+    }
+
+    [Fact]
+    public void BackgroundMatchesSettleTheRestOfTheRoundThroughTheirHighlightsTargetCommands()
+    {
+        StartNewGame();
+        FixtureRound first = FixtureController.instance.roundAtIndex(0);
+        Assert.Equal(5, first.fixturesInRound.Count);
+        first.playerDidWinRound(true);
+
+        var matches = new HashSet<TournamentMatch>();
+        TournamentController.instance.runTheNonPlayerMatches(false);
+        for (int i = 0; i < 3000 && (i == 0 || TournamentController.instance.runningBackgroundMatches); i++)
+        {
+            PlayerLoop.RunFrame();
+            if (TournamentController.instance.match != null) matches.Add(TournamentController.instance.match);
+        }
+
+        Assert.True(first.hasBeenReconciled);
+        Assert.False(FixtureController.instance.roundAtIndex(1).hasBeenReconciled);
+        Assert.Equal(5, FixtureController.wins(FixtureController.instance.rounds, 10).Sum());
+        Assert.Equal(4, matches.Count);
+        // Kills and assists are credited, and slows laid, only by the target commands of highlights.
+        Assert.Contains(matches, match => match.playerTeam.champions.Concat(match.cpuTeam.champions).Sum(c => c.kills + c.assists + c.slowedMobility) > 0);
     }
 
     [Fact]
