@@ -1,5 +1,6 @@
 // Plain stand-in for the Unity engine (Animator, AnimationClip, AnimationCurve, Keyframe), not the engine.
-// The Animator records the state played on each layer and its parameters, and plays nothing; a curve
+// The Animator records the state played on each layer and its parameters, and plays nothing (a clip's events,
+// as a view sets them, are sent when their state is entered); a curve
 // evaluates between its keys as Unity does (cubic Hermite through the keys' tangents).
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,12 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, int> ints = new Dictionary<string, int>();
         [NonSerialized] HashSet<string> triggers = new HashSet<string>();
 
+        /// <summary>An event of a state's clip, set in a view as a clip's event is in the editor: when the state is entered
+        /// (played, the trigger of its name set, or the default state when the object becomes active) the message goes
+        /// to the Animator's object after the time.</summary>
+        [Serializable] public class ClipEvent { public string state = ""; public float time; public string message = ""; }
+        [SerializeField] List<ClipEvent> clipEvents = new List<ClipEvent>();
+
         public float speed { get; set; } = 1f;
         public bool isInitialized => isActiveAndEnabled;
 
@@ -57,16 +64,24 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => ints[name] = value;
         public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
         /// <summary>A trigger stays set until something resets it: the stand-in has no transitions that would use it up.</summary>
-        public void SetTrigger(string name) => triggers.Add(name);
+        public void SetTrigger(string name) { triggers.Add(name); Entered(name); }
         public void ResetTrigger(string name) => triggers.Remove(name);
 
         public void Play(string stateName) => Play(stateName, 0);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime) => current[Math.Max(layer, 0)] = (stateName, Time.time);
+        public void Play(string stateName, int layer, float normalizedTime) { current[Math.Max(layer, 0)] = (stateName, Time.time); Entered(stateName); }
         public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, 0);
         public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
         public void StopPlayback() { }
+
+        internal void Activated() { if (enabled && defaultState != "") Entered(defaultState); }
+        void Entered(string state)
+        {
+            foreach (var e in clipEvents)
+                if (e.state == state)
+                    PlayerLoop.Later(e.time, () => { if (this && isActiveAndEnabled) gameObject.SendMessage(e.message, SendMessageOptions.DontRequireReceiver); });
+        }
 
         string StateOf(int layer) => current.TryGetValue(layer, out var s) ? s.state : layer == 0 && defaultState != "" ? defaultState : null;
 

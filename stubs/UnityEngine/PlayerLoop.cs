@@ -131,6 +131,7 @@ namespace UnityEngine
         {
             foreach (var c in go.components.ToArray())
             {
+                if (now && c is Animator animator && !c.destroyed) animator.Activated();
                 if (!(c is MonoBehaviour mb) || c.destroyed) continue;
                 if (now)
                 {
