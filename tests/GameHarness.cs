@@ -35,6 +35,8 @@ public static class GameHarness
     {
         if (dataDir == null) NewDataDir(); else Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         PlayerLoop.ResetWorld();
+        // As in a fresh run: no options panel left open by an earlier test holds the matches.
+        OptionsPanel.pauseForTournament = false;
         var boot = new GameObject("Boot").AddComponent<Boot>();
         for (int i = 0; i < 3000 && !boot.isComplete; i++) PlayerLoop.RunFrame();
         Assert.True(boot.isComplete, "the boot did not complete");

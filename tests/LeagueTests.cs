@@ -1,37 +1,19 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class LeagueTests : IDisposable
+public class LeagueTests
 {
-    /// <summary>Test-only views for what the shipped data does not hold yet: the room's camera and the athletes' looks.</summary>
-    static readonly Dictionary<string, string> missingViews = new Dictionary<string, string>
-    {
-        ["RoomController"] = "RoomController\n  + RoomController\n  RoomCamera\n    .tag = RoomCamera\n    + Camera\n",
-        ["AthleteRoster"] = "AthleteRoster\n  + AthleteRoster\n    athletePortraits[0].portraitImage = res:Portraits/Head_01\n"
-            + "    teamShirts[0].teamName = TeamShirt01\n    teamShirts[0].portraitImage = res:Shirts/TeamShirt01\n"
-            + string.Concat(new[] { "gender", "sexuality", "style", "aab", "pronouns", "ethnic identity" }.Select(stat => $"    enumStats += {stat}\n"))
-            + string.Concat(Enumerable.Range(1, 7).Select(i => $"    statsToExclude += athlete_{i}\n")),
-    };
-
-    public void Dispose() => Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
-
-    /// <summary>Boots with the shipped data and starts a new game in a fresh slot, with the league's athletes.</summary>
+    /// <summary>Boots and founds a team in a fresh slot, as the team name and logo panel does.</summary>
     static void StartNewGame()
     {
-        string dataDir = GameHarness.NewDataDir();
-        string views = Path.Combine(GameHarness.CopyShippedResources(dataDir), "Views");
-        foreach (var view in missingViews)
-            if (!File.Exists(Path.Combine(views, view.Key + ".view")))
-                File.WriteAllText(Path.Combine(views, view.Key + ".view"), view.Value);
-        GameHarness.BootGame(dataDir);
+        GameHarness.BootGame();
         UnityEngine.Random.InitState(7);
         bool created = false;
         GameSaveController.instance.findFreeSaveSlot(() => GameSaveController.instance.createNewSave(() => {
             AthleteRoster.instance.generateNewGameData();
+            TeamController.instance.configurePlayerTeam("TEST TEAM", "playerlogo01");
             created = true;
         }));
         for (int i = 0; i < 100 && !created; i++) PlayerLoop.RunFrame();
