@@ -35,6 +35,8 @@ public static class GameHarness
     {
         if (dataDir == null) NewDataDir(); else Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         PlayerLoop.ResetWorld();
+        // A new run reads the settings afresh when the boot first asks (the analytics boot asks before the boot reads them).
+        EnvironmentController.load();
         var boot = new GameObject("Boot").AddComponent<Boot>();
         for (int i = 0; i < 3000 && !boot.isComplete; i++) PlayerLoop.RunFrame();
         Assert.True(boot.isComplete, "the boot did not complete");

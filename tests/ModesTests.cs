@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+/// <summary>The analytics and demo modes, switched on in a copy of the shipped Resources as a build would ship them.</summary>
+public class ModesTests : IDisposable
+{
+	readonly List<string> errors = new List<string>();
+	readonly Action<LogType, string> sink = Debug.Sink;
+
+	public ModesTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+
+	public void Dispose()
+	{
+		Debug.Sink = sink;
+		Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+	}
+
+	static string resourcesWith(string dataDir, string settings, string demoView = null)
+	{
+		string resources = GameHarness.CopyShippedResources(dataDir);
+		File.AppendAllText(Path.Combine(resources, "settings.txt"), settings);
+		if (demoView != null) File.WriteAllText(Path.Combine(resources, "Views", "DemoController.view"), demoView);
+		return resources;
+	}
+
+	[Fact]
+	public void WithAnalyticsOnTheInclusionScoreEventsReachTheProviderAndWithItOffNoneDo()
+	{
+		int before = Analytics.sentEvents.Count;
+		GameHarness.BootGame();
+		MainMenuTests.startNewGame();
+		Assert.Equal(before, Analytics.sentEvents.Count);
+
+		string dataDir = GameHarness.NewDataDir();
+		resourcesWith(dataDir, "\nsendAnalytics = true\nenable analytics = true\nenable analytics unity = true\n");
+		GameHarness.BootGame(dataDir);
+		MainMenuTests.startNewGame();
+		var scores = Analytics.sentEvents.Skip(before).Where(e => e.Key == "LAS").Select(e => e.Value).ToList();
+		Assert.NotEmpty(scores);
+		Assert.All(scores, data => Assert.False(string.IsNullOrEmpty((string)data["modifier_label"])));
+		Assert.All(scores, data => Assert.Equal(TeamController.instance.currentWeek, data["current_week"]));
+		Assert.Equal(LASManager.instance.scoreTotal(), scores.Sum(data => (int)data["modifier_score"]));
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void ADemoRunHidesLoadAndOptionsAndSavesNothing()
+	{
+		string dataDir = GameHarness.NewDataDir();
+		resourcesWith(dataDir, "", "DemoController\n  + DemoController\n    isDemoVersion = true\n");
+		GameHarness.BootGame(dataDir);
+		Assert.Null(GameObject.Find("MenuController/MainMenuPanel/Buttons/LoadGame"));
+		Assert.Null(GameObject.Find("MenuController/MainMenuPanel/Buttons/Options"));
+		MainMenuTests.startNewGame();
+		PlayerLoop.Shutdown();
+
+		GameHarness.BootGame(dataDir);
+		Assert.False(GameSaveController.instance.areThereSavesToLoad());
+		Assert.Empty(errors);
+	}
+}
