@@ -503,7 +503,7 @@ public class NarrativeSectionProcessor {
         // file.
         if (sectionID.Contains(":")) {
             string[] splitSectionString = sectionID.Split(':');
-            string comboKey = NarrativeSection.combinedKey(splitSectionString[0], splitSectionString[1]);
+            string comboKey = NarrativeSection.combinedKey(splitSectionString[1], splitSectionString[0]);
             jumpSection = NarrativeController.instance.sectionWithKey(comboKey);
         } else {
             string comboKey = NarrativeSection.combinedKey(sectionID, sectionBeingProcessed.fileID);
@@ -533,7 +533,7 @@ public class NarrativeSectionProcessor {
 		if (sectionID.Contains(":"))
 		{
 			string[] splitSectionString = sectionID.Split(':');
-            comboKey = NarrativeSection.combinedKey(splitSectionString[0], splitSectionString[1]);
+            comboKey = NarrativeSection.combinedKey(splitSectionString[1], splitSectionString[0]);
 		}
 		else
 		{
