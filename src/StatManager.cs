@@ -252,7 +252,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	}
 
 	/// <summary>
-	/// Arguments 2 to 6 are the weights, in fixed order, for professionalism, grit, wits,
+	/// Arguments 2 to 6 are the weights, in fixed order, for professionalism, grit, wit,
 	/// friendliness and physicality.
 	/// </summary>
 	private void defineLanePointsHolder(Command theCommand)
@@ -268,7 +268,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		pointsModifer2.modifier = theCommand.intForArg(3);
 		pointsHolder.modifiers.Add(pointsModifer2);
 		PointsModifer pointsModifer3 = new PointsModifer();
-		pointsModifer3.statId = "wits";
+		pointsModifer3.statId = "wit";
 		pointsModifer3.modifier = theCommand.intForArg(4);
 		pointsHolder.modifiers.Add(pointsModifer3);
 		PointsModifer pointsModifer4 = new PointsModifer();
@@ -295,7 +295,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		pointsModifer2.modifier = theCommand.intForArg(3);
 		pointsHolder.modifiers.Add(pointsModifer2);
 		PointsModifer pointsModifer3 = new PointsModifer();
-		pointsModifer3.statId = "wits";
+		pointsModifer3.statId = "wit";
 		pointsModifer3.modifier = theCommand.intForArg(4);
 		pointsHolder.modifiers.Add(pointsModifer3);
 		PointsModifer pointsModifer4 = new PointsModifer();
