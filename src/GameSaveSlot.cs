@@ -68,10 +68,11 @@ public class GameSaveSlot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hides both menus before erasing; the stored completion, usually the one from
-	/// findFreeSaveSlot, runs once the erase has saved.
+	/// Closes the confirmation dialog and hides both menus before erasing; the stored completion,
+	/// usually the one from findFreeSaveSlot, runs once the erase has saved.
 	/// </summary>
 	void overwriteThisGame() {
+		MenuController.popUI();
 		MenuController.hideUI("OverwiteExistingGamePanel");
 		MenuController.hideUI("MainMenuPanel");
 		GameSaveController.instance.eraseExistingGame(slotNumber, completion);

@@ -12,16 +12,44 @@ public class MainMenuTests : IDisposable
 
     public MainMenuTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
 
-    public void Dispose() => Debug.Sink = sink;
+    public void Dispose()
+    {
+        Debug.Sink = sink;
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+    }
 
     static Button loadButton() => GameObject.Find("MenuController/MainMenuPanel/Buttons/LoadGame").GetComponent<Button>();
 
     /// <summary>A player's click on the active button of that name, then the game runs on a little.</summary>
-    static void click(string button)
+    static void click(string button) => click(GameObject.Find(button).GetComponent<Button>());
+
+    static void click(Button button)
     {
-        GameObject.Find(button).GetComponent<Button>().OnPointerClick(null);
+        button.OnPointerClick(null);
         PlayerLoop.RunFor(1f);
     }
+
+    /// <summary>The load or overwrite list's row for a slot.</summary>
+    static GameSaveSlot row(string panel, int slot) => GameObject.Find("MenuController/" + panel + "/Slots").GetComponentsInChildren<GameSaveSlot>()[slot - 1];
+
+    /// <summary>What a save must bring back: the team, its cash and week, the roster with its stats, today's recruits.</summary>
+    static string snapshot()
+    {
+        var team = TeamController.instance;
+        var text = team.teamName() + " " + team.logoAssetName + " $" + team.cash + " week " + team.currentWeek + "\n";
+        foreach (var athlete in team.currentRoster())
+        {
+            text += athlete.stateID + " " + athlete.conjurerName + ":";
+            var stats = athlete.getStats();
+            // A load adds the stats a save lacks: toxicity is derived, and a new team's athletes don't roll it.
+            for (int i = 0; i < stats.Count; i++) if (stats[i].statID != "toxicity") text += " " + stats[i].statID + "=" + stats[i].statValue;
+            text += "\n";
+        }
+        foreach (var recruit in AthleteRoster.instance.getTodaysRecruits()) text += " recruit " + recruit.stateID;
+        return text;
+    }
+
+    static string gameWide(int slot, string key) => GameStateController.gameWideStringForKey("GameSave_" + slot + "_" + key);
 
     /// <summary>From the main menu through the intro story, a name reroll, the third logo picked, and Next.</summary>
     static (string name, string logo) startNewGame()
@@ -65,6 +93,67 @@ public class MainMenuTests : IDisposable
 
         GameHarness.BootGame(dataDir);
         Assert.True(loadButton().interactable);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AGameSavedOnQuittingLoadsInANewRunAsItWasAndAgainAfterGoingBackToTheMenu()
+    {
+        string dataDir = GameHarness.NewDataDir();
+        GameHarness.BootGame(dataDir);
+        startNewGame();
+        TeamController.instance.spend(250, "test");
+        string saved = snapshot();
+        PlayerLoop.Shutdown();
+
+        GameHarness.BootGame(dataDir);
+        click("LoadGame");
+        click(row("LoadGamePanel", 1).selectButton);
+        Assert.True(MenuController.panelIsShowing("TuteTournamentSetup"));
+        Assert.Equal(saved, snapshot());
+
+        // Back to the menu through the options, and the game loaded a second time in this run.
+        MenuController.showUI("SystemPanel");
+        click("options_exitgame");
+        click("Yes");
+        Assert.Equal("MainMenuPanel", MenuController.instance.topPanel().panelName);
+        click("LoadGame");
+        click(row("LoadGamePanel", 1).selectButton);
+        Assert.Equal(saved, snapshot());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void WithEverySlotFullANewGameReplacesTheChosenSlotAfterYesAndNothingAfterNo()
+    {
+        string dataDir = GameHarness.NewDataDir();
+        System.IO.File.AppendAllText(System.IO.Path.Combine(GameHarness.CopyShippedResources(dataDir), "settings.txt"), "\nmaxSaveSlots = 2\n");
+        GameHarness.BootGame(dataDir);
+        startNewGame();
+        GameHarness.BootGame(dataDir);
+        startNewGame();
+        string firstSlot = System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "GameState", "slot_1.json"));
+        string firstName = gameWide(1, "TeamName"), secondName = gameWide(2, "TeamName");
+
+        GameHarness.BootGame(dataDir);
+        click("NewGame");
+        click(row("OverwiteExistingGamePanel", 2).selectButton);
+        click("No");
+        Assert.Equal("OverwiteExistingGamePanel", MenuController.instance.topPanel().panelName);
+        Assert.Equal(secondName, gameWide(2, "TeamName"));
+
+        click(row("OverwiteExistingGamePanel", 2).selectButton);
+        click("Yes");
+        click("NarrativeOption1");
+        click("RandomName");
+        click("RandomName");
+        string name = GameObject.Find("MenuController/TeamNameAndLogo/TeamName").GetComponent<Text>().text;
+        click("Next");
+        Assert.NotEqual(secondName, name);
+        Assert.Equal(name, gameWide(2, "TeamName"));
+        Assert.Equal(firstName, gameWide(1, "TeamName"));
+        Assert.Equal(firstSlot, System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "GameState", "slot_1.json")));
+        Assert.False(MenuController.panelIsShowing("AreYouSurePanel"));
         Assert.Empty(errors);
     }
 }
