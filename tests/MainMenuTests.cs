@@ -52,7 +52,7 @@ public class MainMenuTests : IDisposable
     static string gameWide(int slot, string key) => GameStateController.gameWideStringForKey("GameSave_" + slot + "_" + key);
 
     /// <summary>From the main menu through the intro story, a name reroll, the third logo picked, and Next.</summary>
-    static (string name, string logo) startNewGame()
+    internal static (string name, string logo) startNewGame()
     {
         click("NewGame");
         click("NarrativeOption1");
