@@ -113,7 +113,7 @@ public class MainMenuTests : IDisposable
         Assert.Equal(saved, snapshot());
 
         // Back to the menu through the options, and the game loaded a second time in this run. Leaving closes the
-        // tutorial's narrative, whose end asks for the tournament panel (another job's view, not here yet).
+        // tutorial's narrative, whose end opens the tournament panel: its match, with the game unloaded, has no team.
         MenuController.showUI("SystemPanel");
         click("options_exitgame");
         click("Yes");
@@ -121,7 +121,7 @@ public class MainMenuTests : IDisposable
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
         Assert.Equal(saved, snapshot());
-        Assert.Empty(errors.FindAll(error => !error.Contains("no panel named tournamentsPanel")));
+        Assert.Empty(errors.FindAll(error => !error.Contains("team has no athletes") && !error.Contains("null athlete when starting match")));
     }
 
     [Fact]
