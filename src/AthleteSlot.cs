@@ -108,9 +108,8 @@ public class AthleteSlot : MonoBehaviour
         if (athleteFigure != null)
         {
             athleteFigure.gameObject.SetActive(false);
-            // The GameObject is deactivated first, and only the AthleteFigure component is
-            // destroyed, not its GameObject.
-            DestroyImmediate(athleteFigure);
+            // The whole figure goes, so it no longer hears the figures' notifications.
+            DestroyImmediate(athleteFigure.gameObject);
         }
 
         freeSlot();
