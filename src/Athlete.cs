@@ -964,11 +964,11 @@ public class Athlete
 				setStat (relationMap [i].statID, baseLine);
 				break;
 			}
-
-			setupTeamRelations ();
-			calculateTeamStanding ();
-			calculateAttitudeTowardsTeam ();
 		}
+
+		calculateTeamStanding ();
+		calculateAttitudeTowardsTeam ();
+		saveState ();
 	}
 
 	public void newFire(int newFireId)
@@ -1012,6 +1012,7 @@ public class Athlete
 
         string athleteKey = string.Format("{0}_{1}", stateID, statID);
         int athleteId = GameStateController.playerIntForKey(athleteKey, -1);
+        if (athleteId == -1) { return string.Empty; }
         Athlete athlete = AthleteRoster.instance.getAthleteByID(athleteId);
         if(athlete != null)
         {
