@@ -259,8 +259,7 @@ public class RoomController : SingletonMono<RoomController> {
         if (upgradeSelectionHighlighted) {
             if (upgradeSectionSelected == null) {
                 athletePickedUp.moveBackToPreviousSlot();
-            }
-            if (upgradeSectionSelected.slotAvailable(athletePickedUp.currentAthlete)) {
+            } else if (upgradeSectionSelected.slotAvailable(athletePickedUp.currentAthlete)) {
                 if (athletePickedUp != null) {
                     upgradeSectionSelected.seatAthlete(athletePickedUp, false);
                 } else {

@@ -41,4 +41,29 @@ public static class GameHarness
         PlayerLoop.RunFor(0.5f);
         return boot;
     }
+
+    /// <summary>A booted game with a new team, made as the new-game path makes it (the save, the athletes, the team),
+    /// shown at the home base with its first tutorial answered: the clock runs.</summary>
+    public static void StartAtHome()
+    {
+        BootGame();
+        bool made = false;
+        GameSaveController.instance.createNewSave(() => {
+            AthleteRoster.instance.generateNewGameData();
+            TeamController.instance.configurePlayerTeam("TEST TEAM", "PlayerLogo01");
+            made = true;
+        });
+        PlayerLoop.RunFor(0.5f);
+        Assert.True(made, "no new game was made");
+        MenuController.showUI("HomeBase");
+        PlayerLoop.RunFor(3f);
+        Click("NarrativeOption1");
+    }
+
+    /// <summary>A player's click on the active button of that name (or path), then the game runs on a little.</summary>
+    public static void Click(string button)
+    {
+        GameObject.Find(button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+        PlayerLoop.RunFor(1f);
+    }
 }

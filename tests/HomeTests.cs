@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The home base as a player watches and drives it: the clock and the time bar, the training room, the
+/// athlete's page and the tooltips.</summary>
+public class HomeTests : IDisposable
+{
+    readonly List<string> errors = new List<string>();
+    readonly Action<LogType, string> sink = Debug.Sink;
+
+    public HomeTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+
+    public void Dispose() => Debug.Sink = sink;
+
+    static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
+    [Fact]
+    public void TheClockTicksHourByHourStopsWhilePausedAndADayMovesTheTimeBar()
+    {
+        GameHarness.StartAtHome();
+        var clock = GameTimeManager.instance;
+        int heard = 0;
+        NotificationServer.instance.addObserver(new GameObject("listener"), "HourHasChanged", () => heard++);
+
+        int startHour = clock.hoursElapsedSinceStart();
+        PlayerLoop.RunFor(50f);
+        int hours = clock.hoursElapsedSinceStart() - startHour;
+        Assert.True(hours >= 3, "only " + hours + " game hours in 50 s");
+        Assert.Equal(hours, heard);
+
+        GameHarness.Click("speed");
+        Assert.True(GameObject.Find("MenuController/TopBar/container/matchAndTime/speed/paused"));
+        double pausedAt = clock.totalElapsedInGameTime;
+        PlayerLoop.RunFor(30f);
+        Assert.Equal(pausedAt, clock.totalElapsedInGameTime);
+        Assert.Equal(hours, heard);
+        GameHarness.Click("speed");
+        GameHarness.Click("speed");
+        Assert.True(GameObject.Find("MenuController/TopBar/container/matchAndTime/speed/normalSpeed"));
+
+        var bar = UnityEngine.Object.FindObjectOfType<TimeProgressDisplay>();
+        Assert.Equal(2, clock.daysLeftUntilNextTournament());
+        float fillBefore = bar.fillImage.fillAmount;
+        Assert.Equal(bar.incompleteColor, bar.towerIcon.color);
+        clock.addSimulatedTimeHours(21 - clock.currentHour24());
+        PlayerLoop.RunFor(20f);
+        GameHarness.Click("NarrativeOption1");
+        PlayerLoop.RunFor(2f);
+
+        Assert.Equal(1, clock.daysLeftUntilNextTournament());
+        Assert.Matches(@"^10:\d\d am$", text("MenuController/TopBar/container/matchAndTime/clock"));
+        Assert.True(bar.fillImage.fillAmount >= 0.5f && fillBefore < 0.5f);
+        Assert.Equal(bar.completeColor, bar.towerIcon.color);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ADragFromTheCouchSeatsAnAthleteInTheGymWhereTheTicksTrainThem()
+    {
+        GameHarness.StartAtHome();
+        UnityEngine.Random.InitState(7);
+        var athlete = TeamController.instance.currentRoster()[0];
+        var figure = RoomController.instance.getAthleteFigure(athlete.stateID);
+        var couch = GameObject.Find("RoomController/sofa").GetComponent<UpgradeSection>();
+        var gym = GameObject.Find("RoomController/gym").GetComponent<UpgradeSection>();
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Assert.True(couch.isAthleteInThisSection(athlete.stateID));
+
+        Input.mousePosition = camera.WorldToScreenPoint(figure.transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Input.mousePosition = camera.WorldToScreenPoint(gym.transform.position);
+        PlayerLoop.RunFrame();
+        Input.SetMouseButton(0, false);
+        PlayerLoop.RunFrame();
+
+        Assert.True(gym.isAthleteInThisSection(athlete.stateID));
+        Assert.False(couch.isAthleteInThisSection(athlete.stateID));
+        float trained() => new[] { "form", "teamplay", "lane skill" }.Sum(athlete.valueForStat);
+        float trainedBefore = trained(), restBefore = athlete.valueForStat("rest");
+        PlayerLoop.RunFor(20f);
+        Assert.True(trained() > trainedBefore, "no training gain");
+        Assert.True(athlete.valueForStat("rest") < restBefore, "no rest spent");
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheAthletePageShowsTheModelAndATooltipItsLocalizedHeaderAndMessage()
+    {
+        GameHarness.StartAtHome();
+        var athlete = TeamController.instance.currentRoster()[0];
+        athlete.addStatusTag("teamplayer");
+
+        GameObject.Find("MenuController/HomeBase/roster/card/portrait/lane").GetComponent<TooltipTrigger>().OnPointerEnter(null);
+        PlayerLoop.RunFor(1f);
+        Assert.Equal("Top lane", Tooltips.instance.topTooltip.header.text);
+        Assert.Equal("Holds the top lane alone.", Tooltips.instance.topTooltip.message.text);
+
+        GameHarness.Click("MenuController/HomeBase/roster/card/details");
+        Assert.Equal(athlete.conjurerName.ToUpper(), text("MenuController/teamMemberDetailPanel/detail/name"));
+        Assert.Contains(athlete.salary.ToString("C0"), text("MenuController/teamMemberDetailPanel/detail/salary"));
+        string stats = text("MenuController/teamMemberDetailPanel/detail/statsLeft") + text("MenuController/teamMemberDetailPanel/detail/statsRight");
+        Assert.Contains("lane skill: " + athlete.valueForStat("lane skill"), stats);
+        Assert.Contains("grit: " + athlete.valueForStat("grit"), stats);
+        Assert.Equal("TEAM PLAYER \n", text("MenuController/teamMemberDetailPanel/mood/wellbeingTags"));
+        Assert.Empty(errors);
+    }
+}
