@@ -1,81 +1,59 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Recruiting and firing, the upgrade shop, pay day: driven through their panels as a player drives them.</summary>
+/// <summary>Recruiting and firing, the upgrade shop, pay day and running out of money: driven from the home base
+/// through their panels as a player drives them.</summary>
 public class TeamMoneyTests : IDisposable
 {
-    /// <summary>Test-only views for what the shipped data does not hold yet: the dialogs.</summary>
-    static readonly Dictionary<string, string> missingViews = new Dictionary<string, string>
-    {
-        ["AreYouSurePanel"] = "AreYouSurePanel\n  + AreYouSurePanel\n",
-        ["ErrorPanel"] = "ErrorPanel\n  + AreYouSurePanel\n",
-    };
+    readonly List<string> errors = new List<string>();
+    readonly Action<LogType, string> sink = Debug.Sink;
 
-    public void Dispose() => Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+    public TeamMoneyTests() => Debug.Sink = (type, text) => { sink(type, text); if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
 
-    /// <summary>Boots with the shipped data and starts a new game in a fresh slot as the new-game path does.</summary>
-    static string startGameAtHomeBase(string dataDir = null)
-    {
-        dataDir = dataDir ?? GameHarness.NewDataDir();
-        string views = Path.Combine(GameHarness.CopyShippedResources(dataDir), "Views");
-        foreach (var view in missingViews)
-            if (!File.Exists(Path.Combine(views, view.Key + ".view")))
-                File.WriteAllText(Path.Combine(views, view.Key + ".view"), view.Value);
-        GameHarness.BootGame(dataDir);
-        UnityEngine.Random.InitState(7);
-        bool created = false;
-        GameSaveController.instance.findFreeSaveSlot(() => GameSaveController.instance.createNewSave(() =>
-        {
-            AthleteRoster.instance.generateNewGameData();
-            TeamController.instance.configurePlayerTeam("TEST TEAM", LeagueManager.instance.randomPlayerLogo().name);
-            created = true;
-        }));
-        for (int i = 0; i < 100 && !created; i++) PlayerLoop.RunFrame();
-        Assert.True(created, "the new game was not created");
-        MenuController.clearToHomeBase();
-        PlayerLoop.RunFor(1f);
-        return dataDir;
-    }
-
-    static void click(string path)
-    {
-        GameObject.Find(path).GetComponent<Button>().OnPointerClick(null);
-        PlayerLoop.RunFor(1f);
-    }
-
-    /// <summary>The player answers the dialog on top.</summary>
-    static void answer(bool yes)
-    {
-        var dialog = MenuController.instance.topPanel().GetComponent<AreYouSurePanel>();
-        if (yes) dialog.yesButtonWasPressed(); else dialog.noButtonWasPressed();
-        PlayerLoop.RunFor(1f);
-    }
+    public void Dispose() => Debug.Sink = sink;
 
     static TeamController team => TeamController.instance;
 
-    [Fact]
-    public void HiringARecruitAfterTheirReportPutsThemOnTheTeamAndOneRelationSlotEachAndKeepsTheSuperstarLast()
+    static void click(string path) => GameHarness.Click(path);
+
+    static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
+    static void yes() => click("MenuController/AreYouSurePanel/Frame/Yes");
+
+    /// <summary>The player drags the athlete's figure from their seat onto the room's section.</summary>
+    static void drag(Athlete athlete, string section)
     {
-        startGameAtHomeBase();
-        List<Athlete> recruits = AthleteRoster.instance.getTodaysRecruits();
-        int cash = team.cash;
-
-        MenuController.showUI("RecruitPanel");
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Input.mousePosition = camera.WorldToScreenPoint(RoomController.instance.getAthleteFigure(athlete.stateID).transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Input.mousePosition = camera.WorldToScreenPoint(GameObject.Find(section).transform.position);
+        PlayerLoop.RunFrame();
+        Input.SetMouseButton(0, false);
         PlayerLoop.RunFor(1f);
-        Athlete recruit = recruits[0];
-        click("MenuController/RecruitPanel/Sidebar/WriteUp");
-        answer(true);
-        Assert.Equal(cash - EnvironmentController.intForKey("costForRecruitWriteUp"), team.cash);
-        Assert.Contains("Lane skill: " + recruit.valueForStat("lane skill"), GameObject.Find("MenuController/RecruitPanel/Sidebar/Stats").GetComponent<Text>().text);
+    }
 
+    [Fact]
+    public void AHireAfterTheReportJoinsTheTeamOnceInEachRelationKeepsTheSuperstarLastAndTheBinFiresThem()
+    {
+        GameHarness.StartAtHome();
+        List<Athlete> recruits = AthleteRoster.instance.getTodaysRecruits();
+        Athlete recruit = recruits[0];
+        int cash = team.cash, writeUp = EnvironmentController.intForKey("costForRecruitWriteUp");
+
+        click("Recruit");
+        click("MenuController/RecruitPanel/Sidebar/WriteUp");
+        yes();
+        Assert.Equal(cash - writeUp, team.cash);
+        Assert.Contains("Lane skill: " + recruit.valueForStat("lane skill"), text("MenuController/RecruitPanel/Sidebar/Stats"));
         click("MenuController/RecruitPanel/Sidebar/Hire");
-        answer(true);
-        Assert.Equal(cash - EnvironmentController.intForKey("costForRecruitWriteUp") - recruit.salary, team.cash);
+        yes();
+
+        Assert.Equal(cash - writeUp - recruit.salary, team.cash);
         Assert.Contains(recruit.stateID, team.currentRosterIds());
         Assert.True(RoomController.instance.isAthleteAlreadySomewhere(recruit.stateID));
         foreach (Athlete teammate in team.currentRoster().Where(athlete => athlete != recruit))
@@ -84,61 +62,71 @@ public class TeamMoneyTests : IDisposable
             Assert.Equal(slots.Distinct(), slots);
             Assert.Single(slots, recruit.stateID);
         }
-
         List<Athlete> offered = AthleteRoster.instance.getTodaysRecruits();
         Assert.Equal(recruits.Last(), offered.Last());
         Assert.Equal(recruit.lanePosition, offered[0].lanePosition);
         Assert.NotEqual(recruit, offered[0]);
+
+        drag(recruit, "RoomController/bin");
+        yes();
+        Assert.DoesNotContain(recruit.stateID, team.currentRosterIds());
+        Assert.False(RoomController.instance.isAthleteAlreadySomewhere(recruit.stateID));
+        Assert.Null(RoomController.instance.getAthleteFigure(recruit.stateID));
+        Assert.Empty(errors);
     }
 
     [Fact]
-    public void BuyingAnAffordableTierTakesItsCostAndTheShopOffersTheNextAfterALoadButAnUnaffordableOneBuysNothing()
+    public void AnAffordableTierCostsItsPriceAndTheShopOffersTheNextAlsoAfterALoadButAnUnaffordableOneBuysNothing()
     {
-        string dataDir = startGameAtHomeBase();
+        GameHarness.StartAtHome();
+        MenuController.hideUI("MainMenuPanel"); // as a new game leaves it: a quit away from the main menu saves
         UpgradeMeta gym2 = FacilityController.instance.getUpgradeMetaForTier("gym", 2);
         UpgradeMeta gym3 = FacilityController.instance.getUpgradeMetaForTier("gym", 3);
         int cash = team.cash;
         Assert.True(cash >= gym2.cost && cash - gym2.cost < gym3.cost, "the data no longer fits this test");
 
-        MenuController.showUI("UpgradeShopPanel");
-        PlayerLoop.RunFor(1f);
-        Text gymRow = GameObject.Find("MenuController/UpgradeShopPanel/Rows/Row/Description").GetComponent<Text>();
-        Assert.Equal(gym2.localizedDescription(), gymRow.text);
+        click("Facilities");
+        Assert.Equal(gym2.localizedDescription(), text("MenuController/UpgradeShopPanel/Rows/Row/Description"));
         click("MenuController/UpgradeShopPanel/Rows/Row/Buy");
         Assert.Equal(cash - gym2.cost, team.cash);
-        Assert.Equal(gym3.localizedDescription(), gymRow.text);
+        Assert.Equal(gym3.localizedDescription(), text("MenuController/UpgradeShopPanel/Rows/Row/Description"));
 
         Assert.False(GameObject.Find("MenuController/UpgradeShopPanel/Rows/Row/Buy").GetComponent<Button>().interactable);
         GameObject.Find("MenuController/UpgradeShopPanel/Rows/Row").GetComponent<FacilityShopButton>().shopButtonWasPressed();
         PlayerLoop.RunFor(1f);
-        Assert.Equal("ErrorPanel", MenuController.instance.topPanel().panelName);
-        answer(true);
+        click("MenuController/ErrorPanel/Frame/ErrorOk");
         Assert.Equal(cash - gym2.cost, team.cash);
         Assert.Equal(2, GameStateController.playerIntForKey("gym_tierReached", 1));
+        click("MenuController/UpgradeShopPanel/Back");
+        Assert.Empty(errors);
 
         PlayerLoop.Shutdown();
-        GameHarness.BootGame(dataDir);
+        GameHarness.BootGame(Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
         GameSaveController.instance.loadGame(1);
         PlayerLoop.RunFor(1f);
         MenuController.showUI("UpgradeShopPanel");
         PlayerLoop.RunFor(1f);
         Assert.Equal(cash - gym2.cost, team.cash);
-        Assert.Equal(gym3.localizedDescription(), GameObject.Find("MenuController/UpgradeShopPanel/Rows/Row/Description").GetComponent<Text>().text);
+        Assert.Equal(gym3.localizedDescription(), text("MenuController/UpgradeShopPanel/Rows/Row/Description"));
     }
 
-    /// <summary>Two matches after the first round: what makes salaries due.</summary>
-    static void playTwoMatches()
+    /// <summary>The player's next matches are played (won) until salaries are due (the first round does not count);
+    /// the home base, shown again, goes to pay day, and the player goes through it.</summary>
+    static void payDayAfterTheMatches()
     {
-        TournamentController.instance.roundIndexJustPlayed = 1;
-        NotificationServer.instance.postNotification("EndOfTournament", true);
-        NotificationServer.instance.postNotification("EndOfTournament", true);
-        Assert.True(team.isSalaryDueNow());
-    }
-
-    static void goThroughPayDay()
-    {
-        MenuController.showUI("PayDaySummaryPanel");
-        PlayerLoop.RunFor(1f);
+        var controller = TournamentController.instance;
+        for (int i = 0; i < controller.tournaments.Count && !team.isSalaryDueNow(); i++)
+        {
+            Fixture fixture = controller.tournaments[i].tournamentRound.fixturesInRound.FirstOrDefault(f => f.isPlayerFixture());
+            if (fixture == null || fixture.winner != -1) continue;
+            fixture.reconcile(0);
+            controller.roundIndexJustPlayed = i;
+            NotificationServer.instance.postNotification("EndOfTournament", true);
+        }
+        click("Finances");
+        click("MenuController/FinancesPanel/Buttons/Back");
+        Assert.Equal("PayDaySummaryPanel", MenuController.instance.topPanel().panelName);
+        Assert.Equal("2", text("MenuController/PayDaySummaryPanel/WeekSummary/Wins"));
         click("MenuController/PayDaySummaryPanel/WeekSummary/Continue");
         click("MenuController/PayDaySummaryPanel/PayDay/Confirm");
     }
@@ -146,17 +134,36 @@ public class TeamMoneyTests : IDisposable
     [Fact]
     public void PayDayStartsTheNextWeekWithTheLeaguesIncomeLessTheSalariesRecordedForIt()
     {
-        startGameAtHomeBase();
+        GameHarness.StartAtHome();
         int week = team.currentWeek, cash = team.cash;
         int income = EnvironmentController.intForKey("salaryFromLeague");
         int salaries = team.currentRoster().Sum(athlete => athlete.salary);
-        playTwoMatches();
 
-        goThroughPayDay();
+        payDayAfterTheMatches();
         Assert.Equal(week + 1, team.currentWeek);
         Assert.Equal(cash + income - salaries, team.cash);
         Assert.Equal(income, FinanceRecords.RecordsForWeek(week + 1).leagueIncome);
         Assert.Equal(-salaries, FinanceRecords.SalariesForWeek(week + 1).Sum(record => record.moneyChange));
-        Assert.False(team.isSalaryDueNow());
+        Assert.Equal("HomeBase", MenuController.instance.topPanel().panelName);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheFirstNegativeBalanceWarnsAndTheSecondEndsTheGame()
+    {
+        GameHarness.StartAtHome();
+        team.spend(team.cash + EnvironmentController.intForKey("salaryFromLeague"), "Debts");
+
+        payDayAfterTheMatches();
+        PlayerLoop.RunFor(2f);
+        Assert.True(team.isOutOfMoney());
+        Assert.True(TeamController.hasReceivedNegativeMoneyWarning());
+        Assert.False(GameSaveController.instance.isGameCompleted());
+        click("NarrativeOption1");
+
+        payDayAfterTheMatches();
+        PlayerLoop.RunFor(2f);
+        click("NarrativeOption1");
+        Assert.True(GameSaveController.instance.isGameCompleted());
     }
 }
