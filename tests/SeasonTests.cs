@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The league, a match and the end of a season, from a new game started in the main menu.</summary>
+public class SeasonTests
+{
+    static void click(string button)
+    {
+        GameObject.Find(button).GetComponent<Button>().OnPointerClick(null);
+        PlayerLoop.RunFor(1f);
+    }
+
+    static string teamName(int fixtureIndex) => LeagueManager.instance.teamWithFixtureIndex(fixtureIndex).teamName.ToUpper();
+
+    [Fact]
+    public void TheFirstMatchEndsWithABaseDestroyedAndPaysThePrizeOfItsRow()
+    {
+        GameHarness.BootGame();
+        MainMenuTests.startNewGame();
+        var results = new List<bool>();
+        NotificationServer.instance.addObserver(new GameObject("Probe"), "EndOfTournament", (object won) => results.Add((bool)won));
+        int cash = TeamController.instance.cash;
+        UnityEngine.Random.InitState(7);
+        click("NarrativeOption1");
+        TournamentMatch match = TournamentMatch.current;
+
+        // The match runs on the game's loop; the player closes each tutorial as it comes up.
+        for (int second = 0; second < 600 && !MenuController.panelIsShowing("tournamentPostGamePanel"); second++)
+        {
+            PlayerLoop.RunFor(1f);
+            if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+        }
+
+        bool won = match.towers[5].currentHP == 0;
+        Assert.NotEqual(won, match.towers[0].currentHP == 0);
+        Assert.Equal(new[] { won }, results);
+        string[] row = File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "Resources", "Data", "04_league.txt"))
+            .First(line => line.StartsWith("defineTournament\t" + match.meta.key + "\t")).Split('\t');
+        Assert.Equal(cash + int.Parse(row[won ? 3 : 4]), TeamController.instance.cash);
+        // The commentary reached the match screen, each line leaving its place below the feed for its place in it,
+        // and the best highlights' lines reached the results.
+        RectTransform[] feed = GameObject.Find("MenuController/tournamentsPanel/feed/messages").GetComponentsInChildren<Text>().Select(line => (RectTransform)line.transform.parent).ToArray();
+        Assert.NotEmpty(feed);
+        Assert.All(feed, bubble => Assert.NotEqual(-200f, bubble.anchoredPosition.y));
+        Assert.NotEmpty(GameObject.Find("MenuController/tournamentPostGamePanel/highlights").GetComponentsInChildren<HighlightTextBubble>());
+    }
+
+    [Fact]
+    public void AfterTheLeagueEveryFixtureHasOneWinnerTheStandingsCountThemAndTheFinalsTakeTheTable()
+    {
+        GameHarness.BootGame();
+        MainMenuTests.startNewGame();
+        // The player's results in every league round, then the other fixtures as background matches.
+        foreach (FixtureRound round in FixtureController.instance.rounds) round.playerDidWinRound(round.roundIndex % 3 != 0);
+        TournamentController.instance.runTheNonPlayerMatches(false);
+        for (int i = 0; i < 20000 && (i == 0 || TournamentController.instance.runningBackgroundMatches); i++) PlayerLoop.RunFrame();
+
+        foreach (Fixture fixture in FixtureController.instance.rounds.SelectMany(round => round.fixturesInRound))
+            Assert.Equal(new[] { fixture.teamA, fixture.teamB }.OrderBy(team => team), new[] { fixture.winner, fixture.loser }.OrderBy(team => team));
+        MenuController.showUI("FixturesPanel");
+        PlayerLoop.RunFor(1f);
+        FixtureTeamDisplay[] table = GameObject.Find("MenuController/FixturesPanel/standings").GetComponentsInChildren<FixtureTeamDisplay>();
+        Assert.Equal(10, table.Length);
+        Assert.All(table, row => Assert.Equal(18, int.Parse(row.wins.text) + int.Parse(row.losses.text)));
+        Assert.Equal(90, table.Sum(row => int.Parse(row.wins.text)));
+        // Third plays sixth and fourth plays fifth; first and second wait for the winners.
+        Assert.Equal(new[] { table[2].teamName.text + " v " + table[5].teamName.text, table[3].teamName.text + " v " + table[4].teamName.text },
+            FixtureController.instance.finals[0].fixturesInRound.Select(f => teamName(f.teamA) + " v " + teamName(f.teamB)));
+    }
+
+    [Fact]
+    public void ASeasonLostInTheLeagueEndsWithItsScoreInTheHighscoresInOrderAndItsSlotLocked()
+    {
+        string dataDir = GameHarness.NewDataDir();
+        GameHarness.BootGame(dataDir);
+        MainMenuTests.startNewGame();
+        // Every league fixture settled, the player losing each; the last one's result comes as the results screen
+        // reports it.
+        string name = TeamController.instance.teamName();
+        Fixture last = FixtureController.instance.rounds.Last().fixturesInRound[0];
+        foreach (Fixture fixture in FixtureController.instance.rounds.SelectMany(round => round.fixturesInRound).Where(fixture => fixture != last))
+            fixture.reconcile(fixture.isPlayerFixture() ? Mathf.Max(fixture.teamA, fixture.teamB) : Mathf.Min(fixture.teamA, fixture.teamB));
+        TournamentController.instance.finishedTournamentRound(false);
+        Assert.True(GameSaveController.instance.isGameCompleted());
+
+        // The next match asked for from the home base: the season's end instead.
+        MenuController.showUI("PreMatchReportPanel");
+        PlayerLoop.RunFor(1f);
+        click("NarrativeOption1");
+        int score = int.Parse(GameObject.Find("MenuController/EndOfGamePanel/TotalScore").GetComponent<Text>().text);
+        click("EndOfGameContinue");
+
+        GameHarness.BootGame(dataDir);
+        click("Highscores");
+        var rows = GameObject.Find("MenuController/HighscorePanel/Scores").GetComponentsInChildren<HighscoreElement>().Where(row => row.score.text != "").ToList();
+        Assert.Contains(rows, row => row.teamName.text == name && row.score.text == score.ToString());
+        Assert.Equal(rows.Select(row => int.Parse(row.score.text)).OrderByDescending(s => s), rows.Select(row => int.Parse(row.score.text)));
+        click("MenuController/HighscorePanel/Buttons/Back");
+        click("LoadGame");
+        GameSaveSlot slot = GameObject.Find("MenuController/LoadGamePanel/Slots").GetComponentsInChildren<GameSaveSlot>()[0];
+        Assert.False(slot.selectButton.gameObject.activeSelf);
+        Assert.True(slot.completedTextObject.activeSelf);
+    }
+}
