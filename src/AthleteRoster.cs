@@ -121,7 +121,6 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
     {
         // clear any athletes that are already known
         clearAthletesTracked();
-        todaysRecruitIds.Clear();
 
         statelist = new GameStateList("athleteRoster");
         int numberOfAthletes = statelist.nextInt();

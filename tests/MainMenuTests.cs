@@ -20,8 +20,8 @@ public class MainMenuTests : IDisposable
 
     static Button loadButton() => GameObject.Find("MenuController/MainMenuPanel/Buttons/LoadGame").GetComponent<Button>();
 
-    /// <summary>A player's click on the active button of that name, then the game runs on a little.</summary>
-    static void click(string button) => click(GameObject.Find(button).GetComponent<Button>());
+    /// <summary>A player's click on the button, then the game runs on a little.</summary>
+    static void click(string button) => GameHarness.Click(button);
 
     static void click(Button button)
     {
@@ -102,6 +102,8 @@ public class MainMenuTests : IDisposable
         string dataDir = GameHarness.NewDataDir();
         GameHarness.BootGame(dataDir);
         startNewGame();
+        // Past the tutorial tournament (as its end marks it), a load goes on at the home base.
+        GameStateController.setPlayerBoolForKey("HasFinishedFirstTournament", true);
         TeamController.instance.spend(250, "test");
         string saved = snapshot();
         PlayerLoop.Shutdown();
@@ -109,19 +111,17 @@ public class MainMenuTests : IDisposable
         GameHarness.BootGame(dataDir);
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
-        Assert.True(MenuController.panelIsShowing("TuteTournamentSetup"));
+        Assert.True(MenuController.panelIsShowing("HomeBase"));
         Assert.Equal(saved, snapshot());
 
-        // Back to the menu through the options, and the game loaded a second time in this run. Leaving closes the
-        // tutorial's narrative, whose end opens the tournament panel: its match, with the game unloaded, has no team.
-        MenuController.showUI("SystemPanel");
+        // Back to the menu through the top bar's options, and the game loaded a second time in this run.
+        click("MenuController/TopBar/buttons/Options");
         click("options_exitgame");
         click("Yes");
-        Assert.True(MenuController.panelIsShowing("MainMenuPanel"));
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
         Assert.Equal(saved, snapshot());
-        Assert.Empty(errors.FindAll(error => !error.Contains("team has no athletes") && !error.Contains("null athlete when starting match")));
+        Assert.Empty(errors);
     }
 
     [Fact]
