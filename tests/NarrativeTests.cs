@@ -18,15 +18,7 @@ public class NarrativeTests : IDisposable
     [Fact]
     public void AnEventOnTwoAthletesShowsTheirNamesAndTheChosenOptionAppliesItsTagsCashAndInclusionScore()
     {
-        GameHarness.BootGame();
-        bool created = false;
-        GameSaveController.instance.findFreeSaveSlot(() => GameSaveController.instance.createNewSave(() =>
-        {
-            AthleteRoster.instance.generateNewGameData();
-            TeamController.instance.configurePlayerTeam("TESTERS", "wolf");
-            created = true;
-        }));
-        for (int i = 0; i < 100 && !created; i++) PlayerLoop.RunFrame();
+        GameHarness.StartAtHome();
         Athlete instigator = TeamController.instance.currentRoster()[0], recipient = TeamController.instance.currentRoster()[1];
         NarrativeEventManager.instance.preprocessEvents();
         int cash = TeamController.instance.cash, score = LASManager.instance.scoreTotal();
@@ -37,8 +29,7 @@ public class NarrativeTests : IDisposable
         Assert.Contains(instigator.conjurerName.ToUpper(), texts);
         Assert.Contains("Hey " + NarrativeController.toTitleCase(recipient.conjurerName) + ", you played really well out there.", texts);
 
-        GameObject.Find("ChatOption1").GetComponent<Button>().onClick.Invoke();
-        PlayerLoop.RunFor(1f);
+        GameHarness.Click("ChatOption1");
         Assert.False(MenuController.panelIsShowing("teamChatPanel"));
         Assert.True(instigator.hasTag("teamplayer") && recipient.hasTag("teamplayer"));
         Assert.Equal(cash - 100, TeamController.instance.cash);
