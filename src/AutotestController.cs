@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Plays the game by itself when the settings key autoTestingMode is on. It asks one of the active
-/// autotest tasks to queue its steps, then runs the queue a step at a time. Waits and finger moves
+/// autotest tasks of the panel on top to queue its steps, then runs the queue a step at a time. Waits and finger moves
 /// hold the queue until they end. The finger is a point in canvas space (centred on the canvas), or
 /// in the world for taps on world objects.
 /// </summary>
@@ -30,7 +30,9 @@ public class AutotestController : SingletonMono<AutotestController> {
 			return;
 		}
 
-		List<AutotestTask> tasks = FindObjectsOfType<AutotestTask>().Where(task => task.isActiveAndEnabled).ToList();
+		// Panels under the top one stay active, so only the top panel's tasks play.
+		PanelMover topPanel = MenuController.instance.topPanel();
+		List<AutotestTask> tasks = FindObjectsOfType<AutotestTask>().Where(task => task.isActiveAndEnabled && task.GetComponentInParent<PanelMover>() == topPanel).ToList();
 		if (tasks.Count > 0) {
 			AutotestTask task = tasks.PickRandom();
 			task.actions.Clear();

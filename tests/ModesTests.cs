@@ -63,4 +63,21 @@ public class ModesTests : IDisposable
 		Assert.False(GameSaveController.instance.areThereSavesToLoad());
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void WithAutoTestingOnTheGamePlaysItselfFromTheMenuToTheHomeBaseWithoutAnError()
+	{
+		GameHarness.BootGame();
+		EnvironmentController.addEnvironmentValueForKey("autoTestingMode", "true");
+		UnityEngine.Random.InitState(1);
+		var shown = new List<string>();
+		Debug.Sink = (type, text) => {
+			if (type == LogType.Error || type == LogType.Exception) errors.Add(text);
+			if (text.StartsWith("[MenuController] Showing ")) shown.Add(text.Substring(25));
+		};
+		for (int i = 0; i < 240 && !MenuController.panelIsShowing("HomeBase"); i++) PlayerLoop.RunFor(1f);
+		Assert.Contains("LogoPanel", shown);
+		Assert.True(MenuController.panelIsShowing("HomeBase"));
+		Assert.Empty(errors);
+	}
 }
