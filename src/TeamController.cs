@@ -725,9 +725,14 @@ public class TeamController : SingletonMono<TeamController>, IBootable
     public void fireAthlete(Athlete athlete)
     {
         MDebug.LogChatreuse($"[Team Controller] We are firing the athlete {athlete.conjurerName}");
-        // This calls the private int overload, which goes through Team.removeAthleteFromTeam
-        // rather than the public overload that notifies teammates.
+        // The private int overload goes through Team.removeAthleteFromTeam, which frees the lane;
+        // each teammate then frees the relation slot that held the fired athlete.
         removeAthleteFromRoster(athlete.stateID);
+        var currentAthletes = currentRoster();
+        for (int i = 0; i < currentAthletes.Count; ++i)
+        {
+            currentAthletes[i].newFire(athlete.stateID);
+        }
         saveState();
         MenuController.hideUI("teamMemberDetailPanel");
         SingletonMono<RoomController>.instance.removeAthlete(athlete);

@@ -37,6 +37,10 @@ public class TeamMoneyTests : IDisposable
         PlayerLoop.RunFor(1f);
     }
 
+    /// <summary>The athletes an athlete holds in their relation slots.</summary>
+    static List<int> relationSlots(Athlete athlete) =>
+        Enumerable.Range(1, 7).Select(n => GameStateController.playerIntForKey(athlete.stateID + "_athlete_" + n, -1)).Where(id => id != -1).ToList();
+
     [Fact]
     public void AHireAfterTheReportJoinsTheTeamOnceInEachRelationKeepsTheSuperstarLastAndTheBinFiresThem()
     {
@@ -58,7 +62,7 @@ public class TeamMoneyTests : IDisposable
         Assert.True(RoomController.instance.isAthleteAlreadySomewhere(recruit.stateID));
         foreach (Athlete teammate in team.currentRoster().Where(athlete => athlete != recruit))
         {
-            var slots = Enumerable.Range(1, 7).Select(n => GameStateController.playerIntForKey(teammate.stateID + "_athlete_" + n, -1)).Where(id => id != -1).ToList();
+            var slots = relationSlots(teammate);
             Assert.Equal(slots.Distinct(), slots);
             Assert.Single(slots, recruit.stateID);
         }
@@ -72,6 +76,7 @@ public class TeamMoneyTests : IDisposable
         Assert.DoesNotContain(recruit.stateID, team.currentRosterIds());
         Assert.False(RoomController.instance.isAthleteAlreadySomewhere(recruit.stateID));
         Assert.Null(RoomController.instance.getAthleteFigure(recruit.stateID));
+        Assert.DoesNotContain(team.currentRoster(), teammate => relationSlots(teammate).Contains(recruit.stateID));
         Assert.Empty(errors);
     }
 
