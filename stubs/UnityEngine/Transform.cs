@@ -19,7 +19,7 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == this || p == parentTransform) return;
+            if ((object)p == this || (object)p == parentTransform) return;
             Vector3 pos = position; Quaternion rot = rotation;
             bool was = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
