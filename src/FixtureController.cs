@@ -91,7 +91,13 @@ public class FixtureController : SingletonMono<FixtureController>, IBootable {
 		return fixtures;
 	}
 
+	/// <summary>
+	/// A result just in may decide a finals round (the lower final, once the player has won the
+	/// upper final): it is drawn before the rounds are saved, so the background matches that follow
+	/// can play it.
+	/// </summary>
 	void saveState() {
+		calculateFinals(false);
 		foreach (FixtureRound round in rounds.Concat(finals)) {
 			round.saveState();
 		}

@@ -461,7 +461,7 @@ public class MatchTeam
                         foreach (ChampionInstance target in selectionPool)
                         {
                             // compare the current random value to see if need to cycle to the next character
-                            if (adjustedTargetSelectionValue < target.targetSelectionValue)
+                            if (adjustedTargetSelectionValue <= target.targetSelectionValue)
                             {
                                 nextTarget = target;
                                 break;

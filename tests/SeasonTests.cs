@@ -73,6 +73,31 @@ public class SeasonTests
     }
 
     [Fact]
+    public void AWonUpperFinalLetsTheBackgroundPlayTheLowerFinalSoTheGrandFinalAwaitsThePlayer()
+    {
+        GameHarness.BootGame();
+        MainMenuTests.startNewGame();
+        // The league and the finals before the upper final, the lower team index winning each.
+        FixtureController fixtures = FixtureController.instance;
+        foreach (Fixture fixture in fixtures.rounds.SelectMany(round => round.fixturesInRound)) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        for (int i = 0; i < 4; i++)
+        {
+            fixtures.calculateFinals(false);
+            foreach (Fixture fixture in fixtures.finals[i].fixturesInRound) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        }
+        fixtures.calculateFinals(false);
+        Assert.Equal(0, fixtures.finals[4].fixturesInRound[0].teamA);
+
+        // The upper final's result as the results screen reports it, then the background matches it starts.
+        TournamentController.instance.finishedTournamentRound(true);
+        TournamentController.instance.runTheNonPlayerMatches(true);
+        for (int i = 0; i < 3000 && (i == 0 || TournamentController.instance.runningBackgroundMatches); i++) PlayerLoop.RunFrame();
+        Assert.True(fixtures.finals[5].hasBeenReconciled);
+        Assert.Equal(new[] { 0, fixtures.finals[5].fixturesInRound[0].winner }, new[] { fixtures.finals[6].fixturesInRound[0].teamA, fixtures.finals[6].fixturesInRound[0].teamB });
+        Assert.Equal("round_25", TournamentController.instance.getNextPlayerTournament().key);
+    }
+
+    [Fact]
     public void ASeasonLostInTheLeagueEndsWithItsScoreInTheHighscoresInOrderAndItsSlotLocked()
     {
         string dataDir = GameHarness.NewDataDir();
