@@ -1,6 +1,7 @@
 // The host: plays the engine's part. It makes the boot object, runs frames on the simulated clock, prints
 // the game's log, and reads typed lines from a script file or standard input:
 //   press <object> <method> [argument]   what a button's click does: the method runs on that object's components
+//                                        (an argument "x,y" is a screen point, as `show` prints for objects the pointer can hit)
 //   wait <seconds>                       runs that much game time
 //   show [object]                        prints the active objects under it, with their texts
 //   quit                                 ends the run (the game hears OnApplicationQuit)
@@ -18,6 +19,8 @@ static class Program
 
     static int Main(string[] args)
     {
+        // The machine's locale as the game expects it (money as dollars).
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         var boot = new GameObject("Boot").AddComponent<Boot>();
         for (int frame = 0; frame < 3000 && !boot.isComplete && !PlayerLoop.QuitRequested; frame++) PlayerLoop.RunFrame();
@@ -57,6 +60,8 @@ static class Program
     {
         var target = GameObject.Find(objectName);
         if (target == null) { Console.WriteLine("host: no active object " + objectName); return; }
+        // A press at a screen point has the pointer there, as a player's would be.
+        if (argument != null && argument.Contains(',')) Input.mousePosition = (Vector3)Messages.Convert(argument, typeof(Vector3));
         bool any = false;
         foreach (var c in target.GetComponents<MonoBehaviour>())
             any |= Messages.Call(c, method, argument);
@@ -72,6 +77,12 @@ static class Program
         var sb = new StringBuilder();
         foreach (var root in roots) Print(root, 0, sb);
         Console.Write(sb.ToString());
+    }
+
+    static bool InView(Camera camera, Vector3 world)
+    {
+        var v = camera.WorldToViewportPoint(world);
+        return v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1 && v.z > 0;
     }
 
     /// <summary>An object's line: its name, then what its components show (texts, values, whether a control can be used).</summary>
@@ -90,6 +101,13 @@ static class Program
                 sb.Append((bool)interactable.GetValue(c) ? " [" + t.Name + "]" : " [" + t.Name + ", off]");
             var isOn = t.GetProperty("isOn", BindingFlags.Public | BindingFlags.Instance);
             if (isOn != null && isOn.PropertyType == typeof(bool)) sb.Append((bool)isOn.GetValue(c) ? " (on)" : " (off)");
+        }
+        var collider = go.GetComponent<Collider>();
+        var camera = collider == null ? null : Camera.allCameras.FirstOrDefault(c => InView(c, go.transform.position));
+        if (camera != null)
+        {
+            var p = camera.WorldToScreenPoint(go.transform.position);
+            sb.Append(" @").Append(((int)p.x).ToString(CultureInfo.InvariantCulture)).Append(',').Append(((int)p.y).ToString(CultureInfo.InvariantCulture));
         }
         sb.Append('\n');
         foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);

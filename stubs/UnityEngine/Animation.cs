@@ -40,8 +40,8 @@ namespace UnityEngine
 
         /// <summary>An event of a state's clip, set in a view as a clip's event is in the editor: when the state is entered
         /// (played, the trigger of its name set, or the default state when the object becomes active) the message goes
-        /// to the Animator's object after the time.</summary>
-        [Serializable] public class ClipEvent { public string state = ""; public float time; public string message = ""; }
+        /// to the Animator's object after the time, and again every so often while a looping state (every > 0) lasts.</summary>
+        [Serializable] public class ClipEvent { public string state = ""; public float time; public string message = ""; public float every; }
         [SerializeField] List<ClipEvent> clipEvents = new List<ClipEvent>();
 
         public float speed { get; set; } = 1f;
@@ -79,9 +79,14 @@ namespace UnityEngine
         void Entered(string state)
         {
             foreach (var e in clipEvents)
-                if (e.state == state)
-                    PlayerLoop.Later(e.time, () => { if (this && isActiveAndEnabled) gameObject.SendMessage(e.message, SendMessageOptions.DontRequireReceiver); });
+                if (e.state == state) Fire(e, e.time);
         }
+        void Fire(ClipEvent e, float after) => PlayerLoop.Later(after, () =>
+        {
+            if (!this || !isActiveAndEnabled) return;
+            gameObject.SendMessage(e.message, SendMessageOptions.DontRequireReceiver);
+            if (e.every > 0f && StateOf(0) == e.state) Fire(e, e.every);
+        });
 
         string StateOf(int layer) => current.TryGetValue(layer, out var s) ? s.state : layer == 0 && defaultState != "" ? defaultState : null;
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -111,9 +112,15 @@ namespace UnityEngine
         {
             var key = (type, name, argCount);
             if (cache.TryGetValue(key, out var found)) return found;
-            for (var t = type; t != null && found == null; t = t.BaseType)
-                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == argCount) { found = m; break; }
+            for (int pass = 0; pass < 2 && found == null; pass++)
+                for (var t = type; t != null && found == null; t = t.BaseType)
+                    foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        var ps = m.GetParameters();
+                        // First a method with exactly that many parameters, then one whose further parameters are optional.
+                        bool fits = pass == 0 ? ps.Length == argCount : ps.Length > argCount && ps.Skip(argCount).All(p => p.IsOptional);
+                        if (m.Name == name && !m.IsGenericMethodDefinition && fits) { found = m; break; }
+                    }
             cache[key] = found;
             return found;
         }
@@ -135,7 +142,8 @@ namespace UnityEngine
             var m = value == null ? Find(target.GetType(), name, 0) ?? Find(target.GetType(), name, 1) : Find(target.GetType(), name, 1) ?? Find(target.GetType(), name, 0);
             if (m == null) return false;
             var ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? new object[0] : new[] { Convert(value, ps[0].ParameterType) };
+            var args = ps.Select(p => p.DefaultValue).ToArray();
+            if (ps.Length > 0 && (value != null || !ps[0].IsOptional)) args[0] = Convert(value, ps[0].ParameterType);
             try { Invoke(m, target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             return true;
@@ -156,6 +164,12 @@ namespace UnityEngine
             {
                 if (type.IsEnum) return Enum.Parse(type, s, true);
                 if (type == typeof(bool)) return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
+                if (type == typeof(Vector3) || type == typeof(Vector2))
+                {
+                    var f = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    var v = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
+                    return type == typeof(Vector3) ? (object)v : (Vector2)v;
+                }
                 return System.Convert.ChangeType(s, type, System.Globalization.CultureInfo.InvariantCulture);
             }
             return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
