@@ -191,8 +191,9 @@ public class PreMatchReport : PanelBuilder
 	*/
 	public void startMatch()
 	{
-		MenuController.hideUI("PreMatchReportPanel");
+		// The match screen goes on top first, so the home base below is not re-shown (it would open this report again).
 		MenuController.showUI("tournamentsPanel");
+		MenuController.hideUI("PreMatchReportPanel");
 	}
 
 	void fillBar(RectTransform bar, Text text, float value)

@@ -50,6 +50,23 @@ public class SeasonTests
     }
 
     [Fact]
+    public void AtTournamentTimeTheHomeBaseOpensThePreMatchReportAndItsStartLeavesTheMatchOnTop()
+    {
+        GameHarness.StartAtHome();
+        GameStateController.setPlayerIntForKey("daysSinceLastTournament", 2);
+        // The player closes the tutorials, the one on the report too, then starts the match.
+        for (int second = 0; second < 120 && MenuController.instance.topPanel().panelName != "PreMatchReportPanel"; second++)
+        {
+            PlayerLoop.RunFor(1f);
+            if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+        }
+        click("StartMatch");
+        PlayerLoop.RunFor(2f);
+        Assert.Equal("tournamentsPanel", MenuController.instance.topPanel().panelName);
+        Assert.False(MenuController.panelIsShowing("PreMatchReportPanel"));
+    }
+
+    [Fact]
     public void AfterTheLeagueEveryFixtureHasOneWinnerTheStandingsCountThemAndTheFinalsTakeTheTable()
     {
         GameHarness.BootGame();
