@@ -126,7 +126,7 @@ public class HomeBasePanel : PanelBuilder
 
     public void playNextMatchWasPressed()
     {
-
+        SingletonMono<TournamentController>.instance.updateRoundIndexWeHavePlayed();
         MenuController.showUI("PreMatchReportPanel");
     }
     void checkIfTutorialTime()

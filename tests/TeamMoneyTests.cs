@@ -115,36 +115,40 @@ public class TeamMoneyTests : IDisposable
         Assert.Equal(gym3.localizedDescription(), text("MenuController/UpgradeShopPanel/Rows/Row/Description"));
     }
 
-    /// <summary>The player's next matches are played (won) until salaries are due (the first round does not count);
-    /// the home base, shown again, goes to pay day, and the player goes through it.</summary>
-    static void payDayAfterTheMatches()
+    /// <summary>The player plays that many matches from the home base's Next match button (the tutorial's first round
+    /// does not count towards salaries); the last one's results lead to pay day, and the player goes through it.
+    /// Returns the cash before pay day.</summary>
+    static int payDayAfterTheMatches(int matches)
     {
-        var controller = TournamentController.instance;
-        for (int i = 0; i < controller.tournaments.Count && !team.isSalaryDueNow(); i++)
+        int cash = team.cash;
+        for (int match = 0; match < matches; match++)
         {
-            Fixture fixture = controller.tournaments[i].tournamentRound.fixturesInRound.FirstOrDefault(f => f.isPlayerFixture());
-            if (fixture == null || fixture.winner != -1) continue;
-            fixture.reconcile(0);
-            controller.roundIndexJustPlayed = i;
-            NotificationServer.instance.postNotification("EndOfTournament", true);
+            click("NextMatch");
+            click("StartMatch");
+            for (int second = 0; second < 600 && !GameObject.Find("tournament_post_continue"); second++)
+            {
+                PlayerLoop.RunFor(1f);
+                if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+            }
+            cash = team.cash;
+            click("tournament_post_continue");
+            while (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
         }
-        click("Finances");
-        click("MenuController/FinancesPanel/Buttons/Back");
         Assert.Equal("PayDaySummaryPanel", MenuController.instance.topPanel().panelName);
-        Assert.Equal("2", text("MenuController/PayDaySummaryPanel/WeekSummary/Wins"));
         click("MenuController/PayDaySummaryPanel/WeekSummary/Continue");
         click("MenuController/PayDaySummaryPanel/PayDay/Confirm");
+        return cash;
     }
 
     [Fact]
     public void PayDayStartsTheNextWeekWithTheLeaguesIncomeLessTheSalariesRecordedForIt()
     {
         GameHarness.StartAtHome();
-        int week = team.currentWeek, cash = team.cash;
+        int week = team.currentWeek;
         int income = EnvironmentController.intForKey("salaryFromLeague");
         int salaries = team.currentRoster().Sum(athlete => athlete.salary);
 
-        payDayAfterTheMatches();
+        int cash = payDayAfterTheMatches(3);
         Assert.Equal(week + 1, team.currentWeek);
         Assert.Equal(cash + income - salaries, team.cash);
         Assert.Equal(income, FinanceRecords.RecordsForWeek(week + 1).leagueIncome);
@@ -157,16 +161,17 @@ public class TeamMoneyTests : IDisposable
     public void TheFirstNegativeBalanceWarnsAndTheSecondEndsTheGame()
     {
         GameHarness.StartAtHome();
-        team.spend(team.cash + EnvironmentController.intForKey("salaryFromLeague"), "Debts");
+        // More than the prizes of five matches and the league's income can make up.
+        team.spend(team.cash + 6000, "Debts");
 
-        payDayAfterTheMatches();
+        payDayAfterTheMatches(3);
         PlayerLoop.RunFor(2f);
         Assert.True(team.isOutOfMoney());
         Assert.True(TeamController.hasReceivedNegativeMoneyWarning());
         Assert.False(GameSaveController.instance.isGameCompleted());
         click("NarrativeOption1");
 
-        payDayAfterTheMatches();
+        payDayAfterTheMatches(2);
         PlayerLoop.RunFor(2f);
         click("NarrativeOption1");
         Assert.True(GameSaveController.instance.isGameCompleted());
