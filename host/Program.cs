@@ -103,7 +103,9 @@ static class Program
             if (isOn != null && isOn.PropertyType == typeof(bool)) sb.Append((bool)isOn.GetValue(c) ? " (on)" : " (off)");
         }
         var collider = go.GetComponent<Collider>();
-        var camera = collider == null ? null : Camera.allCameras.FirstOrDefault(c => InView(c, go.transform.position));
+        var cameras = collider == null ? new Camera[0] : Camera.allCameras.Where(c => InView(c, go.transform.position)).ToArray();
+        // The camera whose ray from that point hits the object itself, else the first that sees it.
+        var camera = cameras.FirstOrDefault(c => Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(go.transform.position)), out var hit) && hit.collider == collider) ?? cameras.FirstOrDefault();
         if (camera != null)
         {
             var p = camera.WorldToScreenPoint(go.transform.position);
