@@ -17,6 +17,8 @@ public class PanelBuilder : MonoBehaviour {
 		public string label;
 		public string message;
 		public string panel;
+		// Calls set in the view, as the inspector sets them (for a message that takes an argument).
+		public UnityEngine.Events.UnityEvent onClick = new UnityEngine.Events.UnityEvent();
 	}
 
 	public SVGButton buttonTemplate;
@@ -44,6 +46,7 @@ public class PanelBuilder : MonoBehaviour {
 			if (!string.IsNullOrEmpty(message)) {
 				button.onClick.AddListener(() => gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver));
 			}
+			button.onClick.AddListener(definition.onClick.Invoke);
 			string panel = definition.panel;
 			if (!string.IsNullOrEmpty(panel)) {
 				button.onClick.AddListener(() => MenuController.showUI(panel));
