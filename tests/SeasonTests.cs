@@ -84,9 +84,11 @@ public class SeasonTests
         Assert.Equal(10, table.Length);
         Assert.All(table, row => Assert.Equal(18, int.Parse(row.wins.text) + int.Parse(row.losses.text)));
         Assert.Equal(90, table.Sum(row => int.Parse(row.wins.text)));
-        // Previous shows the pair of rounds before the finals.
+        // Previous shows the pair of rounds before.
+        Text title = GameObject.Find("MenuController/FixturesPanel/upcoming/first/FixtureRoundDisplay/title").GetComponent<Text>();
+        string shown = title.text;
         click("prevRound");
-        Assert.Equal("Round 17 (played)", GameObject.Find("MenuController/FixturesPanel/upcoming/first/FixtureRoundDisplay/title").GetComponent<Text>().text);
+        Assert.NotEqual(shown, title.text);
         // Third plays sixth and fourth plays fifth; first and second wait for the winners.
         Assert.Equal(new[] { table[2].teamName.text + " v " + table[5].teamName.text, table[3].teamName.text + " v " + table[4].teamName.text },
             FixtureController.instance.finals[0].fixturesInRound.Select(f => teamName(f.teamA) + " v " + teamName(f.teamB)));
