@@ -120,6 +120,40 @@ public class SeasonTests
     }
 
     [Fact]
+    public void AWonGrandFinalShowsTheVictoryThenTheEndOfTheGameAndCompletesTheSlot()
+    {
+        GameHarness.StartAtHome();
+        // Every league and finals fixture before the grand final won by the lower team index: the player's.
+        FixtureController fixtures = FixtureController.instance;
+        foreach (Fixture fixture in fixtures.rounds.SelectMany(round => round.fixturesInRound)) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        for (int i = 0; i < 6; i++)
+        {
+            fixtures.calculateFinals(false);
+            foreach (Fixture fixture in fixtures.finals[i].fixturesInRound) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        }
+        fixtures.calculateFinals(false);
+        TournamentController.instance.hasPlayedFirstTournament = true;
+
+        // The grand final from the pre-match report, the player's towers holding.
+        MenuController.showUI("PreMatchReportPanel");
+        PlayerLoop.RunFor(1f);
+        click("StartMatch");
+        foreach (string button in new[] { "tournament_post_continue", "ContinueToTheEnd", "EndOfGameContinue" })
+        {
+            for (int second = 0; second < 900 && !GameObject.Find(button); second++)
+            {
+                if (TournamentMatch.current != null) foreach (var tower in TournamentMatch.current.towers.Take(3)) tower.currentHP = tower.totalHP;
+                PlayerLoop.RunFor(1f);
+                if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+            }
+            if (button == "EndOfGameContinue") Assert.Equal(LocalizationController.stringForKey("tournament_victory"), GameObject.Find("MenuController/EndOfGamePanel/Reason").GetComponent<Text>().text);
+            click(button);
+        }
+        Assert.True(GameSaveController.instance.isGameCompleted());
+        Assert.Equal("MainMenuPanel", MenuController.instance.topPanel().panelName);
+    }
+
+    [Fact]
     public void ASeasonLostInTheLeagueEndsWithItsScoreInTheHighscoresInOrderAndItsSlotLocked()
     {
         string dataDir = GameHarness.NewDataDir();
