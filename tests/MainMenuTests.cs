@@ -130,6 +130,8 @@ public class MainMenuTests : IDisposable
         string dataDir = GameHarness.NewDataDir();
         System.IO.File.AppendAllText(System.IO.Path.Combine(GameHarness.CopyShippedResources(dataDir), "settings.txt"), "\nmaxSaveSlots = 2\n");
         GameHarness.BootGame(dataDir);
+        // The names are drawn at random: a seed of its own, so the earlier tests' draws don't decide them.
+        UnityEngine.Random.InitState(1);
         startNewGame();
         GameHarness.BootGame(dataDir);
         startNewGame();
