@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -70,4 +71,15 @@ public static class GameHarness
         GameObject.Find(button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
         PlayerLoop.RunFor(1f);
     }
+}
+
+/// <summary>A test class that gathers the errors and exceptions the game logs, and gives the log its sink back when done.</summary>
+public abstract class ErrorCollectingTests : IDisposable
+{
+    protected readonly List<string> errors = new List<string>();
+    readonly Action<LogType, string> sink = Debug.Sink;
+
+    protected ErrorCollectingTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+
+    public virtual void Dispose() => Debug.Sink = sink;
 }

@@ -7,15 +7,8 @@ using Xunit;
 
 /// <summary>The home base as a player watches and drives it: the clock and the time bar, the training room, the
 /// athlete's page and the tooltips.</summary>
-public class HomeTests : IDisposable
+public class HomeTests : ErrorCollectingTests
 {
-    readonly List<string> errors = new List<string>();
-    readonly Action<LogType, string> sink = Debug.Sink;
-
-    public HomeTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-    public void Dispose() => Debug.Sink = sink;
-
     static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
     [Fact]

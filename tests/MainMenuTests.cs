@@ -5,16 +5,11 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them.</summary>
-public class MainMenuTests : IDisposable
+public class MainMenuTests : ErrorCollectingTests
 {
-    readonly List<string> errors = new List<string>();
-    readonly Action<LogType, string> sink = Debug.Sink;
-
-    public MainMenuTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-    public void Dispose()
+    public override void Dispose()
     {
-        Debug.Sink = sink;
+        base.Dispose();
         Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
     }
 

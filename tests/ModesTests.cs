@@ -7,16 +7,11 @@ using UnityEngine.Analytics;
 using Xunit;
 
 /// <summary>The analytics and demo modes, switched on in a copy of the shipped Resources as a build would ship them.</summary>
-public class ModesTests : IDisposable
+public class ModesTests : ErrorCollectingTests
 {
-	readonly List<string> errors = new List<string>();
-	readonly Action<LogType, string> sink = Debug.Sink;
-
-	public ModesTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-	public void Dispose()
+	public override void Dispose()
 	{
-		Debug.Sink = sink;
+		base.Dispose();
 		Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
 	}
 

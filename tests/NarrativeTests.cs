@@ -6,15 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Narrative events in the team chat, their outcomes, and the narrative command language.</summary>
-public class NarrativeTests : IDisposable
+public class NarrativeTests : ErrorCollectingTests
 {
-    readonly List<string> errors = new List<string>();
-    readonly Action<LogType, string> sink = Debug.Sink;
-
-    public NarrativeTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-    public void Dispose() => Debug.Sink = sink;
-
     [Fact]
     public void AnEventOnTwoAthletesShowsTheirNamesAndTheChosenOptionAppliesItsTagsCashAndInclusionScore()
     {

@@ -5,15 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The options, the video options and quitting, pressed as a player presses them from the main menu.</summary>
-public class OptionsTests : IDisposable
+public class OptionsTests : ErrorCollectingTests
 {
-	readonly List<string> errors = new List<string>();
-	readonly Action<LogType, string> sink = Debug.Sink;
-
-	public OptionsTests() => Debug.Sink = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-	public void Dispose() => Debug.Sink = sink;
-
 	static void click(string name)
 	{
 		GameObject.Find(name).GetComponent<Button>().OnPointerClick(null);

@@ -8,10 +8,21 @@ using Xunit;
 /// <summary>The league, a match and the end of a season, from a new game started in the main menu.</summary>
 public class SeasonTests
 {
-    static void click(string button)
+    static void click(string button) => GameHarness.Click(button);
+
+    /// <summary>Every league fixture and the first finals rounds won by the lower team index (the player's is 0), then
+    /// the finals after them drawn.</summary>
+    static FixtureController lowerIndexWinsUpToFinal(int finalsPlayed)
     {
-        GameObject.Find(button).GetComponent<Button>().OnPointerClick(null);
-        PlayerLoop.RunFor(1f);
+        FixtureController fixtures = FixtureController.instance;
+        foreach (Fixture fixture in fixtures.rounds.SelectMany(round => round.fixturesInRound)) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        for (int i = 0; i < finalsPlayed; i++)
+        {
+            fixtures.calculateFinals(false);
+            foreach (Fixture fixture in fixtures.finals[i].fixturesInRound) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
+        }
+        fixtures.calculateFinals(false);
+        return fixtures;
     }
 
     static string teamName(int fixtureIndex) => LeagueManager.instance.teamWithFixtureIndex(fixtureIndex).teamName.ToUpper();
@@ -100,14 +111,7 @@ public class SeasonTests
         GameHarness.BootGame();
         MainMenuTests.startNewGame();
         // The league and the finals before the upper final, the lower team index winning each.
-        FixtureController fixtures = FixtureController.instance;
-        foreach (Fixture fixture in fixtures.rounds.SelectMany(round => round.fixturesInRound)) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
-        for (int i = 0; i < 4; i++)
-        {
-            fixtures.calculateFinals(false);
-            foreach (Fixture fixture in fixtures.finals[i].fixturesInRound) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
-        }
-        fixtures.calculateFinals(false);
+        FixtureController fixtures = lowerIndexWinsUpToFinal(4);
         Assert.Equal(0, fixtures.finals[4].fixturesInRound[0].teamA);
 
         // The upper final's result as the results screen reports it, then the background matches it starts.
@@ -124,14 +128,7 @@ public class SeasonTests
     {
         GameHarness.StartAtHome();
         // Every league and finals fixture before the grand final won by the lower team index: the player's.
-        FixtureController fixtures = FixtureController.instance;
-        foreach (Fixture fixture in fixtures.rounds.SelectMany(round => round.fixturesInRound)) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
-        for (int i = 0; i < 6; i++)
-        {
-            fixtures.calculateFinals(false);
-            foreach (Fixture fixture in fixtures.finals[i].fixturesInRound) fixture.reconcile(Mathf.Min(fixture.teamA, fixture.teamB));
-        }
-        fixtures.calculateFinals(false);
+        FixtureController fixtures = lowerIndexWinsUpToFinal(6);
         TournamentController.instance.hasPlayedFirstTournament = true;
 
         // The grand final from the pre-match report, the player's towers holding.

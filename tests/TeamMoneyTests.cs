@@ -7,15 +7,8 @@ using Xunit;
 
 /// <summary>Recruiting and firing, the upgrade shop, pay day and running out of money: driven from the home base
 /// through their panels as a player drives them.</summary>
-public class TeamMoneyTests : IDisposable
+public class TeamMoneyTests : ErrorCollectingTests
 {
-    readonly List<string> errors = new List<string>();
-    readonly Action<LogType, string> sink = Debug.Sink;
-
-    public TeamMoneyTests() => Debug.Sink = (type, text) => { sink(type, text); if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
-
-    public void Dispose() => Debug.Sink = sink;
-
     static TeamController team => TeamController.instance;
 
     static void click(string path) => GameHarness.Click(path);
