@@ -84,9 +84,6 @@ public class Athlete
 		headspacePointsStateList = new GameStateList("hp_" + stateID, false);
 
 		loadState();
-		// Bias modifiers are computed once from the loaded traits and tags and are never
-		// recomputed, so later tag or stat changes do not alter them.
-		calculateRecruitBiasModifiers();
 
 
 	}
@@ -1292,7 +1289,7 @@ public class Athlete
 		}
 	}
 
-	void calculateRecruitBiasModifiers()
+	public void calculateRecruitBiasModifiers()
 	{
 		// Every athlete gets at least three entries, one from each of the first three checks; the
 		// tag checks add more on top.
@@ -1305,8 +1302,8 @@ public class Athlete
 			recruitBiasModifiers.Add("micro negative");
 		}
 
-		// hasTag and valueForStat read data already loaded, which is why this runs after loadState
-		// in the constructor.
+		// hasTag and valueForStat read the traits and tags, which is why the roster runs this when
+		// it starts tracking the athlete, after they are loaded or rolled.
 		if(!isCis() && valueForStat("outness") > 0.0f)
 		{
 			recruitBiasModifiers.Add("direct positive");

@@ -470,6 +470,9 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
 
     void startTrackingAthlete(Athlete athlete)
     {
+        // Bias modifiers are computed once from the loaded or rolled traits and tags and are never
+        // recomputed, so later tag or stat changes do not alter them.
+        athlete.calculateRecruitBiasModifiers();
         allAthletes.Add(athlete);
         athletesById.Add(athlete.stateID, athlete);
     }

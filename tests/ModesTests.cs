@@ -40,6 +40,10 @@ public class ModesTests : ErrorCollectingTests
 		Assert.All(scores, data => Assert.False(string.IsNullOrEmpty((string)data["modifier_label"])));
 		Assert.All(scores, data => Assert.Equal(TeamController.instance.currentWeek, data["current_week"]));
 		Assert.Equal(LASManager.instance.scoreTotal(), scores.Sum(data => (int)data["modifier_score"]));
+		// The starters' hiring bias by their own traits: sexuality, then cis or out, then gender and style (05_athletes.txt).
+		string micro = "micro negative", direct = "direct positive", forceful = "forceful positive";
+		Assert.Equal(new[] { micro, micro, micro, direct, direct, forceful, direct, direct, forceful, direct, micro, forceful, micro, micro, forceful },
+			scores.Where(data => (string)data["event_type"] == "Hiring Bias").Select(data => (string)data["modifier_label"]));
 		Assert.Empty(errors);
 	}
 
