@@ -91,7 +91,7 @@ public class OptionsTests : ErrorCollectingTests
 			click("LoadGameButton");
 			click("Select");
 			var editor = GameObject.Find("editorToolsMainPanel");
-			foreach (string button in new[] { "Resources", "progress.txt", "round_25" })
+			foreach (string button in new[] { "Resources", "game_progress_round_25.txt", "round_25" })
 				editor.SendMessage("fileButtonWasPressed", button);
 			Assert.Equal(" The grand final. The whole league is watching {name:t}.", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/RawContent").GetComponent<Text>().text);
 			Assert.Equal(" The grand final. The whole league is watching " + NarrativeController.toTitleCase(TeamController.instance.teamName()) + ".", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/Preview/Content").GetComponent<Text>().text);
