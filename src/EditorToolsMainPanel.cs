@@ -62,6 +62,7 @@ public class EditorToolsMainPanel : MonoBehaviour
     {
         PlayerPrefs.DeleteKey("esports-editor-mode");
         SingletonMono<GameTimeManager>.instance.pauseTimeEvents = false;
+        SingletonMono<GameSaveController>.instance.unloadGame();
         SingletonMono<PlaytimeController>.instance.playtimeShouldBegin();
     }
 
