@@ -261,6 +261,7 @@ public class GameSaveController : SingletonMono<GameSaveController>, IBootable {
 		NotificationServer.instance.postNotification("LoadGameStart");
 		NotificationServer.instance.postNotification("LoadGame");
 		isGameSaveLoaded = true;
+		PlayerPrefs.SetInt("LastLoadedGameSlot", saveSlot);
 	}
 
 	public bool areThereSavesToLoad() {
