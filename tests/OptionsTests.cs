@@ -94,6 +94,21 @@ public class OptionsTests : ErrorCollectingTests
 				editor.SendMessage("fileButtonWasPressed", button);
 			Assert.Equal(" The grand final. The whole league is watching {name:t}.", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/RawContent").GetComponent<Text>().text);
 			Assert.Equal(" The grand final. The whole league is watching " + NarrativeController.toTitleCase(TeamController.instance.teamName()) + ".", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/Preview/Content").GetComponent<Text>().text);
+
+			// Every start node the game reads is listed in the editor, under the file named as its file ID.
+			var listed = new List<string>();
+			editor.SendMessage("fileButtonWasPressed", "<-- BACK");
+			foreach (string file in NarrativeController.instance.allFileIDs())
+			{
+				editor.SendMessage("fileButtonWasPressed", file + ".txt");
+				foreach (Text node in GameObject.Find("MenuController/editorToolsMainPanel/FileList").GetComponentsInChildren<Text>())
+					if (node.text != "<-- BACK") listed.Add(file + " " + node.text);
+				editor.SendMessage("fileButtonWasPressed", "<-- BACK");
+			}
+			var starts = NarrativeController.instance.allSections().FindAll(section => section.entryPoint).ConvertAll(section => section.fileID + " " + section.sectionID);
+			starts.Sort();
+			listed.Sort();
+			Assert.Equal(starts, listed);
 			Assert.Empty(errors);
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
