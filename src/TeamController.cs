@@ -448,6 +448,10 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
     public void clearRoster()
     {
+        foreach (int stateID in new List<int>(playersTeam.athletesOnTeamIds))
+        {
+            removeAthleteFromRoster(stateID);
+        }
     }
 
     void removeAthleteFromRoster(int stateID)

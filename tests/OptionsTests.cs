@@ -110,6 +110,10 @@ public class OptionsTests : ErrorCollectingTests
 			listed.Sort();
 			Assert.Equal(starts, listed);
 			Assert.Empty(errors);
+
+			// Each removal logs the team's own check of its lanes, which a cleared team can't fill.
+			click("ClearRosterButton");
+			Assert.Empty(TeamController.instance.currentRoster());
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
 	}
