@@ -86,16 +86,34 @@ public class OptionsTests : ErrorCollectingTests
 			MenuController.showUI("SystemPanel");
 			click("EditorButton");
 
+			// The start opens the editor on the game last loaded.
 			GameHarness.BootGame(dataDir);
 			Assert.Equal("editorToolsMainPanel", MenuController.instance.topPanel().panelName);
-			click("LoadGameButton");
-			click("Select");
 			var editor = GameObject.Find("editorToolsMainPanel");
-			foreach (string button in new[] { "Resources", "progress.txt", "round_25" })
+			foreach (string button in new[] { "Resources", "game_progress_round_25.txt", "round_25" })
 				editor.SendMessage("fileButtonWasPressed", button);
 			Assert.Equal(" The grand final. The whole league is watching {name:t}.", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/RawContent").GetComponent<Text>().text);
 			Assert.Equal(" The grand final. The whole league is watching " + NarrativeController.toTitleCase(TeamController.instance.teamName()) + ".", GameObject.Find("MenuController/editorToolsMainPanel/NodeDisplay/Preview/Content").GetComponent<Text>().text);
+
+			// Every start node the game reads is listed in the editor, under the file named as its file ID.
+			var listed = new List<string>();
+			editor.SendMessage("fileButtonWasPressed", "<-- BACK");
+			foreach (string file in NarrativeController.instance.allFileIDs())
+			{
+				editor.SendMessage("fileButtonWasPressed", file + ".txt");
+				foreach (Text node in GameObject.Find("MenuController/editorToolsMainPanel/FileList").GetComponentsInChildren<Text>())
+					if (node.text != "<-- BACK") listed.Add(file + " " + node.text);
+				editor.SendMessage("fileButtonWasPressed", "<-- BACK");
+			}
+			var starts = NarrativeController.instance.allSections().FindAll(section => section.entryPoint).ConvertAll(section => section.fileID + " " + section.sectionID);
+			starts.Sort();
+			listed.Sort();
+			Assert.Equal(starts, listed);
 			Assert.Empty(errors);
+
+			// Each removal logs the team's own check of its lanes, which a cleared team can't fill.
+			click("ClearRosterButton");
+			Assert.Empty(TeamController.instance.currentRoster());
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
 	}
