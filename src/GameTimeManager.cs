@@ -100,6 +100,7 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
 
     void loadState() {
         totalElapsedInGameTime = GameStateController.playerDoubleForKey(GameTimePassedKey, 0);
+        lastHour = currentHour();
 
         // Stops any display loop left from an earlier load so only one updateTimeDisplays runs at
         // a time.

@@ -100,6 +100,8 @@ public class MainMenuTests : ErrorCollectingTests
         // Past the tutorial tournament (as its end marks it), a load goes on at the home base.
         GameStateController.setPlayerBoolForKey("HasFinishedFirstTournament", true);
         TeamController.instance.spend(250, "test");
+        // Saved in a later hour than a new run's clock starts at (10 am).
+        GameTimeManager.instance.addSimulatedTimeHours(2);
         string saved = snapshot();
         PlayerLoop.Shutdown();
 
@@ -108,6 +110,14 @@ public class MainMenuTests : ErrorCollectingTests
         click(row("LoadGamePanel", 1).selectButton);
         Assert.True(MenuController.panelIsShowing("HomeBase"));
         Assert.Equal(saved, snapshot());
+        // The clock runs on from the saved hour once the home base's tutorial is answered: a game hour (15 s) later it shows the next.
+        PlayerLoop.RunFor(2f);
+        click("NarrativeOption1");
+        var clock = GameObject.Find("MenuController/TopBar/container/matchAndTime/clock").GetComponent<Text>();
+        Assert.Matches(@"^12:\d\d pm$", clock.text);
+        PlayerLoop.RunFor(15f);
+        Assert.Matches(@"^1:\d\d pm$", clock.text);
+        saved = snapshot();
 
         // Back to the menu through the top bar's options, and the game loaded a second time in this run.
         click("MenuController/TopBar/buttons/Options");
