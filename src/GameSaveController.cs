@@ -158,6 +158,10 @@ public class GameSaveController : SingletonMono<GameSaveController>, IBootable {
 	}
 
 	public void loadGame(int slotNumber) {
+		// The editor's load panel can load a slot over the game it started on.
+		if(isGameSaveLoaded) {
+			unloadGame();
+		}
 		saveSlot = slotNumber;
 
 		//Can fail without a complete block

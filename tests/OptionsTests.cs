@@ -89,6 +89,8 @@ public class OptionsTests : ErrorCollectingTests
 			// The start opens the editor on the game last loaded.
 			GameHarness.BootGame(dataDir);
 			Assert.Equal("editorToolsMainPanel", MenuController.instance.topPanel().panelName);
+			click("LoadGameButton");
+			click("Select");
 			var editor = GameObject.Find("editorToolsMainPanel");
 			foreach (string button in new[] { "Resources", "game_progress_round_25.txt", "round_25" })
 				editor.SendMessage("fileButtonWasPressed", button);
