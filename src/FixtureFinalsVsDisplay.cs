@@ -78,7 +78,7 @@ public class FixtureFinalsVsDisplay : MonoBehaviour
 	/// </summary>
 	public void adjustEvent()
 	{
-        SVGButton button = buttonContainer.GetComponentInChildren<SVGButton>();
+        SVGButton button = buttonContainer.GetComponentInChildren<SVGButton>(true);
 		button.onClick.AddListener(() =>
 			{
 				Click();

@@ -113,6 +113,10 @@ public class SeasonTests
         // The league and the finals before the upper final, the lower team index winning each.
         FixtureController fixtures = lowerIndexWinsUpToFinal(4);
         Assert.Equal(0, fixtures.finals[4].fixturesInRound[0].teamA);
+        // The fixtures panel opens at the upper final, beside the lower final that waits for its loser.
+        MenuController.showUI("FixturesPanel");
+        PlayerLoop.RunFor(1f);
+        Assert.Equal(new[] { "UPPER FINAL", "LOWER FINAL" }, new[] { "first", "second" }.Select(display => GameObject.Find("MenuController/FixturesPanel/upcoming/" + display + "/FixtureRoundDisplay/title").GetComponent<Text>().text));
 
         // The upper final's result as the results screen reports it, then the background matches it starts.
         TournamentController.instance.finishedTournamentRound(true);
