@@ -18,9 +18,7 @@ namespace SVGImporter
     public class SVGImage : MaskableGraphic
     {
         [SerializeField] SVGAsset m_VectorGraphics;
-        [SerializeField] bool m_PreserveAspect;
         public SVGAsset vectorGraphics { get => m_VectorGraphics; set => m_VectorGraphics = value; }
-        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
         public void UpdateRenderer() { }
         public void ForceMaterialChange() { }
     }
@@ -28,11 +26,8 @@ namespace SVGImporter
     public class SVGRenderer : MonoBehaviour
     {
         [SerializeField] SVGAsset m_VectorGraphics;
-        [SerializeField] Color m_Color = Color.white;
         public SVGAsset vectorGraphics { get => m_VectorGraphics; set => m_VectorGraphics = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 
     public class SVGButton : Button { }

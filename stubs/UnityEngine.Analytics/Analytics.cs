@@ -24,7 +24,6 @@ namespace UnityEngine.Analytics
             return AnalyticsResult.Ok;
         }
 
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, (IDictionary<string, object>)null);
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             if (!enabled) return AnalyticsResult.AnalyticsDisabled;

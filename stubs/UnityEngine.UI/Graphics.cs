@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine's UI graphics (UnityEngine.UI), not the engine: Graphic, Text, Image and
-// RawImage keep their values (text, colour, fill, sprite, material) and draw nothing.
+// RawImage keep their values (text, colour, fill, material) and draw nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -19,33 +19,22 @@ namespace UnityEngine.UI
         public static Material defaultMaterial => defaultGraphicMaterial ?? (defaultGraphicMaterial = new Material((Shader)null) { name = "Default UI Material" });
         /// <summary>The graphic's material, or the shared default one when none is set, as in Unity.</summary>
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
-        public virtual void SetAllDirty() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
         [NonSerialized] TextGenerator generator;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get; set; } = 14;
-        public bool supportRichText { get; set; } = true;
-        public TextAnchor alignment { get; set; }
         /// <summary>The lines of the current text: the stand-in lays no text out, so a line ends only at a line break.</summary>
         public TextGenerator cachedTextGenerator => (generator ?? (generator = new TextGenerator())).For(m_Text);
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public struct UILineInfo
     {
         public int startCharIdx;
-        public int height;
-        public float topY;
     }
 
     public class TextGenerator
@@ -65,24 +54,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public bool fillClockwise { get; set; } = true;
-        public bool preserveAspect { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
-    }
+    public class RawImage : MaskableGraphic { }
 }

@@ -9,10 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AnimationClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AnimationClip : Object { }
 
     public struct AnimatorClipInfo
     {
@@ -20,22 +17,12 @@ namespace UnityEngine
         public float weight { get; internal set; }
     }
 
-    public struct AnimatorStateInfo
-    {
-        internal string stateName;
-        public float normalizedTime { get; internal set; }
-        public int shortNameHash => Animator.StringToHash(stateName ?? "");
-        public bool IsName(string name) => stateName == name;
-    }
-
     public class Animator : Behaviour
     {
         /// <summary>The state layer 0 is in before anything is played (a view may set it, as a controller's default state).</summary>
         [SerializeField] string defaultState = "";
-        [NonSerialized] Dictionary<int, (string state, float since)> current = new Dictionary<int, (string, float)>();
+        [NonSerialized] Dictionary<int, string> current = new Dictionary<int, string>();
         [NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        [NonSerialized] Dictionary<string, float> floats = new Dictionary<string, float>();
-        [NonSerialized] Dictionary<string, int> ints = new Dictionary<string, int>();
         [NonSerialized] HashSet<string> triggers = new HashSet<string>();
 
         /// <summary>An event of a state's clip, set in a view as a clip's event is in the editor: when the state is entered
@@ -47,29 +34,13 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool isInitialized => isActiveAndEnabled;
 
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                int h = 23;
-                foreach (var ch in name) h = h * 31 + ch;
-                return h;
-            }
-        }
-
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
         /// <summary>A trigger stays set until something resets it: the stand-in has no transitions that would use it up.</summary>
         public void SetTrigger(string name) { triggers.Add(name); Entered(name); }
         public void ResetTrigger(string name) => triggers.Remove(name);
 
-        public void Play(string stateName) => Play(stateName, 0);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime) { current[Math.Max(layer, 0)] = (stateName, Time.time); Entered(stateName); }
+        public void Play(string stateName, int layer, float normalizedTime) { current[Math.Max(layer, 0)] = stateName; Entered(stateName); }
         public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, 0);
         public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
@@ -88,10 +59,7 @@ namespace UnityEngine
             if (e.every > 0f && StateOf(0) == e.state) Fire(e, e.every);
         });
 
-        string StateOf(int layer) => current.TryGetValue(layer, out var s) ? s.state : layer == 0 && defaultState != "" ? defaultState : null;
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { stateName = StateOf(layerIndex), normalizedTime = current.TryGetValue(layerIndex, out var s) ? Time.time - s.since : 0f };
+        string StateOf(int layer) => current.TryGetValue(layer, out var s) ? s : layer == 0 && defaultState != "" ? defaultState : null;
 
         /// <summary>The clip of the layer's current state (named as the state); none before a state is entered.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
@@ -124,17 +92,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
-        public int length => m_Keys.Length;
-        public Keyframe this[int index] => m_Keys[index];
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            var list = m_Keys.ToList();
-            if (list.Any(k => k.time == key.time)) return -1;
-            list.Add(key);
-            m_Keys = list.OrderBy(k => k.time).ToArray();
-            return Array.IndexOf(m_Keys.Select(k => k.time).ToArray(), key.time);
-        }
 
         /// <summary>The value at the time: clamped to the first and last keys, Hermite between two keys
         /// (an infinite tangent holds the earlier key's value, as a stepped key does).</summary>
@@ -155,15 +112,8 @@ namespace UnityEngine
             return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * m1;
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-            new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
 
         /// <summary>Reads a curve in a view: "time:value" keys split by spaces or semicolons, joined by straight
         /// lines, or "time:value:inTangent:outTangent" with the tangents given.</summary>

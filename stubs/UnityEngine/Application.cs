@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
-    public enum SystemLanguage { English, Unknown }
 
     public static class Application
     {
@@ -24,24 +23,13 @@ namespace UnityEngine
             }
         }
         public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isPlaying => true;
-        public static string version { get; set; } = "1.0";
-        public static string productName => "Game";
-        public static string unityVersion => "stand-in";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static event Action<string, string, LogType> logMessageReceived;
         internal static void Logged(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
 
         /// <summary>Ends the host's loop after the frame, with OnApplicationQuit sent to every behaviour.</summary>
         public static void Quit() { Debug.Log("[Application] Quit"); PlayerLoop.Shutdown(); }
-        public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("[Application] OpenURL " + url);
     }
 
@@ -53,22 +41,9 @@ namespace UnityEngine
         public static Action<LogType, string> Sink = (type, text) => Console.WriteLine((type == LogType.Log ? "" : type.ToString().ToUpperInvariant() + ": ") + text);
         static void Write(LogType type, object message) { var text = message?.ToString() ?? "Null"; Sink?.Invoke(type, text); Application.Logged(text, type); }
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception e) => Write(LogType.Exception, e?.ToString());
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
         public static bool isDebugBuild => true;
     }
 
@@ -107,16 +82,12 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => SetString(key, value.ToString(CultureInfo.InvariantCulture));
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : defaultValue;
-        public static void SetFloat(string key, float value) => SetString(key, value.ToString("R", CultureInfo.InvariantCulture));
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
     }
 }

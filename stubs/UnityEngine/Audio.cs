@@ -13,9 +13,7 @@ namespace UnityEngine
         float playingUntil = -1f;
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         /// <summary>Playing from Play until the clip's length has passed (for ever when it loops), or until Stop.</summary>
         public bool isPlaying => playingUntil >= 0f && (loop || Time.time < playingUntil);
         public void Play()
@@ -27,6 +25,5 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip oneShot, float volumeScale) =>
             Debug.Log("[AudioSource] " + name + " plays once " + (oneShot != null ? oneShot.name : "nothing"));
         public void Stop() => playingUntil = -1f;
-        public void Pause() => playingUntil = -1f;
     }
 }

@@ -25,19 +25,14 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => null;
     }
-
-    public class Rigidbody : Component { }
 
     public class Camera : Behaviour
     {
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public bool orthographic => true;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
@@ -45,8 +40,6 @@ namespace UnityEngine
         /// <summary>The part of the screen it draws to, 0..1 on each axis.</summary>
         public Rect rect { get => m_Rect; set => m_Rect = value; }
         public Rect pixelRect => new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
         public float aspect => pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f;
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
@@ -82,7 +75,6 @@ namespace UnityEngine
             float halfH = m_OrthographicSize, halfW = halfH * aspect;
             return new Vector3(Vector3.Dot(d, t.right) / (2f * halfW) + 0.5f, Vector3.Dot(d, t.up) / (2f * halfH) + 0.5f, Vector3.Dot(d, t.forward));
         }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
         public Vector3 WorldToScreenPoint(Vector3 world) => ViewportToScreenPoint(WorldToViewportPoint(world));
         public Ray ViewportPointToRay(Vector3 p) => new Ray(ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
@@ -91,7 +83,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         /// <summary>Where the ray enters the collider, if it does within the distance.</summary>
         internal virtual bool Intersect(Ray ray, float maxDistance, out RaycastHit hit) { hit = default; return false; }
     }
@@ -139,10 +130,8 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
         /// <summary>The nearest enabled collider of an active object on a layer in the mask that the ray meets.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {

@@ -22,10 +22,7 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public static class RectTransformUtility
@@ -51,7 +48,6 @@ namespace UnityEngine
             worldPoint = ray.GetPoint(distance);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
     }
@@ -59,17 +55,6 @@ namespace UnityEngine
     public static class ColorUtility
     {
         static string Hex(float v) => ((int)Math.Round(Mathf.Clamp01(v) * 255f)).ToString("X2", CultureInfo.InvariantCulture);
-        public static string ToHtmlStringRGB(Color c) => Hex(c.r) + Hex(c.g) + Hex(c.b);
         public static string ToHtmlStringRGBA(Color c) => Hex(c.r) + Hex(c.g) + Hex(c.b) + Hex(c.a);
-        public static bool TryParseHtmlString(string html, out Color color)
-        {
-            color = Color.white;
-            var hex = html.TrimStart('#');
-            if (hex.Length != 6 && hex.Length != 8) return false;
-            if (!uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _)) return false;
-            float B(int i) => int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber) / 255f;
-            color = new Color(B(0), B(2), B(4), hex.Length == 8 ? B(6) : 1f);
-            return true;
-        }
     }
 }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>A call set in a view: the method of that name on the target (a component, or every component of a
     /// GameObject that has it), with the argument if there is one.</summary>
@@ -29,8 +28,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] protected List<PersistentCall> calls = new List<PersistentCall>();
-        public int GetPersistentEventCount() => calls.Count;
-        public string GetPersistentMethodName(int index) => calls[index].methodName;
         protected void InvokePersistent() { foreach (var c in calls.ToArray()) c.Invoke(); }
         public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
@@ -40,18 +37,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { InvokePersistent(); foreach (var l in listeners.ToArray()) l(); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0) { InvokePersistent(); foreach (var l in listeners.ToArray()) l(arg0); }
     }
 }

@@ -21,9 +21,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount => 0;
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0 && changedFrame == Time.frameCount;
 
         /// <summary>For the host: presses or releases a key (mouse buttons are Mouse0..Mouse2); it is down or up
         /// during the next frame that runs.</summary>
@@ -38,10 +35,8 @@ namespace UnityEngine
 
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); changedFrame = -1; mousePosition = Vector3.zero; }
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => changedFrame == Time.frameCount && down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => changedFrame == Time.frameCount && up.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }

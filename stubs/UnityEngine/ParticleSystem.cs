@@ -1,5 +1,5 @@
-// Plain stand-in for the Unity engine (ParticleSystem), not the engine: it keeps its settings and whether it
-// plays, and draws nothing. The modules write through to the system, as Unity's do.
+// Plain stand-in for the Unity engine (ParticleSystem), not the engine: it keeps its settings and draws nothing.
+// The modules write through to the system, as Unity's do.
 using System;
 
 namespace UnityEngine
@@ -9,21 +9,8 @@ namespace UnityEngine
         float duration = 5f;
         MinMaxCurve startLifetime = new MinMaxCurve(5f);
         MinMaxCurve rateOverTime = new MinMaxCurve(10f);
-        bool playing;
 
-        public bool isPlaying => playing;
-        public void Play() => Play(true);
-        public void Play(bool withChildren)
-        {
-            playing = true;
-            if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.playing = true;
-        }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren)
-        {
-            playing = false;
-            if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>()) ps.playing = false;
-        }
+        public void Play() { }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
@@ -49,8 +36,6 @@ namespace UnityEngine
             public float constantMax;
             public MinMaxCurve(float constant) { constantMin = constant; constantMax = constant; }
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-            public float constant { get => constantMax; set { constantMin = value; constantMax = value; } }
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine's player loop, not the engine: one call per frame runs the
-// MonoBehaviour messages, coroutines and invokes on a simulated clock (fixed 1/30 s frames, no sleeping).
+// MonoBehaviour messages and coroutines on a simulated clock (fixed 1/30 s frames, no sleeping).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,21 +14,15 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => FrameSeconds * timeScale;
         public static float unscaledDeltaTime => FrameSeconds;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad => time;
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedTime => time;
         public static int frameCount { get; internal set; }
-        public static int captureFramerate { get; set; }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -57,23 +51,10 @@ namespace UnityEngine
             }
         }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Routine;
         internal string MethodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
@@ -88,8 +69,6 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<(float due, Action action)> timers = new List<(float, Action)>();
-        class Invocation { public MonoBehaviour target; public string method; public float due; public float repeat; }
-        static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly HashSet<Component> awoken = new HashSet<Component>();
         static readonly HashSet<Component> started = new HashSet<Component>();
         static readonly HashSet<Component> onEnabled = new HashSet<Component>();
@@ -154,7 +133,6 @@ namespace UnityEngine
             if (!(c is MonoBehaviour mb)) return;
             if (wasActive) Disable(mb);
             StopCoroutines(mb, x => true);
-            CancelInvoke(mb, null);
             if (awoken.Remove(mb)) CallMessage(mb, "OnDestroy");
             started.Remove(mb);
         }
@@ -170,7 +148,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+            var c = new Coroutine { Owner = owner, MethodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -230,17 +208,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour mb, string method, float delay, float repeat) =>
-            invocations.Add(new Invocation { target = mb, method = method, due = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string method) =>
-            invocations.RemoveAll(i => i.target == mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invocations.Any(i => i.target == mb && i.method == method);
-
         static IEnumerable<MonoBehaviour> LiveBehaviours() =>
             GameObject.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToArray())
                 .OfType<MonoBehaviour>().Where(mb => !mb.destroyed && mb.enabled && awoken.Contains(mb));
 
-        /// <summary>Runs one frame: Start, Update, coroutines, invokes, LateUpdate, end of frame, then destruction.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, end of frame, then destruction.</summary>
         public static void RunFrame()
         {
             Time.frameCount++;
@@ -253,11 +225,6 @@ namespace UnityEngine
                 if (!mb.destroyed && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "Update");
             RunCoroutines(false, frame);
             foreach (var t in timers.Where(t => t.due <= Time.time).ToArray()) { timers.Remove(t); t.action(); }
-            foreach (var inv in invocations.Where(i => i.due <= Time.time).ToArray())
-            {
-                if (inv.repeat > 0f) inv.due += inv.repeat; else invocations.Remove(inv);
-                if (!inv.target.destroyed) CallMessage(inv.target, inv.method);
-            }
             foreach (var mb in LiveBehaviours().ToArray())
                 if (!mb.destroyed && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "LateUpdate");
             RunCoroutines(true, frame);
@@ -282,7 +249,7 @@ namespace UnityEngine
         public static void ResetWorld()
         {
             foreach (var root in GameObject.Roots()) root.DestroyNow();
-            coroutines.Clear(); pendingDestroy.Clear(); timers.Clear(); invocations.Clear();
+            coroutines.Clear(); pendingDestroy.Clear(); timers.Clear();
             awoken.Clear(); started.Clear(); onEnabled.Clear();
             Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f;
             QuitRequested = false;

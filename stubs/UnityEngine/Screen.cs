@@ -13,8 +13,6 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
     /// <summary>A 1920x1080 display at 60 Hz and the resolutions it offers; the window starts full screen at the display's size.</summary>
     public static class Screen
     {
@@ -25,7 +23,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static float dpi => 96f;
         public static Resolution[] resolutions => modes.ToArray();
         public static Resolution currentResolution => fullScreen ? Res(width, height) : display;
 
@@ -34,32 +31,17 @@ namespace UnityEngine
             width = w; height = h; fullScreen = full;
             Debug.Log("[Screen] SetResolution " + w + " x " + h + (full ? " full screen" : " windowed"));
         }
-        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
-
-        /// <summary>For the host: the display, the resolutions it offers, and the window's size.</summary>
-        public static void SetDisplay(Resolution displayResolution, Resolution[] offered)
-        {
-            display = displayResolution;
-            modes = offered.ToArray();
-            width = displayResolution.width; height = displayResolution.height;
-        }
     }
 
     public static class QualitySettings
     {
-        static int level = 3;
-        public static string[] names { get; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int antiAliasing { get; set; }
         public static int vSyncCount { get; set; } = 1;
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = Mathf.Clamp(index, 0, names.Length - 1);
     }
 
     public static class SystemInfo
     {
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string deviceModel => "PC";
-        public static string deviceUniqueIdentifier => Environment.MachineName;
     }
 }
