@@ -222,10 +222,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity's Random: a seeded generator, repeatable after InitState.</summary>
+    /// <summary>Unity's Random: seeded afresh each run, repeatable after InitState.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random(12345);
+        static System.Random rng = new System.Random();
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static float value => (float)rng.NextDouble();
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
