@@ -62,8 +62,4 @@ public class Command {
 	public string joinedArgs(int fromIndex) {
 		return fromIndex >= args.Count ? string.Empty : string.Join("\t", args.GetRange(fromIndex, args.Count - fromIndex));
 	}
-
-	public override string ToString() {
-		return string.Join("\t", args);
-	}
 }

@@ -7,10 +7,6 @@ using UnityEngine;
 /// </summary>
 public static class MDebug {
 
-	public static bool isDebugBuild {
-		get { return Debug.isDebugBuild; }
-	}
-
 	static string text(object message, object[] args) {
 		if (args == null || args.Length == 0 || !(message is string format)) {
 			return message?.ToString();

@@ -15,6 +15,6 @@ public class SVGSortOrder : MonoBehaviour
     void Update()
     {
         // Sorting order follows world z every frame.
-        svgRenderer.sortingOrder = Mathf.RoundToInt(transform.position.z);
+        svgRenderer.sortingOrder = MathfExtensions.parseInt(transform.position.z, 0);
     }
 }
