@@ -109,10 +109,13 @@ public class MainMenuTests : ErrorCollectingTests
         Assert.True(MenuController.panelIsShowing("HomeBase"));
         Assert.Equal(saved, snapshot());
 
-        // Back to the menu through the top bar's options, and the game loaded a second time in this run.
+        // Back to the menu through the top bar's options, which saves and unloads the game, and the game loaded a second time in this run.
+        TeamController.instance.spend(250, "test");
+        saved = snapshot();
         click("MenuController/TopBar/buttons/Options");
         click("options_exitgame");
         click("Yes");
+        Assert.False(GameSaveController.instance.isGameSaveLoaded);
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
         Assert.Equal(saved, snapshot());

@@ -55,26 +55,6 @@ public class OptionsTests : ErrorCollectingTests
 	}
 
 	[Fact]
-	public void QuitToTheMenuFromAGameSavesItAndLeavesNoGameLoaded()
-	{
-		GameHarness.StartAtHome();
-		string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-		TeamController.instance.spend(250, "test");
-		int cash = TeamController.instance.cash;
-		click("MenuController/TopBar/buttons/Options");
-		click("options_exitgame");
-		click("Yes");
-		Assert.Equal("MainMenuPanel", MenuController.instance.topPanel().panelName);
-		Assert.False(GameSaveController.instance.isGameSaveLoaded);
-
-		GameHarness.BootGame(dataDir);
-		GameSaveController.instance.loadGame(1);
-		PlayerLoop.RunFor(1f);
-		Assert.Equal(cash, TeamController.instance.cash);
-		Assert.Empty(errors);
-	}
-
-	[Fact]
 	public void WithTheSettingsOnAStartAfterTheEditorWasOpenedGoesToItAndAPickedNodeShowsItsProcessedText()
 	{
 		string dataDir = GameHarness.NewDataDir();
