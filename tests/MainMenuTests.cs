@@ -117,7 +117,6 @@ public class MainMenuTests : ErrorCollectingTests
         Assert.Matches(@"^12:\d\d pm$", clock.text);
         PlayerLoop.RunFor(15f);
         Assert.Matches(@"^1:\d\d pm$", clock.text);
-        saved = snapshot();
 
         // Back to the menu through the top bar's options, which saves and unloads the game, and the game loaded a second time in this run.
         TeamController.instance.spend(250, "test");
