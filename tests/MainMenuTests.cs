@@ -113,6 +113,7 @@ public class MainMenuTests : ErrorCollectingTests
         click("MenuController/TopBar/buttons/Options");
         click("options_exitgame");
         click("Yes");
+        Assert.False(GameObject.Find("MenuController/TopBar/container"));
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
         Assert.Equal(saved, snapshot());
