@@ -44,7 +44,7 @@ public class ModesTests : ErrorCollectingTests
 	}
 
 	[Fact]
-	public void ADemoRunHidesLoadAndOptionsAndSavesNothing()
+	public void ADemoRunHidesLoadOptionsAndTheEditorAndSavesNothing()
 	{
 		string dataDir = GameHarness.NewDataDir();
 		resourcesWith(dataDir, "", "DemoController\n  + DemoController\n    isDemoVersion = true\n");
@@ -52,6 +52,9 @@ public class ModesTests : ErrorCollectingTests
 		Assert.Null(GameObject.Find("MenuController/MainMenuPanel/Buttons/LoadGame"));
 		Assert.Null(GameObject.Find("MenuController/MainMenuPanel/Buttons/Options"));
 		MainMenuTests.startNewGame();
+		MenuController.showUI("SystemPanel");
+		PlayerLoop.RunFor(0.5f);
+		Assert.Null(GameObject.Find("MenuController/SystemPanel/EditorButton"));
 		PlayerLoop.Shutdown();
 
 		GameHarness.BootGame(dataDir);
