@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Plays the game by itself when the settings key autoTestingMode is on. It asks one of the active
-/// autotest tasks of the panel on top to queue its steps, then runs the queue a step at a time. Waits and finger moves
+/// autotest tasks of the panel on top (and of the top bar where it shows Back) to queue its steps, then runs the queue a step at a time. Waits and finger moves
 /// hold the queue until they end. The finger is a point in canvas space (centred on the canvas), or
 /// in the world for taps on world objects.
 /// </summary>
@@ -30,9 +30,12 @@ public class AutotestController : SingletonMono<AutotestController> {
 			return;
 		}
 
-		// Panels under the top one stay active, so only the top panel's tasks play.
+		// Panels under the top one stay active, so only the top panel's tasks play; a panel whose top bar shows
+		// Back in place of Options is left by that Back, so the bar's tasks play with it.
 		PanelMover topPanel = MenuController.instance.topPanel();
-		List<AutotestTask> tasks = FindObjectsOfType<AutotestTask>().Where(task => task.isActiveAndEnabled && task.GetComponentInParent<PanelMover>() == topPanel).ToList();
+		PanelUIButtonTwiddler barSettings = topPanel != null ? topPanel.GetComponent<PanelUIButtonTwiddler>() : null;
+		bool withTopBar = barSettings != null && !barSettings.showOptions;
+		List<AutotestTask> tasks = FindObjectsOfType<AutotestTask>().Where(task => task.isActiveAndEnabled && (task.GetComponentInParent<PanelMover>() == topPanel || withTopBar && task.GetComponentInParent<TopBar>() != null)).ToList();
 		if (tasks.Count > 0) {
 			AutotestTask task = tasks.PickRandom();
 			task.actions.Clear();

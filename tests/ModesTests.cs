@@ -63,19 +63,26 @@ public class ModesTests : ErrorCollectingTests
 	}
 
 	[Fact]
-	public void WithAutoTestingOnTheGamePlaysItselfFromTheMenuToTheHomeBaseWithoutAnError()
+	public void WithAutoTestingOnTheGamePlaysItselfFromTheMenuToTheHomeBaseAndBackFromItsPanelsWithoutAnError()
 	{
 		GameHarness.BootGame();
 		EnvironmentController.addEnvironmentValueForKey("autoTestingMode", "true");
 		UnityEngine.Random.InitState(1);
 		var shown = new List<string>();
+		var backFrom = new List<string>();
 		Debug.Sink = (type, text) => {
 			if (type == LogType.Error || type == LogType.Exception) errors.Add(text);
 			if (text.StartsWith("[MenuController] Showing ")) shown.Add(text.Substring(25));
+			if (text == "[AutotestTask] Pressing Back") backFrom.Add(MenuController.instance.topPanel().panelName);
 		};
 		for (int i = 0; i < 240 && !MenuController.panelIsShowing("HomeBase"); i++) PlayerLoop.RunFor(1f);
 		Assert.Contains("LogoPanel", shown);
 		Assert.True(MenuController.panelIsShowing("HomeBase"));
+
+		// From the home base it opens Team or Fixtures and leaves it by the top bar's Back.
+		for (int i = 0; i < 18000 && !backFrom.Contains("TeamSummaryPanel") && !backFrom.Contains("FixturesPanel"); i++) PlayerLoop.RunFrame();
+		Assert.Contains(backFrom.LastOrDefault(), new[] { "TeamSummaryPanel", "FixturesPanel" });
+		Assert.Equal("HomeBase", MenuController.instance.topPanel().panelName);
 		Assert.Empty(errors);
 	}
 }
