@@ -125,6 +125,7 @@ public class MainMenuTests : ErrorCollectingTests
         click("options_exitgame");
         click("Yes");
         Assert.False(GameSaveController.instance.isGameSaveLoaded);
+        Assert.False(GameObject.Find("MenuController/TopBar/container"));
         click("LoadGame");
         click(row("LoadGamePanel", 1).selectButton);
         Assert.Equal(saved, snapshot());
