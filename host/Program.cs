@@ -99,8 +99,6 @@ static class Program
             var interactable = t.GetProperty("interactable", BindingFlags.Public | BindingFlags.Instance);
             if (interactable != null && interactable.PropertyType == typeof(bool) && c is Behaviour)
                 sb.Append((bool)interactable.GetValue(c) ? " [" + t.Name + "]" : " [" + t.Name + ", off]");
-            var isOn = t.GetProperty("isOn", BindingFlags.Public | BindingFlags.Instance);
-            if (isOn != null && isOn.PropertyType == typeof(bool)) sb.Append((bool)isOn.GetValue(c) ? " (on)" : " (off)");
         }
         var collider = go.GetComponent<Collider>();
         var cameras = collider == null ? new Camera[0] : Camera.allCameras.Where(c => InView(c, go.transform.position)).ToArray();
