@@ -37,7 +37,7 @@ public class MenuController : SingletonMono<MenuController> {
 	}
 
 	/// <summary>
-	/// Closes the top panel. The panel below is told panelWillReShow, after the context (when one is given).
+	/// Closes the top panel. Once it has moved out, the panel below is told panelWillReShow, after the context (if any).
 	/// </summary>
 	public static void popUI(object context = null) {
 		instance.popPanel(context);
@@ -126,10 +126,7 @@ public class MenuController : SingletonMono<MenuController> {
 		}
 		bool wasTop = panel == topPanel();
 		stack.Remove(panel);
-		closePanel(panel);
-		if (wasTop && stack.Count > 0) {
-			send(topPanel(), "panelWillReShow");
-		}
+		closePanel(panel, wasTop ? topPanel() : null);
 	}
 
 	void popPanel(object context) {
@@ -139,13 +136,7 @@ public class MenuController : SingletonMono<MenuController> {
 			return;
 		}
 		stack.Remove(top);
-		closePanel(top);
-		if (stack.Count > 0) {
-			if (context != null) {
-				send(topPanel(), "setPanelContext", context);
-			}
-			send(topPanel(), "panelWillReShow");
-		}
+		closePanel(top, topPanel(), context);
 	}
 
 	/// <summary>
@@ -160,7 +151,7 @@ public class MenuController : SingletonMono<MenuController> {
 		showPanel(panelName);
 	}
 
-	void closePanel(PanelMover panel) {
+	void closePanel(PanelMover panel, PanelMover uncovered = null, object context = null) {
 		MDebug.Log("[MenuController] Closing " + panel.panelName);
 		panel.finishMove();
 		send(panel, "panelWillMoveOut");
@@ -168,6 +159,13 @@ public class MenuController : SingletonMono<MenuController> {
 			send(panel, "panelDidMoveOut");
 			if (!stack.Contains(panel)) {
 				panel.gameObject.SetActive(false);
+			}
+			// On top again once this one has gone, unless another (e.g. one its panelDidMoveOut opened) is above it by then.
+			if (uncovered != null && uncovered == topPanel()) {
+				if (context != null) {
+					send(uncovered, "setPanelContext", context);
+				}
+				send(uncovered, "panelWillReShow");
 			}
 		});
 	}

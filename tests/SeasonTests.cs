@@ -65,11 +65,12 @@ public class SeasonTests
     {
         GameHarness.StartAtHome();
         GameStateController.setPlayerIntForKey("daysSinceLastTournament", 2);
-        // The player closes the tutorials, the one on the report too, then starts the match.
+        // The player closes the tournament-day tutorial, which comes once (none over the report), then starts the match.
         for (int second = 0; second < 120 && MenuController.instance.topPanel().panelName != "PreMatchReportPanel"; second++)
         {
             PlayerLoop.RunFor(1f);
             if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+            Assert.False(GameObject.Find("NarrativeOption1") && MenuController.panelIsShowing("PreMatchReportPanel"));
         }
         click("StartMatch");
         PlayerLoop.RunFor(2f);
