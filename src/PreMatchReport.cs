@@ -191,9 +191,8 @@ public class PreMatchReport : PanelBuilder
 	*/
 	public void startMatch()
 	{
-		// The match screen goes on top first, so the home base below is not re-shown (it would open this report again).
-		MenuController.showUI("tournamentsPanel");
 		MenuController.hideUI("PreMatchReportPanel");
+		MenuController.showUI("tournamentsPanel");
 	}
 
 	void fillBar(RectTransform bar, Text text, float value)
