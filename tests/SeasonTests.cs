@@ -147,6 +147,8 @@ public class SeasonTests
                 PlayerLoop.RunFor(1f);
                 if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
             }
+            // The victory holds the game's clock, so no day's events come up over it.
+            if (button == "ContinueToTheEnd") Assert.True(TimeController.instance.gamePaused);
             if (button == "EndOfGameContinue") Assert.Equal(LocalizationController.stringForKey("tournament_victory"), GameObject.Find("MenuController/EndOfGamePanel/Reason").GetComponent<Text>().text);
             click(button);
         }
