@@ -361,11 +361,11 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
 
             for (int j = 0; j < orderOfStatNames.Count; j++)
             {
-                // Returns null if the template has no column for this stat. Enum stats below would
-                // then throw on rollAction.actionValue.
+                // Returns null if the template has no column for this stat; such a stat, enum or
+                // not, is logged and skipped below.
                 StatRollAction rollAction = StatsToRoll.itemWithKey(orderOfStatNames[j]);
 
-                if (isEnumStat(orderOfStatNames[j]))
+                if (rollAction != null && isEnumStat(orderOfStatNames[j]))
                 {
                     if (orderOfStatNames[j] == "gender")
                     {

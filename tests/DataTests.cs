@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -54,5 +56,30 @@ public class DataTests : IDisposable
             LASManager.instance.trackScore(label + " negative", "test");
         }
         Assert.Empty(problems);
+    }
+
+    [Fact]
+    public void AnAthleteRowWithARejectedEnumCellStillRollsTheRoster()
+    {
+        string dataDir = GameHarness.NewDataDir();
+        string athletes = Path.Combine(GameHarness.CopyShippedResources(dataDir), "Data", "05_athletes.txt");
+        try
+        {
+            // Flux's gender cell with a stray pair of colons, which the template rejects.
+            File.WriteAllLines(athletes, File.ReadAllLines(athletes).Select(line => line.Contains("\tFlux\t") ? line.Replace("\tmale\t", "\tmale::\t") : line));
+            GameHarness.BootGame(dataDir);
+            GameSaveController.instance.createNewSave(() => AthleteRoster.instance.generateNewGameData());
+            PlayerLoop.RunFor(0.5f);
+
+            List<Athlete> roster = AthleteRoster.instance.getAllAthletes();
+            Assert.Equal(File.ReadAllLines(athletes).Count(line => line.StartsWith("defineAthlete\t")), roster.Count);
+            Athlete flux = roster.Single(athlete => athlete.conjurerName == "Flux");
+            Assert.Equal(Sexuality.asexual, flux.getSexuality);
+            Assert.Equal(5, LeagueManager.instance.teamForAthlete(flux).athletesOnTeamIds.Count);
+            Assert.Equal(2, problems.Count);
+            Assert.Contains("male::", problems[0]);
+            Assert.Contains("gender", problems[1]);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
     }
 }
