@@ -40,9 +40,10 @@ public class Team {
 
 		int stateCount = statelist.stateCount();
 
-		// Fewer than 11 entries means nothing was saved yet: a full save is a count, at least five
-		// ids and five lanes. Returning here leaves isLoaded false, so the next call tries again.
-		if(stateCount < 11) { // if there is no state, then no data has been saved. so the team is a new un initialized one.
+		// Fewer than 7 entries means nothing was saved yet: a save is a count, at least one id (an
+		// empty team is never written) and five lanes. Returning here leaves isLoaded false, so the
+		// next call tries again.
+		if(stateCount < 7) { // if there is no state, then no data has been saved. so the team is a new un initialized one.
 			if (!SingletonMono<GameSaveController>.instance.isCreatingANewGame) {
 				MDebug.LogError($"[Team] [{teamName}] loadState called when stateList not ready to load data properly statelist = [{statelist}]");
 			}

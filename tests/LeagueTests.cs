@@ -20,6 +20,30 @@ public class LeagueTests
         Assert.True(created, "the new game was not created");
     }
 
+    /// <summary>The game saved, then loaded again in a fresh run.</summary>
+    static void SaveAndLoad()
+    {
+        GameSaveController.instance.saveState();
+        PlayerLoop.Shutdown();
+        GameHarness.BootGame(System.Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+        GameSaveController.instance.loadGame(1);
+        PlayerLoop.RunFor(1f);
+    }
+
+    [Fact]
+    public void ALeagueTeamSavedWithFourAthletesLoadsThemAgain()
+    {
+        StartNewGame();
+        SaveAndLoad();
+        Team owls = LeagueManager.instance.teamsInLeague[0];
+        owls.removeAthleteFromTeam(owls.athletesOnTeamIds[4]);
+        List<int> kept = owls.athletesOnTeamIds.ToList();
+        Assert.Equal(4, kept.Count);
+
+        SaveAndLoad();
+        Assert.Equal(kept, LeagueManager.instance.teamsInLeague[0].athletesOnTeamIds);
+    }
+
     [Fact]
     public void BackgroundMatchesSettleTheRestOfTheRoundThroughTheirHighlightsTargetCommands()
     {
