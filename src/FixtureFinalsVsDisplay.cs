@@ -9,6 +9,7 @@ public class FixtureFinalsVsDisplay : MonoBehaviour
 	public GameObject buttonContainer;
 
 	private Animator highlightAnimator;
+	private bool hasAdjustedEvent;
 
 	/// <summary>
 	/// Subscribes on every enable and unsubscribes on disable, so pooled rows that are hidden stop
@@ -73,11 +74,16 @@ public class FixtureFinalsVsDisplay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Adds a listener on every call and never removes any, so a pooled row that is shown again
-	/// gets its Click added once more.
+	/// Adds the Click listener on the first call only, so a pooled row that is shown again keeps
+	/// the one it has.
 	/// </summary>
 	public void adjustEvent()
 	{
+		if(hasAdjustedEvent)
+		{
+			return;
+		}
+		hasAdjustedEvent = true;
         SVGButton button = buttonContainer.GetComponentInChildren<SVGButton>(true);
 		button.onClick.AddListener(() =>
 			{

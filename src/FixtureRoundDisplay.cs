@@ -71,7 +71,7 @@ public class FixtureRoundDisplay : MonoBehaviour
 		FixtureFinalsVsDisplay display = vsDisplays.nextItem();
 		display.gameObject.SetActive(true);
 		display.setFixture(theFixture);
-		// Called every time a fixture is shown, so listeners stack up on reused displays.
+		// Called every time a fixture is shown; a reused display adds its listener only once.
 		display.adjustEvent();
 
 		display.transform.SetAsLastSibling();

@@ -45,6 +45,24 @@ public class LeagueTests
     }
 
     [Fact]
+    public void AMatchupPressedAfterTheRoundsAreBrowsedComparesItsTeamsOnce()
+    {
+        StartNewGame();
+        MenuController.showUI("FixturesPanel");
+        PlayerLoop.RunFor(1f);
+        GameHarness.Click("nextRound");
+        GameHarness.Click("prevRound");
+
+        // Each comparison logs the champions of its two teams.
+        var comparisons = new List<string>();
+        System.Action<LogType, string> sink = Debug.Sink;
+        Debug.Sink = (type, text) => { if (text.StartsWith("champions: ")) comparisons.Add(text); };
+        try { GameHarness.Click("matchup"); }
+        finally { Debug.Sink = sink; }
+        Assert.Equal(2, comparisons.Count);
+    }
+
+    [Fact]
     public void BackgroundMatchesSettleTheRestOfTheRoundThroughTheirHighlightsTargetCommands()
     {
         StartNewGame();
