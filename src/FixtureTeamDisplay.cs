@@ -99,12 +99,12 @@ public class FixtureTeamDisplay : MonoBehaviour
 	public void setScheduleText(int rankVal, string teamNameText = null)
 	{
 		// Numbers past the regular season are finals rounds, shown by tournament title instead of
-		// a number.
+		// a number; a round with no tournament shows no title.
 		if (rankVal > SingletonMono<LeagueManager>.instance.matchesInRegularSeason())
 		{
 			FixtureRound finalsRound = FixtureController.instance.roundAtIndex(rankVal - 1);
 			Tournament tournamentWithRound = SingletonMono<TournamentController>.instance.getTournamentWithRound(finalsRound);
-			rank.text = tournamentWithRound.localizedTitle().ToUpper();
+			rank.text = tournamentWithRound?.localizedTitle().ToUpper() ?? string.Empty;
 			shiftAndResizeFields();
 		}
 		else
