@@ -647,10 +647,11 @@ public class Athlete
 	}
 		
 	void checkDerivedStats(string statID) {
-		// "lane skill" is caught by this first branch, so the clout check below never runs for it.
+		// "lane skill" sets the optimal ego here and then the clout below.
 		if(statID == "lane skill") {
 			setOptimalEgo();
-		} else if (statID == "friendliness" || statID == "wit" || statID == "lane skill") {
+		}
+		if (statID == "friendliness" || statID == "wit" || statID == "lane skill") {
 			setClout();
 		} else if (statID == "wellbeing") {
 			checkForWellbeingStatusIcon();

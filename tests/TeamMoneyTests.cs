@@ -74,6 +74,24 @@ public class TeamMoneyTests : ErrorCollectingTests
     }
 
     [Fact]
+    public void TrainingLaneSkillInTheGymMovesTheAthletesClout()
+    {
+        UnityEngine.Random.InitState(7);
+        GameHarness.StartAtHome();
+        float clout(Athlete athlete) => new[] { "wit", "friendliness", "lane skill" }.Select(athlete.valueForStat).OrderDescending().Take(2).Average();
+        // An athlete whose lane skill is one of the two stats their clout stands on.
+        Athlete trainee = team.currentRoster().First(athlete => athlete.valueForStat("lane skill") > Mathf.Min(athlete.valueForStat("wit"), athlete.valueForStat("friendliness")));
+        float laneSkill = trainee.valueForStat("lane skill");
+        Assert.Equal(clout(trainee), trainee.valueForStat("clout"));
+
+        drag(trainee, "RoomController/gym");
+        PlayerLoop.RunFor(20f);
+        Assert.True(trainee.valueForStat("lane skill") > laneSkill, "no lane skill gained");
+        Assert.Equal(clout(trainee), trainee.valueForStat("clout"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void AnAffordableTierCostsItsPriceAndTheShopOffersTheNextAlsoAfterALoadButAnUnaffordableOneBuysNothing()
     {
         GameHarness.StartAtHome();
