@@ -1406,13 +1406,13 @@ public class Athlete
 			return false;
 		}
 
-		// Any other combination that reaches this point, for example a trans athlete who is not
-		// intersex, returns false here.
+		// Any athlete who reaches this point is heterosexual but not cis: intersex, trans or
+		// nonbinary.
 		if(assignedAB == AAB.intersex)
 		{
 			return true;
 		}
 
-		return false;
+		return true;
 	}
 }
