@@ -275,9 +275,10 @@ public class Athlete
 			{
 				MDebug.LogWarning("For some reason the stat: " + statMap[i].statID + " has no meta to be found");
 				// A stat with no meta makes retireOldStats rewrite statMap and save while this
-				// loop is still walking it by index, so entries after the removed one can be
-				// skipped.
+				// loop is still walking it by index: it drops this stat and any later one with no
+				// meta, so the loop looks again at the index this stat held.
 				retireOldStats();
+				i--;
 				continue;
 			}
 

@@ -129,8 +129,8 @@ public class LeagueManager : SingletonMono<LeagueManager>, IBootable {
                 return playerLogos[i];
         }
 
-        // The fallback here is also the first team logo, not a player logo.
-        return teamLogos[0];
+        // An unknown name falls back to the first player logo.
+        return playerLogos[0];
     }
 
     public SVGAsset randomPlayerLogo()

@@ -172,7 +172,7 @@ public class Team {
 		}
 
 		// make sure this cannot be added if we already have the maximum number of athletes on the team
-		int maxTeamCount = EnvironmentController.intForKey("maximumTeamCount");
+		int maxTeamCount = isPlayerTeam()? EnvironmentController.intForKey("maximumTeamCount") : EnvironmentController.intForKey("maximumTeamCountForAI");
 		if(athletesOnTeamIds.Count >= maxTeamCount) {
 			MDebug.LogError($"[TEAM] Could not assign athlete with id {athleteStateID} to the team {teamName} as it is full");
 			return;
