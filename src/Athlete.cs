@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Text;
+using System.Globalization;
 using SVGImporter;
 
 /// <summary>
@@ -549,9 +550,9 @@ public class Athlete
 		{
 			sb.Clear();
 			AthleteStat stat = statMap[i];
-			// Writes "statID:baseline:value", e.g. "wit:10:25", the form the loading constructor
-			// splits on statDelimiter.
-			sb.AppendFormat(statFormat, stat.statID, stat.statBaseline.ToString(), stat.statValue.ToString());
+			// Writes "statID:baseline:value", e.g. "wit:10:25.5", the form the loading constructor
+			// splits on statDelimiter and reads in the invariant culture.
+			sb.AppendFormat(statFormat, stat.statID, stat.statBaseline.ToString(CultureInfo.InvariantCulture), stat.statValue.ToString(CultureInfo.InvariantCulture));
 			statMapStateList.pushState(sb.ToString());
 		}
 		statMapStateList.save();
@@ -716,7 +717,7 @@ public class Athlete
 		{
 			sb.Clear();
 			AthleteStat stat = statMap[i];
-			sb.AppendFormat(statFormat, stat.statID, stat.statBaseline.ToString(), stat.statValue.ToString());
+			sb.AppendFormat(statFormat, stat.statID, stat.statBaseline.ToString(CultureInfo.InvariantCulture), stat.statValue.ToString(CultureInfo.InvariantCulture));
 			result += sb + Environment.NewLine;
 		}
 

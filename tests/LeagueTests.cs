@@ -30,18 +30,32 @@ public class LeagueTests
         PlayerLoop.RunFor(1f);
     }
 
+    /// <summary>A league team cut to four athletes and the stats of a machine whose decimal separator is a comma:
+    /// both come back from a save.</summary>
     [Fact]
-    public void ALeagueTeamSavedWithFourAthletesLoadsThemAgain()
+    public void ASaveBringsBackATeamOfFourAndStatsWrittenWithADecimalComma()
     {
-        StartNewGame();
-        SaveAndLoad();
-        Team owls = LeagueManager.instance.teamsInLeague[0];
-        owls.removeAthleteFromTeam(owls.athletesOnTeamIds[4]);
-        List<int> kept = owls.athletesOnTeamIds.ToList();
-        Assert.Equal(4, kept.Count);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            StartNewGame();
+            SaveAndLoad();
+            Team owls = LeagueManager.instance.teamsInLeague[0];
+            owls.removeAthleteFromTeam(owls.athletesOnTeamIds[4]);
+            List<int> kept = owls.athletesOnTeamIds.ToList();
+            Assert.Equal(4, kept.Count);
+            // A load adds toxicity, which is derived and a new team's athletes don't roll.
+            string stats(Athlete athlete) => string.Join(" ", athlete.allStats().Where(stat => stat != "toxicity").Select(stat => stat + "=" + athlete.valueForStat(stat)));
+            Athlete ash = TeamController.instance.currentRoster()[0];
+            string saved = stats(ash);
+            Assert.Contains(",", saved);
 
-        SaveAndLoad();
-        Assert.Equal(kept, LeagueManager.instance.teamsInLeague[0].athletesOnTeamIds);
+            SaveAndLoad();
+            Assert.Equal(kept, LeagueManager.instance.teamsInLeague[0].athletesOnTeamIds);
+            Assert.Equal(saved, stats(AthleteRoster.instance.getAthleteByID(ash.stateID)));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
