@@ -47,8 +47,7 @@ public class HighscoreManager : SingletonMono<HighscoreManager>, IBootable {
             Highscore newScore = new Highscore();
             newScore.teamName = statelist.nextString();
             newScore.logoName = statelist.nextString();
-            // Dates are stored with DateTime.ToString and read back with Convert.ToDateTime, both
-            // culture-dependent, so a saved date may not parse under a different culture.
+            // Dates are stored in the round-trip form, which Convert.ToDateTime reads under any culture.
             newScore.dateCompleted = Convert.ToDateTime(statelist.nextString());
             newScore.score = statelist.nextInt(0);
             scores.Add(newScore);
@@ -62,7 +61,7 @@ public class HighscoreManager : SingletonMono<HighscoreManager>, IBootable {
         for (int i = 0; i < scores.Count; i++) {
             statelist.pushState(scores[i].teamName);
             statelist.pushState(scores[i].logoName);
-            statelist.pushState(scores[i].dateCompleted.ToString());
+            statelist.pushState(scores[i].dateCompleted.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
             statelist.pushState(scores[i].score);
         }
         statelist.save();

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -165,6 +167,33 @@ public class MainMenuTests : ErrorCollectingTests
         Assert.Equal(firstName, gameWide(1, "TeamName"));
         Assert.Equal(firstSlot, System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "GameState", "slot_1.json")));
         Assert.False(MenuController.panelIsShowing("AreYouSurePanel"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AHighscoreRecordedUnderOneCultureIsListedWithItsDateInARunUnderAnother()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            // A culture whose dates read "2026. 1. 5. 오후 8:18:28", which another culture's parse doesn't know.
+            CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+            GameHarness.StartAtHome();
+            string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string name = TeamController.instance.teamName();
+            // The game ends as a bankrupt team's does, and its continue records the score.
+            EndOfGamePanel.ShowEndOfTheGame("end_of_game_money");
+            PlayerLoop.RunFor(1f);
+            click("EndOfGameContinue");
+            DateTime recorded = HighscoreManager.instance.topTenHighscores().Single(score => score.teamName == name).dateCompleted;
+
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            GameHarness.BootGame(dataDir);
+            click("Highscores");
+            var row = GameObject.Find("MenuController/HighscorePanel/Scores").GetComponentsInChildren<HighscoreElement>().Single(element => element.teamName.text == name);
+            Assert.Equal(recorded.ToString("dd MMMM yyyy"), row.date.text);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Empty(errors);
     }
 }
