@@ -148,12 +148,19 @@ public class AthletePortraitCardDisplay : MonoBehaviour
             // Re-enabled because hideAthleteDisplay turns the shirt off.
             shirt.gameObject.SetActive(true);
             shirt.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
-            avatarAboveMask.vectorGraphics = (avatar.vectorGraphics = athlete.avatarSVG);
+            if (avatarAboveMask != null)
+            {
+                avatarAboveMask.vectorGraphics = (avatar.vectorGraphics = athlete.avatarSVG);
+            }
             shirt.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
             // Height scales with the SVG height relative to the base, stated as a sizeDelta.
             // Example: base SVG 100 high, image 200, delta 0, new SVG 150 high gives
             // 150/100*200-200+0 = 100 extra height.
-            avatar.rectTransform.sizeDelta = (avatarAboveMask.rectTransform.sizeDelta = new Vector2(avatar.rectTransform.sizeDelta.x, athlete.avatarSVG.bounds.size.y / baseAvatarSVGSize.y * baseAvatarImageSize.y - baseAvatarImageSize.y + baseAvatarImageSizeDelta.y));
+            avatar.rectTransform.sizeDelta = new Vector2(avatar.rectTransform.sizeDelta.x, athlete.avatarSVG.bounds.size.y / baseAvatarSVGSize.y * baseAvatarImageSize.y - baseAvatarImageSize.y + baseAvatarImageSizeDelta.y);
+            if (avatarAboveMask != null)
+            {
+                avatarAboveMask.rectTransform.sizeDelta = avatar.rectTransform.sizeDelta;
+            }
             shirt.rectTransform.sizeDelta = new Vector2(shirt.rectTransform.sizeDelta.x, athlete.shirtSVG.bounds.size.y / baseShirtSVGSize.y * baseShirtImageSize.y - baseShirtImageSize.y + baseShirtImageSizeDelta.y);
             if (frame != null)
             {
@@ -239,7 +246,10 @@ public class AthletePortraitCardDisplay : MonoBehaviour
     /// </summary>
     public void hideAthleteDisplay(string laneNameToDisplay)
     {
-        nameLabel.text = "---";
+        if (nameLabel != null)
+        {
+            nameLabel.text = "---";
+        }
         if (laneLabel != null)
         {
             laneLabel.text = LocalizationController.stringForKey("lane_" + laneNameToDisplay).ToUpper();
@@ -250,6 +260,9 @@ public class AthletePortraitCardDisplay : MonoBehaviour
             avatarAboveMask.material = unknownAthleteMaterial;
         }
         shirt.gameObject.SetActive(false);
-        cardBackground.vectorGraphics = SingletonMono<AthleteRoster>.instance.athleteCardBlankLaneColorGraphics;
+        if (cardBackground != null)
+        {
+            cardBackground.vectorGraphics = SingletonMono<AthleteRoster>.instance.athleteCardBlankLaneColorGraphics;
+        }
     }
 }

@@ -6,7 +6,8 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
-/// <summary>The analytics and demo modes, switched on in a copy of the shipped Resources as a build would ship them.</summary>
+/// <summary>The analytics and demo modes, switched on in a copy of the shipped Resources as a build would ship them, and views made
+/// with fewer parts in such a copy.</summary>
 public class ModesTests : ErrorCollectingTests
 {
 	public override void Dispose()
@@ -87,6 +88,20 @@ public class ModesTests : ErrorCollectingTests
 		for (int i = 0; i < 18000 && !backFrom.Contains("TeamSummaryPanel") && !backFrom.Contains("FixturesPanel"); i++) PlayerLoop.RunFrame();
 		Assert.Contains(backFrom.LastOrDefault(), new[] { "TeamSummaryPanel", "FixturesPanel" });
 		Assert.Equal("HomeBase", MenuController.instance.topPanel().panelName);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TeamCardsMadeWithoutTheirOptionalPortraitPartsShowTheSquadAndTheEmptySlots()
+	{
+		string view = Path.Combine(GameHarness.CopyShippedResources(GameHarness.NewDataDir()), "Views", "TeamSummaryPanel.view");
+		// The team summary's cards without the image above the mask, the lane background and the name label.
+		File.WriteAllText(view, File.ReadAllText(view).Replace("avatarAboveMask = @squad/card/portrait/avatar", "avatarAboveMask = none")
+			.Replace("cardBackground = @squad/card/portrait/background", "cardBackground = none").Replace("nameLabel = @squad/card/portrait/name", "nameLabel = none"));
+		GameHarness.StartAtHome();
+		GameHarness.Click("Team");
+		var lanes = GameObject.Find("MenuController/TeamSummaryPanel").GetComponentsInChildren<AthletePortraitCardDisplay>().Select(card => card.laneLabel.text);
+		Assert.Equal(new[] { "TOP", "MID", "BOTTOM", "SUPPORT", "ROAM", "ALTERNATE 1", "ALTERNATE 2" }, lanes);
 		Assert.Empty(errors);
 	}
 }
