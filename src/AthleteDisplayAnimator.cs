@@ -231,7 +231,7 @@ public class AthleteDisplayAnimator : MonoBehaviour
             {
                 athleteDisplayCardAnimator.CrossFade("AthleteCard_Expand_Wellbeing", 0.05f);
             }
-            athleteDisplayCardAnimator.SetTrigger("Expanded");
+            setAnimationExpandedParameter();
             // Refreshes the bars with animation, so the newly shown headspace stats are current.
             atheleteDisplay.updateStatBars();
             isFullyExpanded = true;
@@ -251,6 +251,7 @@ public class AthleteDisplayAnimator : MonoBehaviour
         if (athleteDisplayCardAnimator.GetBool("Expanded"))
         {
             athleteDisplayCardAnimator.CrossFade("AthleteCard_Retreat_Wellbeing", 0.05f);
+            resetAnimationExpandedParameter();
         }
         athleteDisplayCardAnimator.SetTrigger("Normal");
         isFullyExpanded = false;

@@ -6,7 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them.</summary>
+/// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them, and the home base's
+/// cards and tooltips a new game shows.</summary>
 public class MainMenuTests : ErrorCollectingTests
 {
     public override void Dispose()
@@ -194,6 +195,31 @@ public class MainMenuTests : ErrorCollectingTests
             Assert.Equal(recorded.ToString("dd MMMM yyyy"), row.date.text);
         }
         finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Empty(errors);
+    }
+
+    /// <summary>The layer-0 state of the home base card that shows the athlete.</summary>
+    static string cardState(Athlete athlete) => GameObject.Find("MenuController/HomeBase/roster").GetComponentsInChildren<AthleteDisplayAnimator>()
+        .Single(card => card.atheleteDisplay.athlete() == athlete).athleteDisplayCardAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+
+    [Fact]
+    public void AHomeBaseCardOpenedByTheHeadspaceToggleClosesWithItAndOpensAgainWhenItsAthleteIsPickedUp()
+    {
+        GameHarness.StartAtHome();
+        var athlete = TeamController.instance.currentRoster()[0];
+        click("MenuController/HomeBase/buttons/Headspace");
+        Assert.Equal("AthleteCard_Expand_Wellbeing", cardState(athlete));
+        click("MenuController/HomeBase/buttons/Headspace");
+        Assert.Equal("AthleteCard_Retreat_Wellbeing", cardState(athlete));
+
+        // The player picks the athlete's figure up in the training room, and sets it down again.
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Input.mousePosition = camera.WorldToScreenPoint(RoomController.instance.getAthleteFigure(athlete.stateID).transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Assert.Equal("AthleteCard_Expanded", cardState(athlete));
+        Input.SetMouseButton(0, false);
+        PlayerLoop.RunFrame();
         Assert.Empty(errors);
     }
 }
