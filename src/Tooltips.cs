@@ -57,9 +57,11 @@ public class Tooltips : SingletonMono<Tooltips>
         showingTipForObject = associatedObject;
 
         // A show that is already running is not restarted, so its text and colour stay as they
-        // were when it started.
+        // were when it started; a tooltip fully shown takes the new text and colour at once.
         if (currentTooltip.getCurrentFadeAlpha() < 1 && showRoutine == null) {
 			showRoutine = StartCoroutine(appear(header, desc, colour));
+        } else if (showRoutine == null) {
+            currentTooltip.configure(header, desc, colour);
         }
 	}
 

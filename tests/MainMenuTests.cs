@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them, and the home base's
-/// cards and tooltips a new game shows.</summary>
+/// cards a new game shows.</summary>
 public class MainMenuTests : ErrorCollectingTests
 {
     public override void Dispose()
