@@ -230,7 +230,7 @@ public class BasicFillImageRectangle : MonoBehaviour
         float filledWidth = width * percent;
         float unfilledWidth = width - filledWidth;
 
-        return ((width / 2f) - unfilledWidth) * -1f;
+        return (width / 2f) - unfilledWidth;
     }
     
     public void show(bool doShow)
