@@ -465,8 +465,8 @@ public class AthleteDetail : MonoBehaviour
             MDebug.LogError("[AthleteDetail] Champion is null for " + myAthlete.conjurerName);
         }
 
-        // The null champion is only logged; getName then still runs on it.
-        champion.text = myAthlete.champion.getName().ToUpper();
+        // A null champion is only logged, and leaves the label empty.
+        champion.text = myAthlete.champion?.getName().ToUpper();
         professionalism.text = statText("professionalism", stats);
         grit.text = statText("grit", stats);
         friendliness.text = statText("friendliness", stats);
