@@ -99,7 +99,7 @@ public class GameSaveController : SingletonMono<GameSaveController>, IBootable {
 			{
                              
 				// Deferred one frame after the slot loads. isCreatingANewGame stays true from the
-				// wipe until the new save is written.
+				// wipe until the new save is written, or a demo's is skipped.
 				AnimationHelper.playOnNextFrame (this, ()=> {
 					isCreatingANewGame = true;
 					GameStateController.instance.deleteAll();
@@ -112,6 +112,7 @@ public class GameSaveController : SingletonMono<GameSaveController>, IBootable {
 					// Demo builds never mark the slot as used, so it stays free for
 					// findFreeSaveSlot.
 					if(DemoController.instance.isDemoVersion) {
+						isCreatingANewGame = false;
 						return;
 					}
 
