@@ -26,6 +26,7 @@ public class GameSaveSlot : MonoBehaviour
 		// A completed game cannot be loaded from the load list, but on the overwrite panel it
 		// stays selectable so it can be replaced.
 		if(hasBeenCompleted && !overrideSavePanel) {
+			teamName.gameObject.SetActive(true);
 			selectButton.gameObject.SetActive(false);
 			completedTextObject.SetActive(true);
 		} else {
