@@ -241,11 +241,10 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
 
         currentScores.Add(newScore);
 
-        // This save runs as a coroutine, so it may write before loggedInAnalytics becomes true
-        // below.
-        saveState();
         EsportsAnalyticsController.instance.logLASEvent(modifier.label, modifier.score, modifier.grouping, newScore.currentWeek, newScore.gameHoursPassed, newScore.eventType);
         newScore.loggedInAnalytics = true;
+        // Saved once the score is marked as logged, as the save may run at once.
+        saveState();
 
     }
 
