@@ -68,7 +68,7 @@ public class TeamSummaryPanel : PanelBuilder
     /// gives "-2", 0.2 gives "0".
     /// </summary>
     public static string posNegStatString(float value) {
-        return (value > 0 ? "+" : string.Empty) + Mathf.RoundToInt(value);
+        return (Mathf.RoundToInt(value) > 0 ? "+" : string.Empty) + Mathf.RoundToInt(value);
     }
 
     private static float averageStat(string statID, List<MappedList<AthleteStat>> allStats) {
