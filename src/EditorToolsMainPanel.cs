@@ -283,6 +283,8 @@ public class EditorToolsMainPanel : MonoBehaviour
 
         PlayerPrefs.SetString("editModeCacheDirectory", fixedPath);
         rootDirectory = PlayerPrefs.GetString("editModeCacheDirectory");
+        directoryList.Clear();
+        saveCurrentPath();
         loadFileList(); 
     }
 
