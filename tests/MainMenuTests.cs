@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them.</summary>
+/// <summary>The main menu, a new game and the save slots, driven through the panels as a player drives them, and the home base's
+/// cards a new game shows.</summary>
 public class MainMenuTests : ErrorCollectingTests
 {
     public override void Dispose()
@@ -165,6 +168,58 @@ public class MainMenuTests : ErrorCollectingTests
         Assert.Equal(firstName, gameWide(1, "TeamName"));
         Assert.Equal(firstSlot, System.IO.File.ReadAllText(System.IO.Path.Combine(dataDir, "GameState", "slot_1.json")));
         Assert.False(MenuController.panelIsShowing("AreYouSurePanel"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AHighscoreRecordedUnderOneCultureIsListedWithItsDateInARunUnderAnother()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            // A culture whose dates read "2026. 1. 5. 오후 8:18:28", which another culture's parse doesn't know.
+            CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+            GameHarness.StartAtHome();
+            string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            string name = TeamController.instance.teamName();
+            // The game ends as a bankrupt team's does, and its continue records the score.
+            EndOfGamePanel.ShowEndOfTheGame("end_of_game_money");
+            PlayerLoop.RunFor(1f);
+            click("EndOfGameContinue");
+            DateTime recorded = HighscoreManager.instance.topTenHighscores().Single(score => score.teamName == name).dateCompleted;
+
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            GameHarness.BootGame(dataDir);
+            click("Highscores");
+            var row = GameObject.Find("MenuController/HighscorePanel/Scores").GetComponentsInChildren<HighscoreElement>().Single(element => element.teamName.text == name);
+            Assert.Equal(recorded.ToString("dd MMMM yyyy"), row.date.text);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Empty(errors);
+    }
+
+    /// <summary>The layer-0 state of the home base card that shows the athlete.</summary>
+    static string cardState(Athlete athlete) => GameObject.Find("MenuController/HomeBase/roster").GetComponentsInChildren<AthleteDisplayAnimator>()
+        .Single(card => card.atheleteDisplay.athlete() == athlete).athleteDisplayCardAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+
+    [Fact]
+    public void AHomeBaseCardOpenedByTheHeadspaceToggleClosesWithItAndOpensAgainWhenItsAthleteIsPickedUp()
+    {
+        GameHarness.StartAtHome();
+        var athlete = TeamController.instance.currentRoster()[0];
+        click("MenuController/HomeBase/buttons/Headspace");
+        Assert.Equal("AthleteCard_Expand_Wellbeing", cardState(athlete));
+        click("MenuController/HomeBase/buttons/Headspace");
+        Assert.Equal("AthleteCard_Retreat_Wellbeing", cardState(athlete));
+
+        // The player picks the athlete's figure up in the training room, and sets it down again.
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Input.mousePosition = camera.WorldToScreenPoint(RoomController.instance.getAthleteFigure(athlete.stateID).transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Assert.Equal("AthleteCard_Expanded", cardState(athlete));
+        Input.SetMouseButton(0, false);
+        PlayerLoop.RunFrame();
         Assert.Empty(errors);
     }
 }
