@@ -428,10 +428,10 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
 
             for (var i = 0; i < athletePoints.Count; i++)
             {
-                // Both bounds are exclusive, so a roll exactly equal to the top of an athlete's
-                // band falls through to the next athlete, and a roll at or above the last band's
-                // top finds no athlete and produces no event.
-                if (rolledScore > range && rolledScore < range + athletePoints[i].totalPoints())
+                // The band runs from above its start up to and including its top, so it holds
+                // as many rolls as the athlete has points; a roll above the last band's top finds
+                // no athlete and produces no event.
+                if (rolledScore > range && rolledScore <= range + athletePoints[i].totalPoints())
                 {
                     // Rescales the roll into the athlete's own 0..total range so it can be matched
                     // against that athlete's attitude ranges. Example: range 15, athlete total 20,
@@ -1017,11 +1017,11 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
         var athleteThatLikesInstig = -100f;
         for (var i = 0; i < athletesToPickFrom.Count; i++)
         {
-            // Starts from -100, so a relationship of -100 or lower is never picked by the first
-            // test. A value equal to the current best replaces it half the time, which also means
-            // the first candidate can replace itself.
+            // The first candidate is always picked, even at -100 or lower. A value equal to the
+            // current best replaces it half the time, which also means the first candidate can
+            // replace itself.
             var currentAthleteLikesAthlete = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
-            if (currentAthleteLikesAthlete > athleteThatLikesInstig)
+            if (theAthletePicked == null || currentAthleteLikesAthlete > athleteThatLikesInstig)
             {
                 athleteThatLikesInstig = currentAthleteLikesAthlete;
                 theAthletePicked = athletesToPickFrom[i];
@@ -1044,13 +1044,13 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
     private Athlete findMostDislikedAthlete(List<Athlete> athletesToPickFrom, Athlete instigator)
     {
         Athlete theAthletePicked = null;
-        // Mirror of the helper above: starts from 100 and prefers lower relationships, with the
-        // same coin flip on ties.
+        // Mirror of the helper above: picks the first candidate even at 100 or higher and prefers
+        // lower relationships, with the same coin flip on ties.
         var athleteThatLikesInstig = 100f;
         for (var i = 0; i < athletesToPickFrom.Count; i++)
         {
             var currentAthleteLikesAthlete = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
-            if (currentAthleteLikesAthlete < athleteThatLikesInstig)
+            if (theAthletePicked == null || currentAthleteLikesAthlete < athleteThatLikesInstig)
             {
                 athleteThatLikesInstig = currentAthleteLikesAthlete;
                 theAthletePicked = athletesToPickFrom[i];

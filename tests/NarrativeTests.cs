@@ -40,4 +40,52 @@ public class NarrativeTests : ErrorCollectingTests
         Assert.Equal("second_middle", shown.sectionKey);
         Assert.Equal("Reached the end.", shown.contentAsString().Trim());
     }
+
+    [Fact]
+    public void ARollOnTheTopOfAnAthletesBandRunsThatAthletesEvent()
+    {
+        GameHarness.StartAtHome();
+        TimeController.instance.gamePaused = true;
+        // Each athlete's helpful band is one point wide (wellbeing 1, no positive attitude), so a roll that lands on an athlete lands on its band's top.
+        foreach (Athlete athlete in TeamController.instance.currentRoster()) athlete.setStat("wellbeing", 1);
+
+        for (int roll = 0; roll < 10 && !MenuController.panelIsShowing("teamChatPanel"); roll++)
+        {
+            NarrativeEventManager.instance.setupEventRoll();
+            NarrativeEventManager.instance.rollHelpfulEvent(true);
+            PlayerLoop.RunFor(1f);
+        }
+        Assert.True(MenuController.panelIsShowing("teamChatPanel"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AnEventWithSeveralRecipientsFindsOneWhenTheInstigatorsRelationsAreAllAtTheEnd()
+    {
+        GameHarness.StartAtHome();
+        TimeController.instance.gamePaused = true;
+        var manager = NarrativeEventManager.instance;
+        var roster = TeamController.instance.currentRoster();
+        // The first athlete alone has points, so it is the instigator of every roll; every other athlete can receive.
+        foreach (Athlete athlete in roster) { athlete.setStat("wellbeing", 0); athlete.setStat("distress", 0); }
+        roster[0].setStat("wellbeing", 5);
+        roster[0].setStat("distress", 5);
+        manager.events.First(e => e.narrativeId == "locker_room_blowup").requiresRecipient = true;
+        UnityEngine.Random.InitState(40);
+
+        // A helpful event goes to the athlete liked most, a harmful one to the athlete liked least: with every relation
+        // at -100 or at 100, each recipient is a tie.
+        foreach (float relation in new[] { -100f, 100f })
+        {
+            var stats = roster[0].getStats();
+            for (int i = 0; i < stats.Count; i++) if (stats[i].statID.StartsWith("athlete_")) stats[i].statValue = relation;
+            for (int roll = 0; roll < 60; roll++)
+            {
+                manager.clearNarrativesThisWeek();
+                manager.setupEventRoll();
+                if (relation < 0) manager.rollHelpfulEvent(true); else manager.rollHarmfulEvent(true);
+            }
+        }
+        Assert.Empty(errors);
+    }
 }
