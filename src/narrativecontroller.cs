@@ -177,11 +177,15 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
         if (nextNarrative.isTerminal())
         {
             MDebug.LogSeaFoam("TERMINAL SECTION ! " + nextNarrative.sectionID);
-            // A terminal entry point leaves the UI in place; a terminal section reached deeper in
-            // the chain closes the current panel.
+            // A terminal entry point leaves the UI in place and completes at once; a terminal
+            // section reached deeper in the chain closes the current panel, whose close completes.
             if (nextNarrative.entryPoint == false)
             {
                 MenuController.popUI();
+            }
+            else
+            {
+                wrapCompletion();
             }
             return;
         }

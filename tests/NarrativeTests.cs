@@ -88,4 +88,19 @@ public class NarrativeTests : ErrorCollectingTests
         }
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void ANarrativeWhoseEntryHasNothingToShowCompletesAtOnceAndLeavesTheClockRunning()
+    {
+        GameHarness.StartAtHome();
+        NarrativeController.instance.parseFlatNarrativeFile("file: quiet\n:: notice\nentry: true\nstyle: narrative\nThe house is quiet today.\n");
+        bool completed = false;
+
+        NarrativeController.showNarrative("notice", "quiet", () => completed = true);
+        PlayerLoop.RunFor(1f);
+        Assert.True(completed);
+        Assert.False(TimeController.instance.gamePaused);
+        Assert.Equal("HomeBase", MenuController.instance.topPanel().panelName);
+        Assert.Empty(errors);
+    }
 }
