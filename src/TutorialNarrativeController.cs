@@ -56,21 +56,18 @@ public class TutorialNarrativeController : SingletonMono<TutorialNarrativeContro
     }
 
     /// <summary>
-    /// Stops every pending wait, but the keys stay in pendingNarratives, so those same narratives
-    /// are ignored until something removes them.
+    /// Stops every pending wait and drops its key, so those same narratives can be asked for again.
     /// </summary>
     public void killTutorialEvents()
     {
         StopAllCoroutines();
+        pendingNarratives.Clear();
     }
 
 
     IEnumerator waitTillNarrativeTime(float timeToWait, string fileId, string sectionId, Action completion, bool canShowOnTopOfPanel)
     {
         yield return new WaitForSeconds(timeToWait);
-        // The key is removed before showing, so the same narrative can be queued again while this
-        // one is still waiting for a free panel.
-        pendingNarratives.Remove(fileId + sectionId);
 
         // Some narratives shouldn't wait till the end of the current panel to show (ie the Bank notification or Package summary animation), so check if the narrative can show over the current Panel
         if (canShowOnTopOfPanel == true)
@@ -151,6 +148,9 @@ public class TutorialNarrativeController : SingletonMono<TutorialNarrativeContro
                 }
             }
         }
+        // The key is removed once the narrative is shown, so the same narrative is not queued again
+        // while this one still waits for a free panel.
+        pendingNarratives.Remove(fileId + sectionId);
     }
 
 }

@@ -103,4 +103,19 @@ public class NarrativeTests : ErrorCollectingTests
         Assert.Equal("HomeBase", MenuController.instance.topPanel().panelName);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void ATutorialStoppedWhileItWaitsShowsWhenItIsAskedForAgain()
+    {
+        GameHarness.StartAtHome();
+        var tutorials = TutorialNarrativeController.instance;
+        tutorials.kickOffNarrativeInTime(5f, "tute_intro_other_screens", "intro_other_screens_upgrades");
+        // What quitting to the menu does.
+        tutorials.killTutorialEvents();
+
+        tutorials.kickOffNarrativeInTime(0.1f, "tute_intro_other_screens", "intro_other_screens_upgrades");
+        PlayerLoop.RunFor(1f);
+        Assert.True(MenuController.panelIsShowing("narrativePanel"));
+        Assert.Empty(errors);
+    }
 }
