@@ -54,15 +54,14 @@ public class NarrativePanel : MonoBehaviour
 
     public void updatePanelContents ()
     {
-        // The content height is taken before the new narrative text is set, so it reflects the
-        // previous layout.
-        float preferredHeight = totalHeightOffset + contentHolder.GetComponent<LayoutElement>().preferredHeight;
         hasValidOptions = false;
         if (section == null)
         {
             return;
         }
         contentHolder.setNarrative(section);
+        // The content height is taken once the new narrative text is set.
+        float preferredHeight = totalHeightOffset + contentHolder.GetComponent<LayoutElement>().preferredHeight;
 
         for (int i = 0; i < options.Length; i++)
         {
