@@ -87,7 +87,7 @@ public class NarrativeShoutcastPanel : MonoBehaviour
 		var section = NarrativeController.processNarrativeWithPlayers(narrativeID, fileID, player1, player2);
 
 		var panel = GameObject.FindObjectOfType<NarrativeShoutcastPanel>();
-		if (panel == null)
+		if (panel == null || section == null)
 		{
 			MDebug.LogRed("something bad has happened");
 			return;
@@ -96,7 +96,7 @@ public class NarrativeShoutcastPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the color shout, this rejects a null section before using it.
+    /// Like the color shout, this rejects a null section before using it.
     /// </summary>
     public static void shoutcastEvent(string narrativeID, string fileID, Athlete player1, Athlete player2)
     {
