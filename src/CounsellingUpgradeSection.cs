@@ -56,9 +56,9 @@ public class CounsellingUpgradeSection : UpgradeSection
 			List<UpgradeStatEffectMeta> statIncreases = currentMeta.statIncreases;
 			List<UpgradeStatEffectMeta> statDecreases = currentMeta.statDecreases;
 
-			// Each pass runs one training tick. If no increase matches worstStat, or it is never
-			// applied, this loop does not end.
-			while (athlete.valueForStat(worstStat) < 100f)
+			// Each pass runs one training tick. An athlete too tired to train, or whose worstStat no
+			// increase raises, is passed over so the later seated athletes are still reached.
+			while (athlete.valueForStat(worstStat) < 100f && statIncreases.Exists(increase => increase.statAffected == worstStat) && !tooTiredToTrain(athlete))
 			{
 				float randomShowGainValue = EnvironmentController.floatForKey("randomShowGainValue");
                 float startingTimeDelayPercentage = Random.Range(0, randomShowGainValue);

@@ -11,6 +11,19 @@ public class HomeTests : ErrorCollectingTests
 {
     static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
+    /// <summary>A player's drag of the athlete's figure in the room onto the section.</summary>
+    static void drag(Athlete athlete, UpgradeSection section)
+    {
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Input.mousePosition = camera.WorldToScreenPoint(RoomController.instance.getAthleteFigure(athlete.stateID).transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Input.mousePosition = camera.WorldToScreenPoint(section.transform.position);
+        PlayerLoop.RunFrame();
+        Input.SetMouseButton(0, false);
+        PlayerLoop.RunFrame();
+    }
+
     [Fact]
     public void TheClockTicksHourByHourStopsWhilePausedAndADayMovesTheTimeBar()
     {
@@ -57,19 +70,11 @@ public class HomeTests : ErrorCollectingTests
         GameHarness.StartAtHome();
         UnityEngine.Random.InitState(7);
         var athlete = TeamController.instance.currentRoster()[0];
-        var figure = RoomController.instance.getAthleteFigure(athlete.stateID);
         var couch = GameObject.Find("RoomController/sofa").GetComponent<UpgradeSection>();
         var gym = GameObject.Find("RoomController/gym").GetComponent<UpgradeSection>();
-        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
         Assert.True(couch.isAthleteInThisSection(athlete.stateID));
 
-        Input.mousePosition = camera.WorldToScreenPoint(figure.transform.position);
-        Input.SetMouseButton(0, true);
-        PlayerLoop.RunFrame();
-        Input.mousePosition = camera.WorldToScreenPoint(gym.transform.position);
-        PlayerLoop.RunFrame();
-        Input.SetMouseButton(0, false);
-        PlayerLoop.RunFrame();
+        drag(athlete, gym);
 
         Assert.True(gym.isAthleteInThisSection(athlete.stateID));
         Assert.False(couch.isAthleteInThisSection(athlete.stateID));
@@ -78,6 +83,25 @@ public class HomeTests : ErrorCollectingTests
         PlayerLoop.RunFor(20f);
         Assert.True(trained() > trainedBefore, "no training gain");
         Assert.True(athlete.valueForStat("rest") < restBefore, "no rest spent");
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheCounsellingRoomPassesOverAnAthleteTooTiredToTrainAndRaisesTheNextOne()
+    {
+        GameHarness.StartAtHome();
+        UnityEngine.Random.InitState(7);
+        var roster = TeamController.instance.currentRoster();
+        var counselling = GameObject.Find("RoomController/counselling").GetComponent<UpgradeSection>();
+        roster[0].incrementStat("rest", -200);
+        drag(roster[0], counselling);
+        drag(roster[1], counselling);
+        Assert.True(counselling.isAthleteInThisSection(roster[1].stateID));
+
+        float counselled() => StatManager.getStatIdsForGrouping("attitudes").Concat(StatManager.getStatIdsForGrouping("traits")).Sum(roster[1].valueForStat);
+        float before = counselled();
+        PlayerLoop.RunFor(20f);
+        Assert.True(counselled() > before, "the second seat was never counselled");
         Assert.Empty(errors);
     }
 
