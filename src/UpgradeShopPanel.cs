@@ -41,6 +41,7 @@ public class UpgradeShopPanel : MonoBehaviour{
         upgradeButtons[i].gameObject.SetActive(true);
       }
       noUpgradesAvaliableObject.SetActive(false); 
+      updateButtons();
     }else{
       for(int i = 0; i < upgradeButtons.Count; i++){
         upgradeButtons[i].gameObject.SetActive(true);  
@@ -75,10 +76,10 @@ public class UpgradeShopPanel : MonoBehaviour{
       return;
     }
     slotIndex += 1;
-    // The upper bound is count minus display count; e.g. 5 upgrades and 3 buttons cap slotIndex at
-    // 2, so the last button shows index 4.
+    // The upper bound is count minus display count, never below 0; e.g. 5 upgrades and 3 buttons
+    // cap slotIndex at 2, so the last button shows index 4.
     if(slotIndex >= availableUpgrades.Count - numberOfUpgradesToDisplay){
-      slotIndex = availableUpgrades.Count - numberOfUpgradesToDisplay;
+      slotIndex = Mathf.Max(0, availableUpgrades.Count - numberOfUpgradesToDisplay);
     }
     updateButtons();
   }

@@ -9,6 +9,12 @@ using Xunit;
 /// athlete's page and the tooltips.</summary>
 public class HomeTests : ErrorCollectingTests
 {
+    public override void Dispose()
+    {
+        base.Dispose();
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+    }
+
     static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
     /// <summary>A player's drag of the athlete's figure in the room onto the section.</summary>
@@ -102,6 +108,21 @@ public class HomeTests : ErrorCollectingTests
         float before = counselled();
         PlayerLoop.RunFor(20f);
         Assert.True(counselled() > before, "the second seat was never counselled");
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void WithFewerUpgradeTypesThanRowsTheShopShowsEachTypeOnceAndNextKeepsThem()
+    {
+        System.IO.File.AppendAllText(System.IO.Path.Combine(GameHarness.CopyShippedResources(GameHarness.NewDataDir()), "settings.txt"), "\nupgradeTypes = gym,counselling\n");
+        GameHarness.StartAtHome();
+        GameHarness.Click("Facilities");
+        GameHarness.Click("NarrativeOption1");
+        string[] rows() => GameObject.Find("MenuController/UpgradeShopPanel/Rows").GetComponentsInChildren<FacilityShopButton>().Select(row => row.descriptionText.text).ToArray();
+        Assert.Equal(new[] { "Gym, level 2", "Counselling room, level 2" }, rows());
+
+        GameHarness.Click("MenuController/UpgradeShopPanel/Next");
+        Assert.Equal(new[] { "Gym, level 2", "Counselling room, level 2" }, rows());
         Assert.Empty(errors);
     }
 
