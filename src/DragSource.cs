@@ -57,6 +57,12 @@ public class DragSource : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 			}
 		}
 
+		// Off every destination, nothing stays selected.
+		if (!results.Exists(result => result.gameObject.GetComponent<DragDestination>() != null))
+		{
+			changeDestination(null);
+		}
+
 	    Vector2 touchPos;
 	    // Converts the screen point into the parent's local space so the icon follows the pointer
 	    // under the UI camera.
@@ -110,6 +116,8 @@ public class DragSource : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 			destination.dragDidEnd(myDraggable);
 			myDraggable.dragDidComplete();
 		}
+		// The next drag chooses its own destination.
+		destination = null;
     }
 
 	/// <summary>

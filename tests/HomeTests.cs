@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -123,6 +124,52 @@ public class HomeTests : ErrorCollectingTests
 
         GameHarness.Click("MenuController/UpgradeShopPanel/Next");
         Assert.Equal(new[] { "Gym, level 2", "Counselling room, level 2" }, rows());
+        Assert.Empty(errors);
+    }
+
+    class Piece : MonoBehaviour, IDraggable
+    {
+        public int cancels;
+        public bool canBeginDrag() => true;
+        public GameObject dragWillBegin() => new GameObject("icon");
+        public void dragDidComplete() { }
+        public void dragDidCancel() => cancels++;
+    }
+
+    class DropSite : MonoBehaviour, IDropDestination
+    {
+        public bool accepts = true;
+        public int drops;
+        public bool canAccept(IDraggable piece) => accepts;
+        public void completeDrag(IDraggable piece) => drops++;
+    }
+
+    [Fact]
+    public void ADragDropsOnlyOnADestinationUnderThePointerThatAcceptsItNow()
+    {
+        GameHarness.BootGame();
+        var zone = new GameObject("zone");
+        zone.AddComponent<Image>();
+        var site = zone.AddComponent<DropSite>();
+        zone.AddComponent<DragDestination>();
+        zone.transform.position = new Vector3(500, 500, 0);
+        var piece = new GameObject("piece").AddComponent<Piece>();
+        var source = piece.gameObject.AddComponent<DragSource>();
+        void drag(params Vector2[] path)
+        {
+            source.OnBeginDrag(new PointerEventData { position = path[0] });
+            foreach (var point in path) source.OnDrag(new PointerEventData { position = point });
+            source.OnEndDrag(new PointerEventData { position = path[path.Length - 1] });
+        }
+
+        // Over the zone, then released off it.
+        drag(new Vector2(500, 500), new Vector2(900, 900));
+        Assert.Equal((0, 1), (site.drops, piece.cancels));
+        // Dropped on the zone; then the zone refuses the piece, and the next drag over it goes back.
+        drag(new Vector2(500, 500));
+        site.accepts = false;
+        drag(new Vector2(500, 500));
+        Assert.Equal((1, 2), (site.drops, piece.cancels));
         Assert.Empty(errors);
     }
 
