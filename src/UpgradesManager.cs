@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class UpgradeStatEffectMeta
@@ -58,7 +59,7 @@ public class UpgradeSlotMeta
 
             UpgradeStatEffectMeta effectMeta = new UpgradeStatEffectMeta();
             effectMeta.statAffected = metaData[0];
-            effectMeta.rateAffected = float.Parse(metaData[1]);
+            effectMeta.rateAffected = float.Parse(metaData[1], CultureInfo.InvariantCulture);
 
             statIncreases.Add(effectMeta);
         }  
@@ -84,7 +85,7 @@ public class UpgradeSlotMeta
 
             UpgradeStatEffectMeta effectMeta = new UpgradeStatEffectMeta();
             effectMeta.statAffected = metaData[0];
-            effectMeta.rateAffected = float.Parse(metaData[1]);
+            effectMeta.rateAffected = float.Parse(metaData[1], CultureInfo.InvariantCulture);
 
             statDecreases.Add(effectMeta);
         }

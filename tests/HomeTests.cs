@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,10 +11,13 @@ using Xunit;
 /// athlete's page and the tooltips.</summary>
 public class HomeTests : ErrorCollectingTests
 {
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
     public override void Dispose()
     {
         base.Dispose();
         Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+        CultureInfo.CurrentCulture = culture;
     }
 
     static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
@@ -74,9 +78,12 @@ public class HomeTests : ErrorCollectingTests
     [Fact]
     public void ADragFromTheCouchSeatsAnAthleteInTheGymWhereTheTicksTrainThem()
     {
+        // On a machine that writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         GameHarness.StartAtHome();
         UnityEngine.Random.InitState(7);
         var athlete = TeamController.instance.currentRoster()[0];
+        athlete.incrementStat("lane skill", -100);
         var couch = GameObject.Find("RoomController/sofa").GetComponent<UpgradeSection>();
         var gym = GameObject.Find("RoomController/gym").GetComponent<UpgradeSection>();
         Assert.True(couch.isAthleteInThisSection(athlete.stateID));
@@ -90,6 +97,8 @@ public class HomeTests : ErrorCollectingTests
         PlayerLoop.RunFor(20f);
         Assert.True(trained() > trainedBefore, "no training gain");
         Assert.True(athlete.valueForStat("rest") < restBefore, "no rest spent");
+        // The gym's lane skill rate is 0.5 a tick.
+        Assert.True(athlete.valueForStat("lane skill") <= 0.5f * (20f / FacilityController.instance.secondsPerTrainingTick + 1), "lane skill " + athlete.valueForStat("lane skill"));
         Assert.Empty(errors);
     }
 
