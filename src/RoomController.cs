@@ -309,7 +309,9 @@ public class RoomController : SingletonMono<RoomController> {
                     upgradeSectionSelected.highlightNextAvailableSlot(athletePickedUp.currentAthlete);
                 } else {
                     upgradeSelectionHighlighted = false;
-                    upgradeSectionSelected.turnOffHighlights();
+                    for (int i = 0; i < upgradeSections.Count; i++) {
+                        upgradeSections[i].turnOffHighlights();
+                    }
                     upgradeSectionSelected = null;
                 }
             }

@@ -54,6 +54,9 @@ public class RoomTransition : SingletonMono<RoomTransition> {
 
     void SwitchToTrainingInstant()
     {
+        // A blend still running would go on moving the camera from the snapped pose.
+        StopAllCoroutines();
+        isTransitioning = false;
         runCameraTransition(0.0f, trainingCameraPos, trainingCameraPos, trainingCameraSize, trainingCameraSize);
     }
 

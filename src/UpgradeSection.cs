@@ -155,7 +155,7 @@ public class UpgradeSection : MonoBehaviour
         {
             MDebug.LogError("We have no spare slots to assign to, we really should not get this far!", null);
             athlete.gameObject.SetActive(false);
-            GameObject.Destroy(athlete);
+            GameObject.Destroy(athlete.gameObject);
             return;
         }
 
