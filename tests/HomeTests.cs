@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,7 +11,29 @@ using Xunit;
 /// athlete's page and the tooltips.</summary>
 public class HomeTests : ErrorCollectingTests
 {
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null);
+        CultureInfo.CurrentCulture = culture;
+    }
+
     static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
+    /// <summary>A player's drag of the athlete's figure in the room onto the section.</summary>
+    static void drag(Athlete athlete, UpgradeSection section)
+    {
+        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
+        Input.mousePosition = camera.WorldToScreenPoint(RoomController.instance.getAthleteFigure(athlete.stateID).transform.position);
+        Input.SetMouseButton(0, true);
+        PlayerLoop.RunFrame();
+        Input.mousePosition = camera.WorldToScreenPoint(section.transform.position);
+        PlayerLoop.RunFrame();
+        Input.SetMouseButton(0, false);
+        PlayerLoop.RunFrame();
+    }
 
     [Fact]
     public void TheClockTicksHourByHourStopsWhilePausedAndADayMovesTheTimeBar()
@@ -54,22 +78,17 @@ public class HomeTests : ErrorCollectingTests
     [Fact]
     public void ADragFromTheCouchSeatsAnAthleteInTheGymWhereTheTicksTrainThem()
     {
+        // On a machine that writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         GameHarness.StartAtHome();
         UnityEngine.Random.InitState(7);
         var athlete = TeamController.instance.currentRoster()[0];
-        var figure = RoomController.instance.getAthleteFigure(athlete.stateID);
+        athlete.incrementStat("lane skill", -100);
         var couch = GameObject.Find("RoomController/sofa").GetComponent<UpgradeSection>();
         var gym = GameObject.Find("RoomController/gym").GetComponent<UpgradeSection>();
-        var camera = GameObject.FindGameObjectWithTag("RoomCamera").GetComponent<Camera>();
         Assert.True(couch.isAthleteInThisSection(athlete.stateID));
 
-        Input.mousePosition = camera.WorldToScreenPoint(figure.transform.position);
-        Input.SetMouseButton(0, true);
-        PlayerLoop.RunFrame();
-        Input.mousePosition = camera.WorldToScreenPoint(gym.transform.position);
-        PlayerLoop.RunFrame();
-        Input.SetMouseButton(0, false);
-        PlayerLoop.RunFrame();
+        drag(athlete, gym);
 
         Assert.True(gym.isAthleteInThisSection(athlete.stateID));
         Assert.False(couch.isAthleteInThisSection(athlete.stateID));
@@ -78,6 +97,88 @@ public class HomeTests : ErrorCollectingTests
         PlayerLoop.RunFor(20f);
         Assert.True(trained() > trainedBefore, "no training gain");
         Assert.True(athlete.valueForStat("rest") < restBefore, "no rest spent");
+        // The gym's lane skill rate is 0.5 a tick.
+        Assert.True(athlete.valueForStat("lane skill") <= 0.5f * (20f / FacilityController.instance.secondsPerTrainingTick + 1), "lane skill " + athlete.valueForStat("lane skill"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheCounsellingRoomPassesOverAnAthleteTooTiredToTrainAndRaisesTheNextOne()
+    {
+        GameHarness.StartAtHome();
+        UnityEngine.Random.InitState(7);
+        var roster = TeamController.instance.currentRoster();
+        var counselling = GameObject.Find("RoomController/counselling").GetComponent<UpgradeSection>();
+        roster[0].incrementStat("rest", -200);
+        drag(roster[0], counselling);
+        drag(roster[1], counselling);
+        Assert.True(counselling.isAthleteInThisSection(roster[1].stateID));
+
+        float counselled() => StatManager.getStatIdsForGrouping("attitudes").Concat(StatManager.getStatIdsForGrouping("traits")).Sum(roster[1].valueForStat);
+        float before = counselled();
+        PlayerLoop.RunFor(20f);
+        Assert.True(counselled() > before, "the second seat was never counselled");
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void WithFewerUpgradeTypesThanRowsTheShopShowsEachTypeOnceAndNextKeepsThem()
+    {
+        System.IO.File.AppendAllText(System.IO.Path.Combine(GameHarness.CopyShippedResources(GameHarness.NewDataDir()), "settings.txt"), "\nupgradeTypes = gym,counselling\n");
+        GameHarness.StartAtHome();
+        GameHarness.Click("Facilities");
+        GameHarness.Click("NarrativeOption1");
+        string[] rows() => GameObject.Find("MenuController/UpgradeShopPanel/Rows").GetComponentsInChildren<FacilityShopButton>().Select(row => row.descriptionText.text).ToArray();
+        Assert.Equal(new[] { "Gym, level 2", "Counselling room, level 2" }, rows());
+
+        GameHarness.Click("MenuController/UpgradeShopPanel/Next");
+        Assert.Equal(new[] { "Gym, level 2", "Counselling room, level 2" }, rows());
+        Assert.Empty(errors);
+    }
+
+    class Piece : MonoBehaviour, IDraggable
+    {
+        public int cancels;
+        public bool canBeginDrag() => true;
+        public GameObject dragWillBegin() => new GameObject("icon");
+        public void dragDidComplete() { }
+        public void dragDidCancel() => cancels++;
+    }
+
+    class DropSite : MonoBehaviour, IDropDestination
+    {
+        public bool accepts = true;
+        public int drops;
+        public bool canAccept(IDraggable piece) => accepts;
+        public void completeDrag(IDraggable piece) => drops++;
+    }
+
+    [Fact]
+    public void ADragDropsOnlyOnADestinationUnderThePointerThatAcceptsItNow()
+    {
+        GameHarness.BootGame();
+        var zone = new GameObject("zone");
+        zone.AddComponent<Image>();
+        var site = zone.AddComponent<DropSite>();
+        zone.AddComponent<DragDestination>();
+        zone.transform.position = new Vector3(500, 500, 0);
+        var piece = new GameObject("piece").AddComponent<Piece>();
+        var source = piece.gameObject.AddComponent<DragSource>();
+        void drag(params Vector2[] path)
+        {
+            source.OnBeginDrag(new PointerEventData { position = path[0] });
+            foreach (var point in path) source.OnDrag(new PointerEventData { position = point });
+            source.OnEndDrag(new PointerEventData { position = path[path.Length - 1] });
+        }
+
+        // Over the zone, then released off it.
+        drag(new Vector2(500, 500), new Vector2(900, 900));
+        Assert.Equal((0, 1), (site.drops, piece.cancels));
+        // Dropped on the zone; then the zone refuses the piece, and the next drag over it goes back.
+        drag(new Vector2(500, 500));
+        site.accepts = false;
+        drag(new Vector2(500, 500));
+        Assert.Equal((1, 2), (site.drops, piece.cancels));
         Assert.Empty(errors);
     }
 
