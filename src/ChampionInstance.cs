@@ -829,9 +829,9 @@ public class ChampionInstance
 		{
 			if (this.ego > this.optimalEgo)
 			{
-				// Ego above optimal gives a chance of (ego − optimal)/3 percent to obey grouping,
+				// Ego above optimal gives a chance of (ego − optimal)/3 percent to ignore grouping,
 				// e.g. 30 over gives 10%.
-				if (UnityEngine.Random.value * 100f < (this.ego - this.optimalEgo) / 3)
+				if (UnityEngine.Random.value * 100f >= (this.ego - this.optimalEgo) / 3)
 				{
 					theoreticalTarget = (float) team.groupingPosition;
 				}

@@ -50,9 +50,11 @@ public class MatchTeam
         while (athletes.Count < 5)
         {
             Athlete athlete = null;
-            // Draws again only when a non-null athlete with a champion is already in the lineup. A
-            // null draw or a champion-less duplicate is accepted as it comes.
-            do athlete = SingletonMono<AthleteRoster>.instance.availableAthletes().PickRandom();
+            // With no athlete free, the draw is from every athlete. Draws again only when an
+            // athlete with a champion is already in the lineup. A champion-less duplicate is
+            // accepted as it comes.
+            do athlete = SingletonMono<AthleteRoster>.instance.availableAthletes().PickRandom() ??
+                         SingletonMono<AthleteRoster>.instance.getAllAthletes().PickRandom();
             while (athlete != null && (athlete.champion != null && athletes.Contains(athlete)));
             athletes.Add(athlete);
         }
@@ -426,6 +428,7 @@ public class MatchTeam
 
             // anti infinite loop stuff, let's count our attempts just in case it goes wrong
             outerLoop++;
+            innerLoop = 0;
 
             // inner loop is for stopping an infinite loop in the specific target check
             do
@@ -484,6 +487,8 @@ public class MatchTeam
             if (innerLoop >= 1000)
             {
                 MDebug.Log("inner loop hit 1000");
+                // No fitting target within the cap: the targets found so far are returned.
+                if (nextTarget == null || (modeIsUnique && selectedTargets.Contains(nextTarget))) break;
             }
 
             selectedTargets.Add(nextTarget);

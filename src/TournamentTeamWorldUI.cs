@@ -46,6 +46,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
   private Vector2 teamBannerBaseScale;
   private MatchTeam team;
   private bool initialised;
+  private Color[] toughnessBarColors;
 
   private Dictionary<ChampionInstance, Image> toughnessBarsByChamp = new Dictionary<ChampionInstance, Image>();
   private Dictionary<ChampionInstance, Color> toughnessBarColorsByChamp = new Dictionary<ChampionInstance, Color>();
@@ -82,6 +83,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
       var templateBounds = teamBannerLogo.vectorGraphics.bounds;
       teamBannerTargetArea = templateBounds.size.x * templateBounds.size.y;
       teamBannerBaseScale = teamBannerLogo.transform.localScale;
+      toughnessBarColors = toughnessBars.Select(bar => bar.color).ToArray();
     }
     this.team = team;  
     this.toughnessBarsByChamp.Clear();
@@ -103,9 +105,9 @@ public class TournamentTeamWorldUI : MonoBehaviour{
       // set up HP bars and respawn bars
       this.toughnessBarsByChamp[champion] = this.toughnessBars[i];
       this.toughnessBars[i].fillAmount = 1.0f;
-      // The colour is captured after any earlier travel tint, so it is read before
-      // setBarColourForTravel changes it below.
-      this.toughnessBarColorsByChamp[champion] = toughnessBars[i].color;
+      // The bar's own colour, captured at the first setup before any travel tint, so a later
+      // match starts from it and not from the tint the previous match left.
+      this.toughnessBarColorsByChamp[champion] = toughnessBarColors[i];
       
       // set up damage bars and respawn bars
       this.damageBarsByChamp[champion] = this.damageBars[i];
@@ -248,7 +250,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
   /// </summary>
   void setBarColourForTravel(ChampionInstance champion){
     // animate bar color
-    Color flashColor = Color.Lerp(Color.white, toughnessBarColorsByChamp[champion], 0.95f);
+    Color flashColor = Color.Lerp(Color.white, toughnessBarColorsByChamp[champion], 0.05f);
     // Halfway between dark grey and the team colour, at 0.8 alpha.
     Color travellingBarColor = Color.Lerp(darkGrey, toughnessBarColorsByChamp[champion], 0.5f);
     travellingBarColor.a = 0.8f;

@@ -190,4 +190,46 @@ public class SeasonTests
         Assert.False(slot.selectButton.gameObject.activeSelf);
         Assert.True(slot.completedTextObject.activeSelf);
     }
+
+    /// <summary>The player runs the game until the pre-match report comes up, closing each tutorial, and starts the match.</summary>
+    static TournamentMatch startTheNextMatchFromHome()
+    {
+        GameStateController.setPlayerIntForKey("daysSinceLastTournament", 2);
+        for (int second = 0; second < 120 && MenuController.instance.topPanel().panelName != "PreMatchReportPanel"; second++)
+        {
+            PlayerLoop.RunFor(1f);
+            if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+        }
+        click("StartMatch");
+        return TournamentMatch.current;
+    }
+
+    [Fact]
+    public void AtAMatchsStartTheChampionsGroupUpAndPickUniqueTargetsAndTheNextMatchsBarsStartAsTheFirstsDid()
+    {
+        GameHarness.StartAtHome();
+        TournamentMatch match = startTheNextMatchFromHome();
+        Image[] bars = TournamentTeamWorldUI.playerInstance.toughnessBars;
+        Color[] firstMatchBars = bars.Select(bar => bar.color).ToArray();
+
+        // Every champion travels from its base and the team groups up at its first tower; one just over its best ego
+        // waits there for the others.
+        ChampionInstance champion = match.playerTeam.champions[0];
+        champion.ego = champion.optimalEgo + 1;
+        for (int phase = 0; phase < 60 && champion.championState == ChampionState.travelling; phase++) champion.InterPhaseUpdate();
+        Assert.Equal(ChampionState.waiting, champion.championState);
+        Assert.Equal(match.playerTeam.groupingPosition, champion.travelPosition);
+        // A roll pushed to the end of the pool by the highlight champion's skill still picks no one twice in a unique mode.
+        int pool = match.cpuTeam.champions.Sum(target => target.targetSelectionValue);
+        List<ChampionInstance> targets = match.cpuTeam.SelectTargets(2, pool, TargetSelectMode.UniqueInactive);
+        Assert.Equal(targets.Distinct(), targets);
+
+        // The opponent's base falls; after the results the next match's bars start from the same colours.
+        match.towers[5].currentHP = 0;
+        for (int second = 0; second < 60 && !GameObject.Find("tournament_post_continue"); second++) PlayerLoop.RunFor(1f);
+        click("tournament_post_continue");
+        if (GameObject.Find("NarrativeOption1")) click("NarrativeOption1");
+        Assert.NotSame(match, startTheNextMatchFromHome());
+        Assert.Equal(firstMatchBars, bars.Select(bar => bar.color));
+    }
 }
