@@ -90,7 +90,7 @@ public struct ActualEndTime
     public bool isCurrent(bool inTeamAttackPhase = false)
     {
         // have to handle end of round because had one instance when setup phase for new round had not identified end of ending for this one yet
-        if (this.round >= TournamentMatch.current.roundNum && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll
+        if (TournamentMatch.current.roundNum >= this.round && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll
         {
             return false;
         }
@@ -107,7 +107,7 @@ public struct ActualEndTime
     public bool IsPast(bool inTeamAttackPhase = false)
     {
         // have to handle end of round because had one instance when setup phase for new round had not identified end of ending for this one yet
-        if (this.round >= TournamentMatch.current.fractionalRound && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll
+        if (TournamentMatch.current.roundNum >= this.round && this.endAfterInitiativeRoll && !TournamentMatch.current.inSetupPhase)        // current round but past inititiative roll
         {
             return true;
         }

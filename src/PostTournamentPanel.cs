@@ -170,13 +170,17 @@ public class PostTournamentPanel : PanelBuilder
         athleteNames.AddRange(cpuTeam.champions.Select(c => c.athlete.conjurerName.ToUpper()));
 
 #region Highlights
-        // Tabs are filled only up to the smaller of the tab count and the highlight count. Tabs
-        // beyond that keep their previous children.
-        for(int i = 0; i < highlightParents.Length && i < match.rankedHighlights.Count; i++)
+        // Every tab is cleared. Tabs are filled only up to the smaller of the tab count and the
+        // highlight count; tabs beyond that are left empty, with no round label.
+        for(int i = 0; i < highlightParents.Length; i++)
         {
             // Iterates backwards so child indices stay valid while destroying.
             for(int f = highlightParents[i].childCount - 1; f >= 0 ; f--)
                 Destroy(highlightParents[i].GetChild(f).gameObject);
+
+            highlightTabLabels[i].text = "";
+            if(i >= match.rankedHighlights.Count)
+                continue;
 
             var round = match.rankedHighlights.ElementAt(i).Value;
             highlightTabLabels[i].text = "ROUND " + round.round;
@@ -209,9 +213,10 @@ public class PostTournamentPanel : PanelBuilder
         // loop clones.
         destroyChildren(labelParent);
         
-        // One label for each even round from 2 up to below the total. For example, 7 rounds gives
-        // labels 2, 4 and 6.
-        for(int i = 2; i < totalPoints; i++)
+        // One label for each even round from 2 up to below the total: the template is round 2 and
+        // a clone is added for each even round after it. For example, 7 rounds gives labels 2, 4
+        // and 6.
+        for(int i = 4; i < totalPoints; i++)
         {
             if(i % 2 == 1) //evens only; odd round labels crowd
                 continue;
@@ -233,7 +238,7 @@ public class PostTournamentPanel : PanelBuilder
         Transform lineParent = roundLine.transform.parent;
         destroyChildren(lineParent);
         
-        for(int i = 2; i < totalPoints; i++)
+        for(int i = 4; i < totalPoints; i++)
         {
             if(i % 2 == 1) //evens only; odd round labels crowd
                 continue;

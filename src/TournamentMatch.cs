@@ -1246,10 +1246,10 @@ public partial class TournamentMatch
 			champion.UpdateSkillTimer(deltaTime);
 		}
 
-		// The effect pause counts down in round units, so match time stands still until it runs
+		// The effect pause counts down in seconds, so match time stands still until it runs
 		// out.
 		if(remainingEffectPauseTime > 0) {
-			remainingEffectPauseTime -= deltaTime / secondsPerRound;
+			remainingEffectPauseTime -= deltaTime;
 		}
 		else {
 			var startingRound = Mathf.CeilToInt(fractionalRound);

@@ -6,10 +6,10 @@ public class TournamentSpectator : MonoBehaviour
     private float currentYTarget;
     private bool bootStrapped = false;
 
-    void OnEnable()
+    void Awake()
     {
-        // The rest height is taken only on first enable, so a spectator disabled mid-hop keeps its
-        // true base.
+        // The rest height is taken once, when the spectator wakes (it may start disabled while
+        // idle), so a spectator disabled mid-hop keeps its true base and its first hop is kept.
         if (!bootStrapped) {
             this.baseYPosition = this.transform.localPosition.y;
             this.currentYTarget = this.baseYPosition;

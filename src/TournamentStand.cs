@@ -26,6 +26,9 @@ public class TournamentStand: MonoBehaviour
     {
         NotificationServer.instance.removeObserver(gameObject, "TowerDestroyed");
         NotificationServer.instance.removeObserver(gameObject, "TournamentSmallEvent");
+        // A cheer stopped with the stand ends here: later cheers run and the spectators settle.
+        isRunningBig = false;
+        for (int i = 0; i < children.Length; i++) children[i].updatePosition(0);
     }
 
     void runBigCheeer() {
