@@ -593,7 +593,7 @@ public partial class TournamentMatch
 				if(debug)
 					MDebug.LogCornflowerBlue("[TOURNAMENT MATCH] Unique assist champion required; selecting new champion...");
 
-				highlightChampion = team.DetermineHighlightChampion(table);
+				highlightChampion = team.DetermineHighlightChampion(table, rollCommand?.highlightChampionClass);
 			}
 
 			if(highlightChampion == null) {
