@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SVGImporter;
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Singleton roster that owns every Athlete; allAthletes and athletesById must always hold the same
@@ -412,7 +413,7 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
 
                 if (rollAction.action == "assign")
                 {
-                    athleteToRoll.addStat(orderOfStatNames[j], float.Parse(rollAction.actionValue));
+                    athleteToRoll.addStat(orderOfStatNames[j], float.Parse(rollAction.actionValue, CultureInfo.InvariantCulture));
                 }
                 else if (rollAction.action.ToLower() == "rollrange")
                 {
@@ -425,7 +426,7 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
                     }
                     else
                     {
-                        float statVal = UnityEngine.Random.Range(float.Parse(stringVals[0]), float.Parse(stringVals[1]));
+                        float statVal = UnityEngine.Random.Range(float.Parse(stringVals[0], CultureInfo.InvariantCulture), float.Parse(stringVals[1], CultureInfo.InvariantCulture));
                         athleteToRoll.addStat(orderOfStatNames[j], statVal);
                     }
                 }

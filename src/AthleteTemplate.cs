@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 [System.Serializable]
 public class AthleteTemplate {
@@ -59,14 +60,14 @@ public class AthleteTemplate {
         float returnValue = 0f;
         // "assign" is compared case-sensitively, while "rollrange" is matched ignoring case.
         if (roll.action == "assign") {
-            returnValue = float.Parse(roll.actionValue);
+            returnValue = float.Parse(roll.actionValue, CultureInfo.InvariantCulture);
         } else if (roll.action.ToLower() == "rollrange") {
             // "3-7" splits into 3 and 7; a negative bound would add another '-' and break the
             // split.
             var split = roll.actionValue.Split('-');
             if(split.Length < 2) { return 0f;  }
             // The float overload of Random.Range includes both bounds.
-            returnValue = Random.Range(float.Parse(split[0]), float.Parse(split[1]));
+            returnValue = Random.Range(float.Parse(split[0], CultureInfo.InvariantCulture), float.Parse(split[1], CultureInfo.InvariantCulture));
         }
         return returnValue;
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using HighlightUtils;
+using System.Globalization;
 
 /// <summary>
 /// Base for the parsed attribute commands that a Highlight keeps in its command list.
@@ -137,7 +138,7 @@ public class RollMod : HighlightCommand {
 			} else if (tokens[2][0] == '-'){
 				rollAddition = -int.Parse(tokens[2].Substring(1));
 			} else if (tokens[2][0] == '*') {
-				rollMultiplication = float.Parse(tokens[2].Substring(1));
+				rollMultiplication = float.Parse(tokens[2].Substring(1), CultureInfo.InvariantCulture);
 			} else {
 				// Any other leading character is thrown into the catch so it is logged like other
 				// parse errors.
@@ -179,7 +180,7 @@ public class TeamStatMod : HighlightCommand {
 			} else if (tokens[3][0] == '-'){
 				statAddition = -int.Parse(tokens[3].Substring(1));
 			} else if (tokens[3][0] == '*') {
-				statMultiplication = float.Parse(tokens[3].Substring(1));
+				statMultiplication = float.Parse(tokens[3].Substring(1), CultureInfo.InvariantCulture);
 			}
 			if (tokens.Length > 4) {
 				endTime = tokens[4].EnumParse<RelativeEndTime>();
@@ -231,7 +232,7 @@ public class TargetEffect {
 					} else if (tokens[2][0] == '-'){
 						statAddition = -int.Parse(tokens[2].Substring(1));
 					} else if (tokens[2][0] == '*') {
-						statMultiplication = float.Parse(tokens[2].Substring(1));
+						statMultiplication = float.Parse(tokens[2].Substring(1), CultureInfo.InvariantCulture);
 					}
 					if (tokens.Length > 3) {
 						endTime = tokens[3].EnumParse<RelativeEndTime>();
@@ -245,7 +246,7 @@ public class TargetEffect {
 					break;
 				case TargetEffectType.MultiplyNextDamage:
 					// The leading '*' is optional here, since it is stripped rather than required.
-					statMultiplication = float.Parse(tokens[1].Replace("*", string.Empty));
+					statMultiplication = float.Parse(tokens[1].Replace("*", string.Empty), CultureInfo.InvariantCulture);
 					if (tokens.Length > 2) {
 						endTime = tokens[2].EnumParse<RelativeEndTime>();
 					}

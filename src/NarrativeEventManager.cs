@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Debug = MDebug;
 using Random = UnityEngine.Random;
@@ -204,7 +205,7 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
         else
         {
             tempsd.dropUnderConstraint = true;
-            tempsd.dropUnderRequirement = float.Parse(temp);
+            tempsd.dropUnderRequirement = float.Parse(temp, CultureInfo.InvariantCulture);
         }
 
        var otherTemp = theCommand[index++];

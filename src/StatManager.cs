@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 public class StatManager : SingletonMono<StatManager>, IBootable
 {
@@ -155,7 +156,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 					affectedStatCommand.statAffected = array2[1];
 					if (array2.Length > 2)
 					{
-						affectedStatCommand.incrementAmount = float.Parse(array2[2]);
+						affectedStatCommand.incrementAmount = float.Parse(array2[2], CultureInfo.InvariantCulture);
 					}
 				}
 				statusTag.affectedStats.Add(affectedStatCommand);
@@ -166,7 +167,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		if (array3.Length > 1)
 		{
 			statusTag.affectCommand = array3[0];
-			statusTag.affectValue = float.Parse(array3[1]);
+			statusTag.affectValue = float.Parse(array3[1], CultureInfo.InvariantCulture);
 		}
 		statusTag.tagExclusions = new List<string>();
 		string exclusionsString = theCommand[index++];
@@ -363,7 +364,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		}
 		else if (statMeta.rollCommand == "assign")
 		{
-			value = float.Parse(statMeta.rollValue);
+			value = float.Parse(statMeta.rollValue, CultureInfo.InvariantCulture);
 		}
 		else if (statMeta.rollCommand != "none")
 		{

@@ -82,4 +82,21 @@ public class DataTests : IDisposable
         }
         finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", null); }
     }
+
+    /// <summary>The data's decimal points on a machine whose decimal separator is a comma.</summary>
+    [Fact]
+    public void DataDecimalsReadTheSameUnderACommaDecimalCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            GameHarness.BootGame();
+            Assert.Equal(0.1f, StatManager.instance.getStatusTagMeta("hothead").affectValue);
+            var mods = Enumerable.Range(1, 100).Select(roll => HighlightRolls.instance.HighlightForValue(HighlightTable.AttackTeamplay, roll, out _))
+                .Where(highlight => highlight != null).SelectMany(highlight => highlight.commands.OfType<TeamStatMod>());
+            Assert.Contains(1.2f, mods.Select(mod => mod.statMultiplication));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
 }
