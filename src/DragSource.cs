@@ -46,6 +46,7 @@ public class DragSource : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 
         // Every hit is checked; when several destinations lie under the pointer, the last one
         // found wins.
+        bool overDestination = false;
         for (int i = 0; i < results.Count; i++)
         {
 			DragDestination foundDestination = results[i].gameObject.GetComponent<DragDestination>();
@@ -54,11 +55,12 @@ public class DragSource : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 			{
 				MDebug.LogSeaFoam("FOUND ONE! " + foundDestination.name);
 				changeDestination(foundDestination);
+				overDestination = true;
 			}
 		}
 
 		// Off every destination, nothing stays selected.
-		if (!results.Exists(result => result.gameObject.GetComponent<DragDestination>() != null))
+		if (!overDestination)
 		{
 			changeDestination(null);
 		}
