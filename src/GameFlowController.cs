@@ -82,7 +82,7 @@ public class GameFlowController : MonoBehaviour
         foreach (Type tp in singletons) {
             // Reading the static instance property is what forces each singleton to be created;
             // the returned value is discarded on purpose.
-            var value = tp.GetProperty (
+            tp.GetProperty (
                 "instance",
                 BindingFlags.Static | BindingFlags.Public |
                 BindingFlags.FlattenHierarchy
