@@ -70,8 +70,8 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
 
         stateList = new GameStateList(StateListKey, false);
 
-        var i = stateList.nextInt();
-        for (var n = 0; n < i; n++)
+        var situationCount = stateList.nextInt();
+        for (var n = 0; n < situationCount; n++)
         {
             var narrativeSituation = stateList.nextString();
             if (String.IsNullOrEmpty(narrativeSituation))
@@ -85,26 +85,26 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
         if (!UnityEngine.Debug.isDebugBuild)
             return;
 
-        var j = stateList.nextInt(); //Stored in debug builds so testers can see full state
-        for (var n = 0; n < j; n++)
+        var viewedCount = stateList.nextInt(); //Stored in debug builds so testers can see full state
+        for (var n = 0; n < viewedCount; n++)
         {
-            var narrativeSituation = stateList.nextString();
-            if (String.IsNullOrEmpty(narrativeSituation))
+            var narrativeId = stateList.nextString();
+            if (String.IsNullOrEmpty(narrativeId))
                 continue;
 
 
-            narrativeEventsViewed.Add(narrativeSituation);
+            narrativeEventsViewed.Add(narrativeId);
         }
 
-        var k = stateList.nextInt();
+        var sectionKeyCount = stateList.nextInt();
 
-        for (var l = 0; l < k; l++)
+        for (var n = 0; n < sectionKeyCount; n++)
         {
-            var narrativeSituation = stateList.nextString();
-            if (String.IsNullOrEmpty(narrativeSituation))
+            var sectionKey = stateList.nextString();
+            if (String.IsNullOrEmpty(sectionKey))
                 continue;
 
-            NarrativeController.instance.processedNarrativeSectionKeys.Add(narrativeSituation);
+            NarrativeController.instance.processedNarrativeSectionKeys.Add(sectionKey);
         }
     }
 
@@ -126,12 +126,12 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
             for (var i = 0; i < narrativeEventsViewed.Count; i++)
                 stateList.pushState(narrativeEventsViewed[i]);
             
-            var narrativeSitesViewed =
+            var processedSectionKeys =
                 NarrativeController.instance.processedNarrativeSectionKeys;
 
-            stateList.pushState(narrativeSitesViewed.Count);
-            foreach (var narrativeSite in narrativeSitesViewed)
-                stateList.pushState(narrativeSite);
+            stateList.pushState(processedSectionKeys.Count);
+            foreach (var sectionKey in processedSectionKeys)
+                stateList.pushState(sectionKey);
         }
 
 
@@ -172,8 +172,8 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
 
     private void preprocessEvent(NarrativeEvent theEvent)
     {
-        var bs = NarrativeController.instance.sectionWithIDs(theEvent.narrativeId, theEvent.fileId);
-        if (bs == null)
+        var section = NarrativeController.instance.sectionWithIDs(theEvent.narrativeId, theEvent.fileId);
+        if (section == null)
         {
             Debug.LogError(
                 "[Narrative Event Manager] PREPROCESS EVENTS: SECTION CANNOT BE FOUND: " + theEvent.narrativeId + " " +
@@ -181,7 +181,7 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
             return;
         }
 
-        theEvent.preprocess(bs.engineCommands);
+        theEvent.preprocess(section.engineCommands);
     }
 
     #endregion
@@ -192,32 +192,32 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
     {
         var index = 1;
 
-        var tempsd = new NarrativeBreakoutEvent();
+        var breakoutEvent = new NarrativeBreakoutEvent();
 
         // Arguments in order: stat id, breakout value, drop-under value or "none", days between
         // occurrences or "none". float.Parse and Int32.Parse throw on malformed text.
-        tempsd.statID = theCommand[index++];
-        tempsd.breakoutValue = theCommand.floatForArg(index++);
+        breakoutEvent.statID = theCommand[index++];
+        breakoutEvent.breakoutValue = theCommand.floatForArg(index++);
 
-        var temp = theCommand[index++];
-        if (temp == "none")
-            tempsd.dropUnderConstraint = false;
+        var dropUnderValue = theCommand[index++];
+        if (dropUnderValue == "none")
+            breakoutEvent.dropUnderConstraint = false;
         else
         {
-            tempsd.dropUnderConstraint = true;
-            tempsd.dropUnderRequirement = float.Parse(temp, CultureInfo.InvariantCulture);
+            breakoutEvent.dropUnderConstraint = true;
+            breakoutEvent.dropUnderRequirement = float.Parse(dropUnderValue, CultureInfo.InvariantCulture);
         }
 
-       var otherTemp = theCommand[index++];
-       if (otherTemp == "none")
-           tempsd.timeConstraint = false;
+       var daysBetween = theCommand[index++];
+       if (daysBetween == "none")
+           breakoutEvent.timeConstraint = false;
        else
        {
-           tempsd.timeConstraint = true;
-           tempsd.dayBetweenOccurences = Int32.Parse(otherTemp);
+           breakoutEvent.timeConstraint = true;
+           breakoutEvent.dayBetweenOccurences = Int32.Parse(daysBetween);
        }
        
-       narrativeBreakoutEvents.Add(tempsd);
+       narrativeBreakoutEvents.Add(breakoutEvent);
     }
 
     #endregion
@@ -980,10 +980,10 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
                 { return athleteA.totalPoints().CompareTo(athleteB.totalPoints()); });
     }
 
-    private void orderTheAttitudePoints(ref List<EventPointsRange> athletePoints)
+    private void orderTheAttitudePoints(ref List<EventPointsRange> attitudePoints)
     {
-        athletePoints.Sort(delegate(EventPointsRange athleteA, EventPointsRange athleteB) 
-                { return athleteA.totalPointsInRange().CompareTo(athleteB.totalPointsInRange()); });
+        attitudePoints.Sort(delegate(EventPointsRange rangeA, EventPointsRange rangeB) 
+                { return rangeA.totalPointsInRange().CompareTo(rangeB.totalPointsInRange()); });
     }
 
     private int totalHelpfulEventPoints()
@@ -1015,25 +1015,25 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
     private Athlete findMostLikedAthlete(List<Athlete> athletesToPickFrom, Athlete instigator)
     {
         Athlete theAthletePicked = null;
-        var athleteThatLikesInstig = -100f;
+        var highestRelationship = -100f;
         for (var i = 0; i < athletesToPickFrom.Count; i++)
         {
             // The first candidate is always picked, even at -100 or lower. A value equal to the
             // current best replaces it half the time, which also means the first candidate can
             // replace itself.
-            var currentAthleteLikesAthlete = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
-            if (theAthletePicked == null || currentAthleteLikesAthlete > athleteThatLikesInstig)
+            var relationship = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
+            if (theAthletePicked == null || relationship > highestRelationship)
             {
-                athleteThatLikesInstig = currentAthleteLikesAthlete;
+                highestRelationship = relationship;
                 theAthletePicked = athletesToPickFrom[i];
             }
 
-            if (currentAthleteLikesAthlete == athleteThatLikesInstig)
+            if (relationship == highestRelationship)
             {
                 var dice = Random.Range(0f, 1f);
                 if (dice > 0.5f)
                 {
-                    athleteThatLikesInstig = currentAthleteLikesAthlete;
+                    highestRelationship = relationship;
                     theAthletePicked = athletesToPickFrom[i];
                 }
             }
@@ -1047,22 +1047,22 @@ public class NarrativeEventManager : SingletonMono<NarrativeEventManager>, IBoot
         Athlete theAthletePicked = null;
         // Mirror of the helper above: picks the first candidate even at 100 or higher and prefers
         // lower relationships, with the same coin flip on ties.
-        var athleteThatLikesInstig = 100f;
+        var lowestRelationship = 100f;
         for (var i = 0; i < athletesToPickFrom.Count; i++)
         {
-            var currentAthleteLikesAthlete = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
-            if (theAthletePicked == null || currentAthleteLikesAthlete < athleteThatLikesInstig)
+            var relationship = instigator.getAthleteRelationship(athletesToPickFrom[i].stateID);
+            if (theAthletePicked == null || relationship < lowestRelationship)
             {
-                athleteThatLikesInstig = currentAthleteLikesAthlete;
+                lowestRelationship = relationship;
                 theAthletePicked = athletesToPickFrom[i];
             }
 
-            if (currentAthleteLikesAthlete == athleteThatLikesInstig)
+            if (relationship == lowestRelationship)
             {
                 var dice = Random.Range(0f, 1f);
                 if (dice > 0.5f)
                 {
-                    athleteThatLikesInstig = currentAthleteLikesAthlete;
+                    lowestRelationship = relationship;
                     theAthletePicked = athletesToPickFrom[i];
                 }
             }
