@@ -35,10 +35,10 @@ public class NarrativeOptionButton : MonoBehaviour
         {
             myButton = GetComponent<Button>();
         }
-        var input = content.text.IndexOf("(Cost:", System.StringComparison.OrdinalIgnoreCase);
-        if (input >= 0)
+        var costIndex = content.text.IndexOf("(Cost:", System.StringComparison.OrdinalIgnoreCase);
+        if (costIndex >= 0)
         {            
-            var cost = costFromString(content.text.Substring(input));
+            var cost = costFromString(content.text.Substring(costIndex));
             myButton.interactable = SingletonMono<TeamController>.instance.canAfford(cost);
         }
         else
@@ -54,11 +54,10 @@ public class NarrativeOptionButton : MonoBehaviour
     public static int costFromString(string raw)
     {
         var pattern = @"\$(\d+)";
-        Match m = Regex.Match(raw, pattern);
-        if (m.Success)
+        Match match = Regex.Match(raw, pattern);
+        if (match.Success)
         {
-            var cost = MathfExtensions.parseInt(m.Value.Substring(1));
-            return cost;
+            return MathfExtensions.parseInt(match.Value.Substring(1));
         }
         return 0;
     }

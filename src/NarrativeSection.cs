@@ -49,8 +49,8 @@ public class NarrativeSection {
 			fileID = theID;
 			ParseMode parseMode = ParseMode.content;
 			string tempID = string.Empty;
-			string linkID = string.Empty;
-			string linkLine = string.Empty;
+			string optionText = string.Empty;
+			string linkText = string.Empty;
 			
 			for (int e = 0; e < lines.Count; e++) {
 				if(lines[e].Length<1) {
@@ -71,19 +71,19 @@ public class NarrativeSection {
 						requirements = NarrativeSectionProcessor.processRequirements(rawRequirements);
 					}
 				} else if(lines[e].StartsWithFast("option:")) {
-					// linkID starts empty rather than null, so the first option line also calls
+					// optionText starts empty rather than null, so the first option line also calls
 					// addOption. addOption ignores the empty text, so no option is added for it.
-					if(linkID!=null) {
-						addOption(linkID,linkLine);
-						linkID = null;
+					if(optionText!=null) {
+						addOption(optionText,linkText);
+						optionText = null;
 						// Each later option starts with "exit" as its link unless a link line
 						// replaces it.
-						linkLine = "exit"; //if this isn't specified explicitly, this is a dead end option to back up through.
+						linkText = "exit"; //if this isn't specified explicitly, this is a dead end option to back up through.
 					}
 					parseMode = ParseMode.option;
 					// Substring(7) cuts the "option:" prefix. The empty array makes TrimStart drop
 					// leading whitespace.
-					linkID = lines[e].Substring(7).TrimStart(new char[]{});
+					optionText = lines[e].Substring(7).TrimStart(new char[]{});
 				} else if(lines[e].StartsWithFast("link:")) {
 					if(parseMode!=ParseMode.option) {
 						MDebug.LogRed("FOUND LINK WITHOUT OPTION "+lines[e]);
@@ -91,7 +91,7 @@ public class NarrativeSection {
 						parseMode = ParseMode.link;
 						// Substring(6) cuts "link:" plus one more character, which assumes a space
 						// follows the colon.
-						linkLine = lines[e].Substring(6).TrimStart(new char[]{});
+						linkText = lines[e].Substring(6).TrimStart(new char[]{});
 					}
 				} else if(lines[e].StartsWithFast("NE_")) {
 					engineCommands.Add(lines[e]);
@@ -103,11 +103,11 @@ public class NarrativeSection {
 						break;
 						
 					case ParseMode.option:
-						linkID += " "+lines[e];
+						optionText += " "+lines[e];
 						break;
 						
 					case ParseMode.link:
-						linkLine += " "+lines[e];
+						linkText += " "+lines[e];
 						break;
 						
 					default:
@@ -116,8 +116,8 @@ public class NarrativeSection {
 			}
 			// The last pending option has no following option line to flush it, so it is added
 			// here.
-			if(linkID!=null) {
-				addOption(linkID, linkLine);
+			if(optionText!=null) {
+				addOption(optionText, linkText);
 			}
 			
 			// If no "::" line appeared, sectionID stays null and combinedKey will fail on it.

@@ -245,8 +245,8 @@ public class NarrativeSectionProcessor {
 
     //MARK: Command Functions
     string jumpToSection(Command theCommand) {
-        string commandToRun = theCommand[1];
-        setJumpSection(commandToRun);
+        string sectionToJumpTo = theCommand[1];
+        setJumpSection(sectionToJumpTo);
         return string.Empty;
     }
 
@@ -486,9 +486,9 @@ public class NarrativeSectionProcessor {
 	
     string statusTagSet(Command theCommand) {
         Athlete matchedAthlete = memberForArg(theCommand[1]);
-        string statValue = theCommand[2];
+        string statusTag = theCommand[2];
 
-        setStatusTag(matchedAthlete, statValue);
+        setStatusTag(matchedAthlete, statusTag);
 
         return string.Empty; 
     }
@@ -902,7 +902,6 @@ public class NarrativeSectionProcessor {
     }
 
     int conditionalValue(string rawConditional) {
-        var result = logicEvaluator.evaluateString(rawConditional, contextForKey);
-        return result;
+        return logicEvaluator.evaluateString(rawConditional, contextForKey);
     }
 }
