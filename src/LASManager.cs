@@ -138,7 +138,7 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
 
     IEnumerator slowLoad()
     {
-        int number = 0;
+        int entriesDone = 0;
         currentScores.Clear();
         statelist = new GameStateList("LASManager");
         int scoreCount = statelist.nextInt(0);
@@ -146,8 +146,8 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
         {
             int id = statelist.nextInt(0);
             currentScores.Add(new ScoreHolder(id));
-            number++;
-            if (number % 100 ==0) yield return null;
+            entriesDone++;
+            if (entriesDone % 100 ==0) yield return null;
         }
         
         MDebug.LogCarnation("[LAS Manager] the score count we are loading is " + scoreCount);
@@ -159,15 +159,15 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
         if (statelist != null)
         {
             statelist.reset();
-            int number = 0;
+            int entriesDone = 0;
             int scoreCount = currentScores.Count;
             statelist.pushState(scoreCount);
             for (int i = 0; i < scoreCount; i++)
             {
                 statelist.pushState(currentScores[i].stateId);
                 currentScores[i].saveState();
-                number++;
-                if (number % 100 == 0) yield return null;
+                entriesDone++;
+                if (entriesDone % 100 == 0) yield return null;
             }
 
             statelist.save();
@@ -253,17 +253,17 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
     /// </summary>
     public void calculateHeadspaceScore()
     {
-        List<Athlete> lgbtiaTeam = TeamController.instance.currentRoster();
+        List<Athlete> roster = TeamController.instance.currentRoster();
 
         float allLGBTIAScores = 0;
         float allNonLGBTIAScores = 0;
         int lgbtiaCount = 0;
         int nonLGBTIACount = 0;
-        for (int i = 0; i < lgbtiaTeam.Count; i++)
+        for (int i = 0; i < roster.Count; i++)
         {
-            if (lgbtiaTeam[i].isLGBTIA())
+            if (roster[i].isLGBTIA())
             {
-                float value = lgbtiaTeam[i].valueForStat("headspace");
+                float value = roster[i].valueForStat("headspace");
                 // Each athlete in the group at -70 or below records its own extra event.
                 if(value <= -70f)
                 {
@@ -273,7 +273,7 @@ public class LASManager : SingletonMono<LASManager>, IBootable {
                 lgbtiaCount++;
             } else
             {
-                allNonLGBTIAScores += lgbtiaTeam[i].valueForStat("headspace");
+                allNonLGBTIAScores += roster[i].valueForStat("headspace");
                 nonLGBTIACount++;
             }
 

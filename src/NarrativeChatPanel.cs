@@ -136,8 +136,7 @@ public class NarrativeChatPanel : MonoBehaviour
 		{
 			// Narrator bubbles are never taken from section bubbles; only callout and normal pools
 			// are used here.
-			int index = i;
-			NarrativeBubble bubble = section.bubbles[index];
+			NarrativeBubble bubble = section.bubbles[i];
 			NarrativeChatBubble newBubble;
 			if (bubble.isCallout())
 			{
@@ -171,13 +170,13 @@ public class NarrativeChatPanel : MonoBehaviour
 	private void placeOptions(bool show)
 	{
 		optionsHeight = 30;
-		float minOptionheight = 0;
+		float lastOptionHeight = 0;
 		for (int i = 0; i < options.Length; i++)
 		{
 			if (options[i].setNarrative(section, i))
 			{
 				options[i].gameObject.SetActive(show);
-				minOptionheight = options[i].GetComponent<LayoutElement>().preferredHeight;
+				lastOptionHeight = options[i].GetComponent<LayoutElement>().preferredHeight;
 				optionsHeight += options[i].GetComponent<LayoutElement>().preferredHeight + 5;
 
 				// Outcomes are handed out only while options are shown, once per option object, in
@@ -199,7 +198,7 @@ public class NarrativeChatPanel : MonoBehaviour
 		else
 		{
 			// Uses the height of the last valid option only, or 40 when no option is valid.
-			setOptionHeight(minOptionheight + 40);
+			setOptionHeight(lastOptionHeight + 40);
 		}
 	}
 

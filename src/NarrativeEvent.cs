@@ -408,11 +408,11 @@ public class NarrativeEvent : ScriptableObject
         bool hasShownAfterNarrativeTute = GameStateController.playerBoolForKey("hasShownAfterNarrativeTute");
         if (!hasShownAfterNarrativeTute)
         {
-            Action tfDec = () =>
+            Action startNarrativeEventsTutorial = () =>
             {
                 TutorialNarrativeController.instance.kickOffNarrativeInTime(0, "tute_intro_narrative_events", "intro_narrative_events1");
             };
-            NarrativeController.showNarrativeWithPlayers(narrativeId, fileId, instigator, recipient, tfDec, outcomes());
+            NarrativeController.showNarrativeWithPlayers(narrativeId, fileId, instigator, recipient, startNarrativeEventsTutorial, outcomes());
             GameStateController.setPlayerBoolForKey("hasShownAfterNarrativeTute", true);
         }
         else

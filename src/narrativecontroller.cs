@@ -17,13 +17,13 @@ public class AthleteEventPointsHolder
 
 	public int totalPoints()
 	{
-		int tp = 0;
+		int total = 0;
 		for (int i = 0; i < attitudePoints.Count; i++)
 		{
-			tp += attitudePoints[i].totalPointsInRange();
+			total += attitudePoints[i].totalPointsInRange();
 		}
 
-		return tp;
+		return total;
 	}
 }
 
@@ -59,9 +59,7 @@ public class EventPointsRange
 	/// </summary>
 	public int totalPointsInRange()
 	{
-		int total = upperRange - lowerRange;
-
-		return total;
+		return upperRange - lowerRange;
 	}
 }
 
@@ -107,25 +105,25 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
     // and Athlete1 ends up being the player for all proceeding Athletes.
     public static void showNarrative(string narrativeID, string fileID, Action complete = null, List<Action> outcomeActions = null)
     {
-        var link = NarrativeController.instance.sectionWithIDs(narrativeID, fileID);
+        var section = NarrativeController.instance.sectionWithIDs(narrativeID, fileID);
         TeamController.instance.setAthlete1ForEvent(null);
         TeamController.instance.setAthlete2ForEvent(null);
-		showNarrative(link,complete, outcomeActions);
+		showNarrative(section,complete, outcomeActions);
     }
 
     public static void showNarrativeWithPlayers(string narrativeID, string fileID, Athlete player1, Athlete player2, Action complete = null, List<Action> outcomeActions = null)
     {
-        var link = NarrativeController.instance.sectionWithIDs(narrativeID, fileID);
+        var section = NarrativeController.instance.sectionWithIDs(narrativeID, fileID);
         // Unlike the overload above, a missing section returns here without popping the UI and
         // without changing the athlete context.
-        if (link == null)
+        if (section == null)
         {
             MDebug.LogSeaFoam("Null link, (which may be OK?).. exiting");
             return;
         }
         TeamController.instance.setAthlete1ForEvent(player1);
         TeamController.instance.setAthlete2ForEvent(player2);
-        showNarrative(link,complete, outcomeActions);
+        showNarrative(section,complete, outcomeActions);
     }
 
 	public static void followLink(NarrativeOption theOption, Action complete = null)
@@ -306,8 +304,7 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
         // A fraction from 0 to 1, not a percentage; for example 30 keys seen of 120 sections gives
         // 0.25. Before parsing there are no sections and this divides by zero, giving NaN or
         // infinity.
-        float keysSeen = ((float)processedNarrativeSectionKeys.Count / (float)sections.Keys.Count);
-        return keysSeen;
+        return (float)processedNarrativeSectionKeys.Count / sections.Keys.Count;
     }
 
 
@@ -466,8 +463,7 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
         }
         // Lower-casing first lets ToTitleCase fix words in all capitals, which it would otherwise
         // leave alone; "BIG WIN" becomes "Big Win".
-        string tc = textInfo.ToTitleCase(raw.ToLower());
-        return tc;
+        return textInfo.ToTitleCase(raw.ToLower());
     }
 
     public List<string> allSectionKeys()
@@ -489,14 +485,13 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
     public List<string> allFileIDs()
     {
         // Used as a set so each fileID appears once whatever the number of its sections.
-        Dictionary<string, string> tmp = new Dictionary<string, string>();
+        Dictionary<string, string> uniqueFileIDs = new Dictionary<string, string>();
         List<NarrativeSection> theSections = allSections();
         for (int i = 0; i < theSections.Count; i++)
         {
-            tmp[theSections[i].fileID] = theSections[i].fileID;
+            uniqueFileIDs[theSections[i].fileID] = theSections[i].fileID;
         }
-        List<string> fileIDs = new List<string>(tmp.Keys);
-        return fileIDs;
+        return new List<string>(uniqueFileIDs.Keys);
     }
 
     public List<NarrativeSection> startNodes(string fileID)
@@ -550,10 +545,10 @@ public class NarrativeController : SingletonMono<NarrativeController>, IBootable
 
     private void markEntrance(NarrativeOption theOption, string sourceKey)
     {
-        var possums = theOption.allPossibleDestinations();
-        for(int i = 0 ; i < possums.Count; i++)
+        var destinations = theOption.allPossibleDestinations();
+        for(int i = 0 ; i < destinations.Count; i++)
         {
-            var dest = possums[i];
+            var dest = destinations[i];
             var section = NarrativeController.instance.sectionWithKey(dest);
             if (section != null)
             {
