@@ -251,8 +251,8 @@ public class AthleteDisplay : MonoBehaviour
             }
             if (frame != null)
             {
-                bool flag = myAthlete.hasTag("superstar");
-                if (flag)
+                bool isSuperstar = myAthlete.hasTag("superstar");
+                if (isSuperstar)
                 {
                     frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.superstarFrame;
                 }
@@ -294,28 +294,28 @@ public class AthleteDisplay : MonoBehaviour
     /// </summary>
     private void setBars(Athlete athlete, float duration)
     {
-        float perc = athlete.percentageValueForStat("rest");
-        setRestBar(perc, duration);
-        float perc2 = athlete.percentageValueForStat("form");
-        setFormBar(perc2, duration);
-        float perc3 = athlete.percentageValueForStat("ego");
-        setEgoBar(perc3, duration);
-        float perc4 = athlete.percentageValueForStat("teamplay");
-        setTeamplayBar(perc4, duration);
-        float perc5 = athlete.percentageValueForStat("lane skill");
-        setLaneSkillBar(perc5, duration);
-        float perc6 = athlete.percentageValueForStat("clout");
-        setCloutBar(perc6, duration);
-        float perc7 = athlete.percentageValueForStat("fame");
-        setFameBar(perc7, duration);
-        float perc8 = athlete.percentageValueForStat("team standing");
-        setTeamRespectBar(perc8, duration);
-        float perc9 = athlete.percentageValueForStat("attitude towards team");
-        setRespectForTeamBar(perc9, duration);
-        float perc10 = athlete.percentageValueForStat("wellbeing");
-        setWellbeingBar(perc10, duration);
-        float perc11 = athlete.percentageValueForStat("distress");
-        setDistressBar(perc11, duration);
+        float restPerc = athlete.percentageValueForStat("rest");
+        setRestBar(restPerc, duration);
+        float formPerc = athlete.percentageValueForStat("form");
+        setFormBar(formPerc, duration);
+        float egoPerc = athlete.percentageValueForStat("ego");
+        setEgoBar(egoPerc, duration);
+        float teamplayPerc = athlete.percentageValueForStat("teamplay");
+        setTeamplayBar(teamplayPerc, duration);
+        float laneSkillPerc = athlete.percentageValueForStat("lane skill");
+        setLaneSkillBar(laneSkillPerc, duration);
+        float cloutPerc = athlete.percentageValueForStat("clout");
+        setCloutBar(cloutPerc, duration);
+        float famePerc = athlete.percentageValueForStat("fame");
+        setFameBar(famePerc, duration);
+        float teamStandingPerc = athlete.percentageValueForStat("team standing");
+        setTeamRespectBar(teamStandingPerc, duration);
+        float attitudeTowardsTeamPerc = athlete.percentageValueForStat("attitude towards team");
+        setRespectForTeamBar(attitudeTowardsTeamPerc, duration);
+        float wellbeingPerc = athlete.percentageValueForStat("wellbeing");
+        setWellbeingBar(wellbeingPerc, duration);
+        float distressPerc = athlete.percentageValueForStat("distress");
+        setDistressBar(distressPerc, duration);
     }
 
     private void emptyBars()

@@ -25,9 +25,9 @@ public class AthleteDisplayAnimator : MonoBehaviour
         {
             athletePawnPickedUp(athlete);
         });
-        NotificationServer.instance.addObserver(base.gameObject, "HideHomeBaseAthleteDetail", delegate(object augh)
+        NotificationServer.instance.addObserver(base.gameObject, "HideHomeBaseAthleteDetail", delegate(object athlete)
         {
-            athletePawnSetDown(augh);
+            athletePawnSetDown(athlete);
         });
         NotificationServer.instance.addObserver(base.gameObject, "SwapAthleteNotification", delegate(object athlete)
         {
@@ -83,8 +83,8 @@ public class AthleteDisplayAnimator : MonoBehaviour
     {
         if (note != null)
         {
-            Athlete y = note as Athlete;
-            if (atheleteDisplay.athlete() == y)
+            Athlete athlete = note as Athlete;
+            if (atheleteDisplay.athlete() == athlete)
             {
                 runSwapAnimation();
             }
@@ -107,8 +107,8 @@ public class AthleteDisplayAnimator : MonoBehaviour
     {
         if (note != null)
         {
-            Athlete y = note as Athlete;
-            if (atheleteDisplay.athlete() == y)
+            Athlete athlete = note as Athlete;
+            if (atheleteDisplay.athlete() == athlete)
             {
                 return;
             }
@@ -174,8 +174,8 @@ public class AthleteDisplayAnimator : MonoBehaviour
     /// </summary>
     private void athletePawnPickedUp(object note)
     {
-        Athlete y = note as Athlete;
-        if (atheleteDisplay.athlete() == y)
+        Athlete athlete = note as Athlete;
+        if (atheleteDisplay.athlete() == athlete)
         {
             openAthleteTab();
         }
@@ -187,9 +187,9 @@ public class AthleteDisplayAnimator : MonoBehaviour
 
     private void athletePawnSetDown(object note)
     {
-        Athlete y = note as Athlete;
+        Athlete athlete = note as Athlete;
         // While the headspace tab is open, setting the pawn down leaves the card expanded.
-        if (atheleteDisplay.athlete() == y && !isFullyExpanded)
+        if (atheleteDisplay.athlete() == athlete && !isFullyExpanded)
         {
             closeAthleteTab();
         }
@@ -198,8 +198,8 @@ public class AthleteDisplayAnimator : MonoBehaviour
     private void toggleFullSummary(object note)
     {
         // The payload must be a boxed bool; any other type throws.
-        bool flag = (bool)note;
-        if (flag)
+        bool isSummaryToggled = (bool)note;
+        if (isSummaryToggled)
         {
             expandHeadspaceTab();
         }

@@ -164,8 +164,8 @@ public class AthletePortraitCardDisplay : MonoBehaviour
             shirt.rectTransform.sizeDelta = new Vector2(shirt.rectTransform.sizeDelta.x, athlete.shirtSVG.bounds.size.y / baseShirtSVGSize.y * baseShirtImageSize.y - baseShirtImageSize.y + baseShirtImageSizeDelta.y);
             if (frame != null)
             {
-                bool flag = athlete.hasTag("superstar");
-                if (flag)
+                bool isSuperstar = athlete.hasTag("superstar");
+                if (isSuperstar)
                 {
                     frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.superstarFrame;
                 }
@@ -184,30 +184,30 @@ public class AthletePortraitCardDisplay : MonoBehaviour
             nameLabel.text = athlete.conjurerName.ToUpper();
         }
         // An unknown lane leaves this empty, so the lookup key becomes just "lane_".
-        string text = string.Empty;
+        string laneName = string.Empty;
         if (athlete.lanePosition == AthleteLane.top)
         {
-            text = "TOP";
+            laneName = "TOP";
         }
         else if (athlete.lanePosition == AthleteLane.mid)
         {
-            text = "MID";
+            laneName = "MID";
         }
         else if (athlete.lanePosition == AthleteLane.bottom)
         {
-            text = "BOTTOM";
+            laneName = "BOTTOM";
         }
         else if (athlete.lanePosition == AthleteLane.support)
         {
-            text = "SUPPORT";
+            laneName = "SUPPORT";
         }
         else if (athlete.lanePosition == AthleteLane.roam)
         {
-            text = "ROAM";
+            laneName = "ROAM";
         }
         if (laneLabel != null)
         {
-            laneLabel.text = LocalizationController.stringForKey("lane_" + text).ToUpper();
+            laneLabel.text = LocalizationController.stringForKey("lane_" + laneName).ToUpper();
             laneLabel.color = laneColor;
         }
         if (championLabel != null)
