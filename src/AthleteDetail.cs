@@ -174,7 +174,7 @@ public class AthleteDetail : MonoBehaviour
 
         if (candidate)
         {
-            skill.text = skill.text = statText("lane skill", myAthlete.getStats());
+            skill.text = statText("lane skill", myAthlete.getStats());
             salaryLabel.myText.text = myAthlete.salary.ToString("C0");
         }
     }
@@ -215,7 +215,7 @@ public class AthleteDetail : MonoBehaviour
     {
         // A true editor-mode preference hires for free and opens the editor tools, skipping the
         // cost check and confirmation.
-        string debugFlag = PlayerPrefs.GetString("esports-editor-mode");
+        string editorModeString = PlayerPrefs.GetString("esports-editor-mode");
 
         // Checks run in order: roster capacity, then lane and alternates, then editor mode, then
         // affordability.
@@ -231,7 +231,7 @@ public class AthleteDetail : MonoBehaviour
                 MenuController.clearToHomeBase();
             });
         }
-        else if(debugFlag.parseBool(false))
+        else if(editorModeString.parseBool(false))
         {
             hireAthlete(myAthlete);
             MenuController.showUI("editorToolsMainPanel");

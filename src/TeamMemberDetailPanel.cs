@@ -103,16 +103,16 @@ public class TeamMemberDetailPanel : MonoBehaviour
         float wellbeingValue = myAthlete.valueForStat("wellbeing");
         float distressVal = myAthlete.valueForStat("distress");
         float headspaceVal = myAthlete.valueForStat("headspace");
-        float famei = myAthlete.valueForStat("fame");
-        float cloutt = myAthlete.valueForStat("clout");
+        float fameVal = myAthlete.valueForStat("fame");
+        float cloutVal = myAthlete.valueForStat("clout");
         int followersVal = myAthlete.totalFollowers();
 
         wellbeing.text = posNegStatString(wellbeingValue);
         distress.text = posNegStatString(distressVal);
         headspace.text = posNegStatString(headspaceVal);
 
-        fame.text = Mathf.RoundToInt(famei).ToString();
-        clout.text = Mathf.RoundToInt(cloutt).ToString();
+        fame.text = Mathf.RoundToInt(fameVal).ToString();
+        clout.text = Mathf.RoundToInt(cloutVal).ToString();
 
         followers.text = followersVal.ToString();
 
@@ -129,15 +129,15 @@ public class TeamMemberDetailPanel : MonoBehaviour
                 // Spaces become underscores in the key, e.g. "low morale" looks up
                 // "tag_low_morale".
                 string localTag = "tag_" + tags[i].Replace(" ", "_");
-                string string1 = LocalizationController.stringForKey(localTag);
+                string localizedTag = LocalizationController.stringForKey(localTag);
 
                 if (StatManager.instance.getStatusTagMeta(tags[i]).showInColumn == "wellbeing")
                 {
-                    wellbeingTagText += string1.ToUpper() + " \n";
+                    wellbeingTagText += localizedTag.ToUpper() + " \n";
                 }
                 else if (StatManager.instance.getStatusTagMeta(tags[i]).showInColumn == "distress")
                 {
-                    distressTagText += string1.ToUpper() + " \n";
+                    distressTagText += localizedTag.ToUpper() + " \n";
                 }
                 else
                 {
@@ -247,12 +247,12 @@ public class TeamMemberDetailPanel : MonoBehaviour
             {
                 levelConstant = j * levelSegmentGap;
             }
-            int damageWithBonus = stat + myChampion.scaling.StatGainForLevel(championStat, levelConstant, true);
-            if (damageWithBonus > 100)
+            int statWithBonus = stat + myChampion.scaling.StatGainForLevel(championStat, levelConstant, true);
+            if (statWithBonus > 100)
             {
-                damageWithBonus = 100;
+                statWithBonus = 100;
             }
-            barSegments[j].setFillValue(percentageValueForChampionStat(damageWithBonus), 0);
+            barSegments[j].setFillValue(percentageValueForChampionStat(statWithBonus), 0);
         }
     }
 

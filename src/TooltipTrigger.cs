@@ -77,11 +77,11 @@ public class TooltipTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
   public void configureForChampion(Champion champion)
   {
-    string abilityKey = champion.key;
+    string championKey = champion.key;
 
     // Work out the keys for loc
-    this.headingKey = string.Format("toolTipHeader_{0}", abilityKey);
-    this.messageKey = string.Format("toolTipDescription_{0}", abilityKey);
+    this.headingKey = string.Format("toolTipHeader_{0}", championKey);
+    this.messageKey = string.Format("toolTipDescription_{0}", championKey);
 
     // Grab the colour
     color = ChampionManager.instance.getColorForTooltip(champion);
