@@ -52,7 +52,7 @@ public class BasicFillImageRectangle : MonoBehaviour
         }
         else
         {
-            setFillValue(((float)current / (float)total), 1f);
+            setFillValue((float)current / total, 1f);
         }
         
         // The label is written after the float overload, which clears it, so the "current/total"
@@ -215,7 +215,7 @@ public class BasicFillImageRectangle : MonoBehaviour
 
     public float xOffsetForValue(int current, int total)
     {
-        float percent = (float)current / (float)total;
+        float percent = (float)current / total;
         return xOffsetForPercent(percent);
     }
 

@@ -333,8 +333,8 @@ public class EditorToolsMainPanel : MonoBehaviour
         // Pops the top UI unless this panel is already on top.
         if (Input.GetKeyUp(KeyCode.Escape)) //this fires when the device back button (android) or escape key (pc) is pressed 
         {
-            var topPanel = GetComponent<PanelMover>();
-            if (MenuController.instance.topPanel() == topPanel)
+            var thisPanel = GetComponent<PanelMover>();
+            if (MenuController.instance.topPanel() == thisPanel)
             {
                 // do nothing, there aren't any other UI out there
                 return;

@@ -63,8 +63,8 @@ public class GameSlotPanel : PanelBuilder
             {
                 string teamName = GameStateController.gameWideStringForKey(keyPrefix + "TeamName");
                 string teamLogo = GameStateController.gameWideStringForKey(keyPrefix + "TeamLogo");
-                bool gameState = GameStateController.gameWideBoolForKey(keyPrefix + "State");
-                mySlot.setupGameSlot(this.overrideSavePanel, teamName, teamLogo, index, this, gameState, this.completion);
+                bool isCompleted = GameStateController.gameWideBoolForKey(keyPrefix + "State");
+                mySlot.setupGameSlot(this.overrideSavePanel, teamName, teamLogo, index, this, isCompleted, this.completion);
 
             }
             else

@@ -37,21 +37,21 @@ public class OptionsPanel : PanelBuilder
 			quitButtons.Clear();
 			for (int i = 0; i < builtButtons.Count; i++)
 			{
-				ButtonKeyHolder buttonedKey = builtButtons[i].GetComponent<ButtonKeyHolder>();
-				if (buttonedKey.buttonKey == "options_music")
+				ButtonKeyHolder keyHolder = builtButtons[i].GetComponent<ButtonKeyHolder>();
+				if (keyHolder.buttonKey == "options_music")
 				{
 					musicButtonLabel = builtButtons[i].GetComponentInChildren<Text>();
 				}
 			
-				if (buttonedKey.buttonKey == "options_sound")
+				if (keyHolder.buttonKey == "options_sound")
 				{
 					soundButtonLabel = builtButtons[i].GetComponentInChildren<Text>();
 				}
 				
-				if (buttonedKey.buttonKey == "options_quit" || buttonedKey.buttonKey == "options_exitgame")
+				if (keyHolder.buttonKey == "options_quit" || keyHolder.buttonKey == "options_exitgame")
 				{
 					// Both quit and exit-to-menu are blocked while a tournament match is running.
-					quitButtons.Add((Button)builtButtons[i]);
+					quitButtons.Add(builtButtons[i]);
 				}
 			}
 			hasSetupButtons = true;

@@ -96,7 +96,7 @@ public class VideoOptionsPanel : PanelBuilder
     // Candidates must be taller than 600, no larger than the current resolution, and within 0.05
     // of its aspect ratio. For example, 1920x1080 gives 1.778, which keeps 1280x720 but drops
     // 1280x1024.
-    float initialRatio = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
+    float initialRatio = (float)Screen.currentResolution.width / Screen.currentResolution.height;
 
     for (int i = 0; i < resolutions.Length; i++) {
       float resWidth = resolutions[i].width;
@@ -172,23 +172,23 @@ public class VideoOptionsPanel : PanelBuilder
     if (!hasSetupButtons) {
       createButtons();
       for (int i = 0; i < builtButtons.Count; i++) {
-        ButtonKeyHolder key = builtButtons[i].GetComponent<ButtonKeyHolder>();
-        if (key.buttonKey == "video_changeresolution")
+        ButtonKeyHolder keyHolder = builtButtons[i].GetComponent<ButtonKeyHolder>();
+        if (keyHolder.buttonKey == "video_changeresolution")
         {
           resolutionText = builtButtons[i].GetComponentInChildren<Text>();
         } 
-        else if (key.buttonKey == "toggle_fullscreen") 
+        else if (keyHolder.buttonKey == "toggle_fullscreen") 
         {
           fullscreenText = builtButtons[i].GetComponentInChildren<Text>();
         } 
-        else if (key.buttonKey == "toggle_antialiasing") 
+        else if (keyHolder.buttonKey == "toggle_antialiasing") 
         {
           antialiasingText = builtButtons[i].GetComponentInChildren<Text>();
         }
-        else if (key.buttonKey == "toggle_vsync") {
+        else if (keyHolder.buttonKey == "toggle_vsync") {
           vSyncText = builtButtons[i].GetComponentInChildren<Text>();
         } 
-        else if (key.buttonKey == "videooptions_apply") {
+        else if (keyHolder.buttonKey == "videooptions_apply") {
           applyButton = builtButtons[i];
         }
       }
@@ -201,7 +201,7 @@ public class VideoOptionsPanel : PanelBuilder
       Resolution[] fullResolutions = Screen.resolutions;
       currResIndex = 0;
       Resolution currentRes = Screen.currentResolution;
-      float initialRatio = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
+      float initialRatio = (float)Screen.currentResolution.width / Screen.currentResolution.height;
 
       resolutions.Clear();
       for (int i = 0; i < fullResolutions.Length; i++) {
