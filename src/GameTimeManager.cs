@@ -138,13 +138,13 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
 
     /// <summary> hours to add to the game time </summary>
 	public void addSimulatedTimeMinutes(double minutes) {
-        // Despite the name, this holds the minutesPerGameDay setting. With 24, one game hour is
-        // 24*60/24 = 60 units, so one game minute adds 1.
-        int hoursInGameDay = EnvironmentController.intForKey("minutesPerGameDay");
+        // With minutesPerGameDay 24, one game hour is 24*60/24 = 60 units, so one game minute
+        // adds 1.
+        int minutesPerDaySetting = EnvironmentController.intForKey("minutesPerGameDay");
         // game minutes to real minutes
-        double hours = ((double)hoursInGameDay * MinutesInHour) / 24; // 24 Hours in a Day
+        double realMinutesPerGameHour = ((double)minutesPerDaySetting * MinutesInHour) / 24; // 24 Hours in a Day
         // one game minute is this number of real minutes
-        double gameMinutesToRealMinutes = hours / 60d;
+        double gameMinutesToRealMinutes = realMinutesPerGameHour / MinutesInHour;
         double realMinutesToAdd = gameMinutesToRealMinutes * minutes;
         totalElapsedInGameTime += realMinutesToAdd;
     }
@@ -153,13 +153,13 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
     public void addSimulatedTimeHours(double hours) {
         // Same conversion as for minutes: one game hour adds minutesPerGameDay*60/24, e.g. 20
         // gives 50.
-        int totalGameHours = EnvironmentController.intForKey("minutesPerGameDay");
+        int minutesPerDaySetting = EnvironmentController.intForKey("minutesPerGameDay");
 
         // game minutes to real minutes
-        double realMinutesPerGameDay = (double)(totalGameHours * MinutesInHour) / 24f;
+        double realMinutesPerGameHour = (double)(minutesPerDaySetting * MinutesInHour) / 24f;
 
         // one game hour is this number of real minutes
-        totalElapsedInGameTime += realMinutesPerGameDay * hours;
+        totalElapsedInGameTime += realMinutesPerGameHour * hours;
     }
 
     public void addSimulatedTimeDays(double days) {
@@ -250,9 +250,9 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
 	public string getMeridiem() {
 		GameTime startTime = startingTime();
 		int accumHours = hoursElapsedSinceStart() + startTime.hour;
-		int modded24 = accumHours % 24;
+		int hourOfDay = accumHours % 24;
 
-		return modded24 < 12 ? "am" : "pm";
+		return hourOfDay < 12 ? "am" : "pm";
 	}
 
     /// <summary>
@@ -260,11 +260,11 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
     /// 12-hour span. At 16:00 that is 60 + 5*60 = 360 of 720, giving 0.5.
     /// </summary>
     public float getTodayProgressAlpha() {
-        float currentMinutesProgressed = MinutesInHour - minutesToDisplay();
-        float secondStageToMinute = (22f - currentHour24() - 1) * MinutesInHour;
-        float totalProgress = currentMinutesProgressed + secondStageToMinute;
+        float minutesLeftInHour = MinutesInHour - minutesToDisplay();
+        float minutesInLaterHours = (22f - currentHour24() - 1) * MinutesInHour;
+        float minutesLeftToday = minutesLeftInHour + minutesInLaterHours;
 
-        return 1f - UnityEngine.Mathf.Clamp01(totalProgress / MinutesInGameDay);
+        return 1f - UnityEngine.Mathf.Clamp01(minutesLeftToday / MinutesInGameDay);
     }
 
     public int currentHour24() {
@@ -284,28 +284,28 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
     }
 
     public int hoursElapsedSinceStart() {
-        double precisionMathIsMadness = 0;
+        double gameHoursElapsed = 0;
 
         double realMinutesElapsed = totalElapsedInGameTime;
         // Time units per game hour. With minutesPerGameDay 24 this is 60, so 3600 units elapsed
         // gives hour 60. If minutesPerGameDay is 0 this is zero and the division goes to infinity.
-        float realMinutesToGameHoursMultiplierToADay = (minutesPerGameDay * MinutesInHour)/24f; // divided by 24, for 24 game hours in a game day
+        float realMinutesPerGameHour = (minutesPerGameDay * MinutesInHour)/24f; // divided by 24, for 24 game hours in a game day
 
-        precisionMathIsMadness = realMinutesElapsed / realMinutesToGameHoursMultiplierToADay;
-        return (int)precisionMathIsMadness;
+        gameHoursElapsed = realMinutesElapsed / realMinutesPerGameHour;
+        return (int)gameHoursElapsed;
     }
 
     int minutesElapsedSinceStart() {
-        double precisionMathIsMadness = 0;
+        double gameMinutesElapsed = 0;
 
         double realMinutesElapsed = totalElapsedInGameTime;
-        float realMinutesToGameHoursMultiplierToADay = (minutesPerGameDay * MinutesInHour)/24f; // divided by 24, for 24 game hours in a game day
+        float realMinutesPerGameHour = (minutesPerGameDay * MinutesInHour)/24f; // divided by 24, for 24 game hours in a game day
         // Time units per game minute: the per-hour figure divided by 60.
-        float realMinutesToGameHoursMultiplierToAHour = realMinutesToGameHoursMultiplierToADay / 60f; // 60, because "MinutesInHour"
+        float realMinutesPerGameMinute = realMinutesPerGameHour / MinutesInHour;
 
 
-        precisionMathIsMadness = realMinutesElapsed / realMinutesToGameHoursMultiplierToAHour;
-        return (int)precisionMathIsMadness;
+        gameMinutesElapsed = realMinutesElapsed / realMinutesPerGameMinute;
+        return (int)gameMinutesElapsed;
     }
 
     public GameTime startingTime() {
