@@ -20,7 +20,7 @@ public class AthleteSlot : MonoBehaviour
         slotHighlight.SetActive(false);
     }
 
-    public void assignAthlete(AthleteFigure athlete, bool isResetting = false)
+    public void assignAthlete(AthleteFigure figure, bool isResetting = false)
     {
         // Assign our reference to our Athlete Seating Position that we want to use as placment
         if (seatingPosition == null)
@@ -31,21 +31,21 @@ public class AthleteSlot : MonoBehaviour
         }
 
         // If for somereason the athlete we're trying to seat is null, quit out!
-        if (athlete == null)
+        if (figure == null)
         {
             MDebug.LogError("[AthleteSlot] Attempting to seat a null athlete! Returning...");
             return;
         }
 
         // Move our athlete to this slot's seat
-        athleteFigure = athlete;
+        athleteFigure = figure;
         athleteFigure.transform.position = seatingPosition.position;
 
         // When resetting, passes false to setSlot for its second argument.
         athleteFigure.setSlot(this, !isResetting);
         // Saved id lets shouldLoadAthleteHere pick this slot again when reloading; freeSlot sets
         // it back to -1.
-        currentAthleteId = athlete.currentAthlete.stateID;
+        currentAthleteId = figure.currentAthlete.stateID;
 
         if(monitorActivation != null)
         {

@@ -54,17 +54,17 @@ public class RoomController : SingletonMono<RoomController> {
         var roster = TeamController.instance.currentRoster();
         for (int i = 0; i < roster.Count; i++) {
             bool wasAssignedToUpgrade = false;
-            var athlete = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
-            athlete.setAthlete(roster[i]);
-            athleteFigures.Add(athlete);
+            var figure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+            figure.setAthlete(roster[i]);
+            athleteFigures.Add(figure);
             for (int j = 0; j < upgradeSections.Count; j++) {
                 if (upgradeSections[j].shouldLoadAthleteIntoSection(roster[i].stateID)) {
-                    upgradeSections[j].seatAthlete(athlete, true);
+                    upgradeSections[j].seatAthlete(figure, true);
                     wasAssignedToUpgrade = true;
                 }
             }
             if (!wasAssignedToUpgrade) {
-                automaticUpgradeToAssignTo.seatAthlete(athlete, true);
+                automaticUpgradeToAssignTo.seatAthlete(figure, true);
             }
         }
     }
@@ -92,17 +92,17 @@ public class RoomController : SingletonMono<RoomController> {
             emptyAthleteSlots();
             for (int i = 0; i < roster.Count; i++) {
                 bool wasAssignedToUpgrade = false;
-                var athlete = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
-                athlete.setAthlete(roster[i]);
-                athleteFigures.Add(athlete);
+                var figure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+                figure.setAthlete(roster[i]);
+                athleteFigures.Add(figure);
                 for (int j = 0; j < upgradeSections.Count; j++) {
                     if (upgradeSections[j].shouldLoadAthleteIntoSection(roster[i].stateID)) {
-                        upgradeSections[j].seatAthlete(athlete, false);
+                        upgradeSections[j].seatAthlete(figure, false);
                         wasAssignedToUpgrade = true;
                     }
                 }
                 if (!wasAssignedToUpgrade) {
-                    automaticUpgradeToAssignTo.seatAthlete(athlete, false);
+                    automaticUpgradeToAssignTo.seatAthlete(figure, false);
                 }
             }
         }
@@ -130,10 +130,10 @@ public class RoomController : SingletonMono<RoomController> {
     /// </summary>
     public void assignNewAthlete(Athlete athlete) {
         if(isAthleteAlreadySomewhere(athlete.stateID)) return;
-        var newAthlete = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
-        newAthlete.setAthlete(athlete);
-        athleteFigures.Add(newAthlete);
-        automaticUpgradeToAssignTo.seatAthlete(newAthlete, false); 
+        var newFigure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+        newFigure.setAthlete(athlete);
+        athleteFigures.Add(newFigure);
+        automaticUpgradeToAssignTo.seatAthlete(newFigure, false); 
     }
 
 

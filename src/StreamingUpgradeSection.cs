@@ -103,16 +103,16 @@ public class StreamingUpgradeSection : UpgradeSection
 
 					float moneyChangeChance = SingletonMono<FacilityController>.instance.getStatChangeChance("money", athlete);
 
-					float rest1 = athlete.valueForStat("rest");
+					float restValue = athlete.valueForStat("rest");
 
-					if (rest1 < 0)
+					if (restValue < 0)
 					{
-						moneyChangeChance *= 1 + (rest1 / 200f);
+						moneyChangeChance *= 1 + (restValue / 200f);
 					}
 
-					float randomChance1 = Random.Range(0f, 1f);
+					float moneyRandomChance = Random.Range(0f, 1f);
 
-					if (randomChance1 > moneyChangeChance)
+					if (moneyRandomChance > moneyChangeChance)
 					{
 						// A failed money roll skips only the payout; the stat changes above are
 						// already scheduled.
@@ -152,7 +152,7 @@ public class StreamingUpgradeSection : UpgradeSection
 		float moneyBehaviourDivisor = EnvironmentController.floatForKey("moneyBehaviourDivisor");
 		float cloutExponentBase = EnvironmentController.floatForKey("cloutExponentBase");
 		float cloutExponentDivisor = EnvironmentController.floatForKey("cloutExponentDivisor");
-		int itemAsMoney = 0;
+		int moneyEarned = 0;
 
 		float theirClout = theAthlete.valueForStat("clout");
 		// Clout shifts the exponent in a straight line; with base 1, divisor 1 and clout 50, the
@@ -170,12 +170,12 @@ public class StreamingUpgradeSection : UpgradeSection
 
 		// Fame is clamped to 0–100 before the power; with fame 100 and exponent 1.5 the result is
 		// 1000.
-		double exponent = System.Math.Pow(Mathf.Clamp(theirFame, 0, 100), theirExponent);
+		double poweredFame = System.Math.Pow(Mathf.Clamp(theirFame, 0, 100), theirExponent);
 		// The attitude average boosts pay by its size either way, positive or negative.
-		double finalValue = exponent / fameCloutExponentDivisor * (1 + (Mathf.Abs(averageAttitudeValue) / moneyBehaviourDivisor));
+		double finalValue = poweredFame / fameCloutExponentDivisor * (1 + (Mathf.Abs(averageAttitudeValue) / moneyBehaviourDivisor));
 
-		itemAsMoney = Mathf.RoundToInt((float)finalValue);
+		moneyEarned = Mathf.RoundToInt((float)finalValue);
 
-		return itemAsMoney;
+		return moneyEarned;
 	}
 }

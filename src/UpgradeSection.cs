@@ -42,8 +42,8 @@ public class UpgradeSection : MonoBehaviour
         // id per slot. Changing one side without the other shifts every value after it.
         currentTier = stateList.nextInt();
 
-        int dataCount = stateList.nextInt();
-        for (int i = 0; i < dataCount; i++)
+        int savedSlotCount = stateList.nextInt();
+        for (int i = 0; i < savedSlotCount; i++)
         {
             // A save with more slots than this section now has drops the extra ids instead of
             // indexing past the list.
@@ -148,18 +148,18 @@ public class UpgradeSection : MonoBehaviour
     /// If no slot is free, the figure is hidden and destroyed and nothing is seated. isResetting is
     /// passed on to the slot unchanged.
     /// </summary>
-    public virtual void seatAthlete(AthleteFigure athlete, bool isResetting = false)
+    public virtual void seatAthlete(AthleteFigure athleteFigure, bool isResetting = false)
     {
-        AthleteSlot nextSlot = nextAvailableSlot(athlete.currentAthlete);
+        AthleteSlot nextSlot = nextAvailableSlot(athleteFigure.currentAthlete);
         if (nextSlot == null)
         {
             MDebug.LogError("We have no spare slots to assign to, we really should not get this far!", null);
-            athlete.gameObject.SetActive(false);
-            GameObject.Destroy(athlete.gameObject);
+            athleteFigure.gameObject.SetActive(false);
+            GameObject.Destroy(athleteFigure.gameObject);
             return;
         }
 
-        nextSlot.assignAthlete(athlete, isResetting);
+        nextSlot.assignAthlete(athleteFigure, isResetting);
 
         if (monitorActivation != null)
         {
@@ -359,7 +359,7 @@ public class UpgradeSection : MonoBehaviour
                 {
                     for (int s = 0; s < statIncreases.Count; s++)
                     {
-                        float chanceToSAW = FacilityController.instance.getStatChangeChance(statIncreases[s].statAffected, currentAthlete);
+                        float changeChance = FacilityController.instance.getStatChangeChance(statIncreases[s].statAffected, currentAthlete);
                         //if the stat driven by resting is negative it should also alter the chance of things improving
                         if (statIncreases[s].statAffected != "rest")
                         {
@@ -369,14 +369,14 @@ public class UpgradeSection : MonoBehaviour
                                 // Negative rest lowers the chance of every other gain. For
                                 // example, rest -50 gives a factor of 1 - 0.25 = 0.75, so a 0.8
                                 // chance becomes 0.6. At rest -200 the chance reaches 0.
-                                chanceToSAW *= (1 + restValue / 200);
+                                changeChance *= (1 + restValue / 200);
                             }
                         }
 
                         float randomNumber = UnityEngine.Random.Range(0f, 1);
                         // A gain happens only when the roll is no greater than the chance, so a
                         // chance of 1 or more always succeeds.
-                        if (randomNumber > chanceToSAW)
+                        if (randomNumber > changeChance)
                         {
                             continue;
                         }
@@ -387,7 +387,7 @@ public class UpgradeSection : MonoBehaviour
                         if (statIncreases[s].statAffected == "teamplay")
                         {
                             //count who is in the slots and who is training
-                            int athletes = 0;
+                            int athletesTraining = 0;
                             // Only athletes who are seated and not too tired are counted. The
                             // modifier from this count keeps the total teamplay gain steady
                             // however many athletes are training.
@@ -395,11 +395,11 @@ public class UpgradeSection : MonoBehaviour
                             {
                                 if (athleteSlots[x].athleteFigure != null && !tooTiredToTrain(athleteSlots[x].athleteFigure.currentAthlete))
                                 {
-                                    athletes++;
+                                    athletesTraining++;
                                 }
                             }
 
-                            float teamplayModifier = FacilityController.instance.getTeamplayGainsModifier(athletes);
+                            float teamplayModifier = FacilityController.instance.getTeamplayGainsModifier(athletesTraining);
                             amount *= teamplayModifier;
                         }
 
