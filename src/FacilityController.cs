@@ -157,9 +157,9 @@ public class FacilityController : SingletonMono<FacilityController>, IBootable
 
                 float athleteStatRating = athlete.valueForStat(statChangeChances[i].traitAffectedBy);
                 AthleteStatMeta athleteStatMeta = StatManager.getStatMeta(statChangeChances[i].traitAffectedBy);
-                float statChanceMultiplier = athleteStatRating.Map(athleteStatMeta.lowerRangeValue, athleteStatMeta.upperRangeValue, statChangeChances[i].lowerChanceModifier, statChangeChances[i].upperChanceModifier);
+                float traitBonus = athleteStatRating.Map(athleteStatMeta.lowerRangeValue, athleteStatMeta.upperRangeValue, statChangeChances[i].lowerChanceModifier, statChangeChances[i].upperChanceModifier);
 
-                chance += statChanceMultiplier;
+                chance += traitBonus;
                 return chance;
             }
         }

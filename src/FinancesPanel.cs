@@ -11,7 +11,7 @@ public class FinancesPanel : PanelBuilder
 	public Text bankAmount;
 
 	public Text leagueIncome;
-	public Text merchIncome;
+	public Text streamingIncome;
 	public Text prizeIncome;
 
 	public Text footerMoneyIn;
@@ -105,8 +105,8 @@ public class FinancesPanel : PanelBuilder
 		leagueIncome.text = (record.leagueIncome == 0 ? string.Empty : "+ ") + record.leagueIncome.ToString("C0");
 		applyTextColour(leagueIncome, record.leagueIncome, true);
 
-		merchIncome.text = (record.streamingIncome == 0 ? string.Empty : "+ ") + record.streamingIncome.ToString("C0");
-		applyTextColour(merchIncome, record.streamingIncome, true);
+		streamingIncome.text = (record.streamingIncome == 0 ? string.Empty : "+ ") + record.streamingIncome.ToString("C0");
+		applyTextColour(streamingIncome, record.streamingIncome, true);
 
 		prizeIncome.text = (record.prizePurseIncome == 0 ? string.Empty : "+ ") + record.prizePurseIncome.ToString("C0");
 		applyTextColour(prizeIncome, record.prizePurseIncome, true);

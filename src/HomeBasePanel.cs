@@ -13,9 +13,6 @@ public class HomeBasePanel : PanelBuilder
 
 	public SimpleAnimator[] moveInAnimators;
 
-    static Action vg;
-    static Action vi;
-
     void OnEnable()
     {
         // Registered per enable so that toggle resets from elsewhere reach this panel only while

@@ -50,15 +50,15 @@ public class PayDaySummaryPanel : MonoBehaviour
     {
         List<bool> history = SingletonMono<TournamentController>.instance.getPlayerWinHistory();
 
-        int lastWeekIndex = history.Count;
+        int resultCount = history.Count;
 
-        if (lastWeekIndex >= 2)
+        if (resultCount >= 2)
         {
             // show only the previous two results
             int winsThisWeek = 0;
             int lossesThisWeek = 0;
 
-            if (history[lastWeekIndex - 1])
+            if (history[resultCount - 1])
             {
                 winsThisWeek++;
             }
@@ -67,7 +67,7 @@ public class PayDaySummaryPanel : MonoBehaviour
                 lossesThisWeek++;
             }
 
-            if (history[lastWeekIndex - 2])
+            if (history[resultCount - 2])
             {
                 winsThisWeek++;
             }

@@ -114,7 +114,7 @@ public class RoomTransition : SingletonMono<RoomTransition> {
     /// </summary>
     float SeamlessRamp(float x)
     {
-        float r = x-0.15915494f*Mathf.Sin(x*2.0f*3.1415927f);
+        float r = x-0.15915494f*Mathf.Sin(x*2.0f*Mathf.PI);
         return r;
     }
 }

@@ -71,20 +71,20 @@ public class TimeProgressDisplay : MonoBehaviour
 
         // Counts whole days already passed; for example with 3 sections and 1 day left, 2 sections
         // are full.
-        int daysLeftBeforePaydayMatch = fillSectionCount - SingletonMono<GameTimeManager>.instance.daysLeftUntilNextTournament();
-        float newTotal = 0;
+        int daysPassed = fillSectionCount - SingletonMono<GameTimeManager>.instance.daysLeftUntilNextTournament();
+        float filledSections = 0;
 
         for (int i = 0; i < fillSectionCount; i++) {
             // Full sections count 1 each, the current one adds today's progress, later ones add
             // nothing. For example 2 + 0.5 over 3 gives a fill of about 0.83.
-            if (i < daysLeftBeforePaydayMatch) {
-                newTotal++;
-            } else if (i == daysLeftBeforePaydayMatch) {
-                newTotal += SingletonMono<GameTimeManager>.instance.getTodayProgressAlpha();
+            if (i < daysPassed) {
+                filledSections++;
+            } else if (i == daysPassed) {
+                filledSections += SingletonMono<GameTimeManager>.instance.getTodayProgressAlpha();
             }
         }
             
-        fillImage.fillAmount = Mathf.Clamp01(newTotal / fillSectionCount);
+        fillImage.fillAmount = Mathf.Clamp01(filledSections / fillSectionCount);
 
         updateEdgePosition(fillEdge);
 
@@ -104,7 +104,7 @@ public class TimeProgressDisplay : MonoBehaviour
 
         for (int i = 0; i < dayIcons.Length; i++) {
             // Uses <=, so the icon for the current, unfinished day is already coloured complete.
-            if (i <= daysLeftBeforePaydayMatch) {
+            if (i <= daysPassed) {
                 dayIcons[i].color = completeColor;
             } else {
                 dayIcons[i].color = incompleteColor;
