@@ -47,7 +47,7 @@ public partial class TournamentMatch
 			}
 
 			if(!isBackgroundMatch) {
-				var commentary = effect.Commentary(pg(highlightChampion), string.Join(", ", targets.Select(pg).ToArray()));
+				var commentary = effect.Commentary(colorNameOf(highlightChampion), string.Join(", ", targets.Select(colorNameOf).ToArray()));
 				if(commentary != null) {
 					NotificationServer.instance.postNotification(GameNotification.ShoutcastMessage, commentary);
 				}

@@ -50,7 +50,7 @@ public partial class TournamentMatch
 				return 0;
 			}
 
-			float excessDamage = Mathf.Min(damage, currentHP);
+			float absorbedDamage = Mathf.Min(damage, currentHP);
 			this.currentHP = Mathf.Max(currentHP - damage, 0);
 			// Listeners get the requested damage, not the absorbed amount, together with the HP
 			// that remains.
@@ -65,7 +65,7 @@ public partial class TournamentMatch
 				}
 			}
 
-			return excessDamage;
+			return absorbedDamage;
 		}
 
 	}
@@ -99,7 +99,7 @@ public partial class TournamentMatch
 
 	public bool validMatch = true;
 
-	private static string pg(ChampionInstance champion) => champion.colorName;
+	private static string colorNameOf(ChampionInstance champion) => champion.colorName;
 	/// <summary>
 	/// With a fixture, this is a background match between two league teams. "playerTeam" then only
 	/// means team A and uses the player colour. Without a fixture, the player's own team faces the
@@ -260,11 +260,11 @@ public partial class TournamentMatch
 	private static List<T> PickRandomFromCollection<T>(IList<T> collection, int num)
 	{
 		var result = new List<T>();
-		var mCollection = collection.ToList();
+		var remaining = collection.ToList();
 
 		for(var i=0;i<num;++i) {
-			var item = mCollection.PickRandom();
-			mCollection.Remove(item);
+			var item = remaining.PickRandom();
+			remaining.Remove(item);
 			result.Add(item);
 		}
 
@@ -518,8 +518,7 @@ public partial class TournamentMatch
 		// The base roll is 3d6 unless the command changes the number of dice or the starting
 		// value.
 		for(int i = 0; i < 20; i++) {
-			var rollCommandBase = rollCommand?.rollBase;
-			roll = rollCommandBase ?? 0;
+			roll = rollCommand?.rollBase ?? 0;
 
 			var d6s = rollCommand?.rollD6s ?? 3;
 			for (var j = 0; j < d6s; ++j)
@@ -615,19 +614,19 @@ public partial class TournamentMatch
 			}
 
 			if(command is RollCommand) {
-				var rollCommand2 = command as RollCommand;
+				var nestedRollCommand = command as RollCommand;
 
-				if(rollCommand2.table == HighlightTable.AttackHighlight) {
-					RollForAttackHighlightTable(team, rollResult, rollCommand2);
+				if(nestedRollCommand.table == HighlightTable.AttackHighlight) {
+					RollForAttackHighlightTable(team, rollResult, nestedRollCommand);
 				}
-				else if(rollCommand2.table == HighlightTable.DefenceHighlight) {
-					RollForDefenceHighlightTable(team, rollResult, rollCommand2);
+				else if(nestedRollCommand.table == HighlightTable.DefenceHighlight) {
+					RollForDefenceHighlightTable(team, rollResult, nestedRollCommand);
 				}
-				else if(rollCommand2.table == HighlightTable.StrategyHighlight) {
-					RollForStrategyHighlightTable(team, rollResult, rollCommand2);
+				else if(nestedRollCommand.table == HighlightTable.StrategyHighlight) {
+					RollForStrategyHighlightTable(team, rollResult, nestedRollCommand);
 				}
 				else {
-					RollAndApplyHighlight(null, rollCommand2.table, highlightChampion, team, rollCommand2);
+					RollAndApplyHighlight(null, nestedRollCommand.table, highlightChampion, team, nestedRollCommand);
 				}
 			}
 
@@ -698,11 +697,10 @@ public partial class TournamentMatch
 		if(!isBackgroundMatch) {
 			// A ranking score of 0 maps to about line 31, and 1 maps to line 1, with ±2 of jitter.
 			// The result is clamped to 1–30 and zero-padded, so 7 becomes "07".
-			var value = (int)Mathf.Lerp(31, 1, rankingsScore) + UnityEngine.Random.Range(-2, 3);
-			value = Mathf.Clamp(value, 1, 30);
-			var key2 = value.ToString("00");
+			var commentaryLine = (int)Mathf.Lerp(31, 1, rankingsScore) + UnityEngine.Random.Range(-2, 3);
+			commentaryLine = Mathf.Clamp(commentaryLine, 1, 30);
 			var prefix = EnvironmentController.stringForKey("highlight commentary string prefix");
-			var highlightStr = prefix + key2;
+			var highlightStr = prefix + commentaryLine.ToString("00");
 
 			NotificationServer.instance.postNotification(GameNotification.ShoutcastFlavourMessage, LocalizationController.stringForKey(highlightStr));
 		}
@@ -1186,9 +1184,9 @@ public partial class TournamentMatch
 		// run.
 		SingletonMono<TournamentController>.instance.match = null;
 
-		var validatedTeam = won ? playerTeam : cpuTeam;
+		var winningTeam = won ? playerTeam : cpuTeam;
 
-		foreach(var champion in validatedTeam.champions) {
+		foreach(var champion in winningTeam.champions) {
 			champion.points += EnvironmentController.intForKey("mvp points for team win");
 		}
 
