@@ -43,12 +43,11 @@ public class ChampionInstance
 		modifiers = ((ChampionStat[]) System.Enum.GetValues(typeof(ChampionStat))).Cast<ChampionStat>().ToDictionary(stat => stat, stat => new List<AppliedEffect>());
 
 		// misc properties
-		laneSkill = toughness = athlete.valueForStat("lane skill");
-		// At this point toughness holds the lane skill value, so optimal ego is 2 × lane skill −
-		// 100, e.g. lane skill 70 gives 40.
-		optimalEgo = toughness * 2 - 100;
-		ego = toughness = athlete.valueForStat("ego");
-		float diff = toughness - optimalEgo;
+		laneSkill = athlete.valueForStat("lane skill");
+		// Optimal ego is 2 × lane skill − 100, e.g. lane skill 70 gives 40.
+		optimalEgo = laneSkill * 2 - 100;
+		ego = athlete.valueForStat("ego");
+		float diff = ego - optimalEgo;
 		highlightSelectionMultiplier = diff > 0 ? Mathf.Min(1 + diff / 50f, 3f) : Mathf.Max(1f + diff / 100, 0.3f);
 
 
@@ -615,8 +614,8 @@ public class ChampionInstance
 			if (stat == mainStat)
 				continue;
 
-			TargetEffect effect2 = new TargetEffect(TargetEffectType.StatMod, stat, otherMod, 0, RelativeEndTime.FullRound, skill + "=>" + stat);
-			modifiers[stat].Add(new AppliedEffect(effect2));
+			TargetEffect otherEffect = new TargetEffect(TargetEffectType.StatMod, stat, otherMod, 0, RelativeEndTime.FullRound, skill + "=>" + stat);
+			modifiers[stat].Add(new AppliedEffect(otherEffect));
 		}
 	}
 

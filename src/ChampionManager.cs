@@ -278,8 +278,7 @@ public class ChampionManager : SingletonMono<ChampionManager>, IBootable
             }
         }
 
-        Champion foundChamoion = (Champion)dropTable.dropLoot();
-        return foundChamoion;
+        return (Champion)dropTable.dropLoot();
     }
 
     /// <summary>

@@ -531,7 +531,7 @@ public class MatchTeam
         // give the other half evenly to the rest of the team, cycling from the middle (bc normal people think in human index) site
 
         // first get the index of the highlight one
-        var modifier = champions.IndexOf(highlightChampion);
+        var highlightIndex = champions.IndexOf(highlightChampion);
 
         // lazy way of making sure it all goes in, it's an expensive loop so only use it when needed
         // its primary purpose for my stupidity it to avoid subtracting champs rep gain when they take max steps on armour/shields.
@@ -541,18 +541,18 @@ public class MatchTeam
         {
             for (int i = 1; i <= 4; i++)
             {
-                if (modifier - i >= 0)
+                if (highlightIndex - i >= 0)
                 {
-                    champions[modifier - i].gold++;
+                    champions[highlightIndex - i].gold++;
                     match.goldToDistribute--;
                     // The break only leaves the for loop. The while condition then ends
                     // distribution once the pool is empty.
                     if (match.goldToDistribute == 0) break;
                 }
 
-                if (modifier + i <= 4)
+                if (highlightIndex + i <= 4)
                 {
-                    champions[modifier + i].gold++;
+                    champions[highlightIndex + i].gold++;
                     match.goldToDistribute--;
                     if (match.goldToDistribute == 0) break;
                 }
