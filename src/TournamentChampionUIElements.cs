@@ -103,8 +103,8 @@ public class TournamentChampionUIElements : MonoBehaviour
 		// shirt lookup by name and size.
 		faceImage2.vectorGraphics = (faceImage1.vectorGraphics = athlete.avatarSVG);
 		shirtImage.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
-		((Graphic)faceImage1).rectTransform.sizeDelta = (((Graphic)faceImage2).rectTransform.sizeDelta = new Vector2(((Graphic)faceImage1).rectTransform.sizeDelta.x, athlete.avatarSVG.bounds.size.y / baseAvatarSVGSize.y * baseAvatarImageSize.y - baseAvatarImageSize.y + baseAvatarImageSizeDelta.y));
-		((Graphic)shirtImage).rectTransform.sizeDelta = new Vector2(((Graphic)shirtImage).rectTransform.sizeDelta.x, athlete.shirtSVG.bounds.size.y / baseShirtSVGSize.y * baseShirtImageSize.y - baseShirtImageSize.y + baseShirtImageSizeDelta.y);
+		faceImage1.rectTransform.sizeDelta = (faceImage2.rectTransform.sizeDelta = new Vector2(faceImage1.rectTransform.sizeDelta.x, athlete.avatarSVG.bounds.size.y / baseAvatarSVGSize.y * baseAvatarImageSize.y - baseAvatarImageSize.y + baseAvatarImageSizeDelta.y));
+		shirtImage.rectTransform.sizeDelta = new Vector2(shirtImage.rectTransform.sizeDelta.x, athlete.shirtSVG.bounds.size.y / baseShirtSVGSize.y * baseShirtImageSize.y - baseShirtImageSize.y + baseShirtImageSizeDelta.y);
 		// With a timer length of 4 the loop animator runs at speed 0.5; a zero setting gives an
 		// infinite speed.
 		loopSpeed = 2f / EnvironmentController.floatForKey("skill shot timer length");
@@ -112,7 +112,7 @@ public class TournamentChampionUIElements : MonoBehaviour
 		// hold animation.
 		holdSpeed = 0.183f / EnvironmentController.floatForKey("skill shot perfect tolerance");
 		this.championInstance = championInstance;
-		if ((bool)bgImage)
+		if (bgImage)
 		{
 			bgImage.vectorGraphics = laneColorGraphic;
 		}
@@ -159,7 +159,7 @@ public class TournamentChampionUIElements : MonoBehaviour
 		// The card stays hidden at zero scale until the camera notification starts the scale-up.
 		base.transform.localScale = Vector2.zero;
 		// Staggers cards by position: with delay 0.1, index 3 starts 0.3 s after the notification.
-		startDelay = (float)positionIndex * delay;
+		startDelay = positionIndex * delay;
 		// Removing before adding keeps a reused card from stacking observers when setAthlete runs
 		// again.
 		NotificationServer.instance.removeObserver(base.gameObject, "CameraAtTournament");
@@ -177,9 +177,9 @@ public class TournamentChampionUIElements : MonoBehaviour
 		float thisTransformScale = 0.95f;
 		AnimationHelper.lerpMe(this, duration, delegate(float alpha)
 		{
-			float getMinSize = AnimationHelper.lerpNoClamp(0f, 1f, xCurve.Evaluate(alpha));
-			float getFinSize = AnimationHelper.lerpNoClamp(0f, 1f, yCurve.Evaluate(alpha));
-			base.transform.localScale = new Vector2(thisTransformScale * getMinSize, thisTransformScale * getFinSize);
+			float xScale = AnimationHelper.lerpNoClamp(0f, 1f, xCurve.Evaluate(alpha));
+			float yScale = AnimationHelper.lerpNoClamp(0f, 1f, yCurve.Evaluate(alpha));
+			base.transform.localScale = new Vector2(thisTransformScale * xScale, thisTransformScale * yScale);
 		}, delegate
 		{
 			base.transform.localScale = thisTransformScale * Vector2.one;
@@ -323,10 +323,10 @@ public class TournamentChampionUIElements : MonoBehaviour
 	{
 		if (!initialised)
 		{
-			baseAvatarImageSize = ((Graphic)faceImage1).rectTransform.rect.size;
-			baseShirtImageSize = ((Graphic)shirtImage).rectTransform.rect.size;
-			baseAvatarImageSizeDelta = ((Graphic)faceImage1).rectTransform.sizeDelta;
-			baseShirtImageSizeDelta = ((Graphic)shirtImage).rectTransform.sizeDelta;
+			baseAvatarImageSize = faceImage1.rectTransform.rect.size;
+			baseShirtImageSize = shirtImage.rectTransform.rect.size;
+			baseAvatarImageSizeDelta = faceImage1.rectTransform.sizeDelta;
+			baseShirtImageSizeDelta = shirtImage.rectTransform.sizeDelta;
 			// Divisor for the height formulas; needs a graphic assigned in the prefab, and a zero
 			// height here would make every later height non-finite.
 			baseAvatarSVGSize = faceImage1.vectorGraphics.bounds.size;

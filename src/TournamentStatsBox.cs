@@ -60,11 +60,11 @@ public class TournamentStatsBox : MonoBehaviour {
 		LerpSegment (defenceSegments[3], champs.Sum(c => c.defenceContribution) * team.teamplayBonus * multi, ref defenceTargets[3]);
 	}
 
-	float LerpSegment (Image segment, float newWidth, ref float val) {
+	float LerpSegment (Image segment, float newWidth, ref float target) {
 		// Converts a stat value into a fill fraction of this segment's own width: 50 units at 2
 		// per unit on a 200-wide image gives 0.5.
 		newWidth *= unitsPerStatValue / segment.rectTransform.rect.width;
-		val = newWidth + xPosition;
+		target = newWidth + xPosition;
 		return newWidth;
 	}
 

@@ -50,7 +50,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
 
   private Dictionary<ChampionInstance, Image> toughnessBarsByChamp = new Dictionary<ChampionInstance, Image>();
   private Dictionary<ChampionInstance, Color> toughnessBarColorsByChamp = new Dictionary<ChampionInstance, Color>();
-  private Dictionary<ChampionInstance, Image> respawnBarsBarsByChamp = new Dictionary<ChampionInstance, Image>();
+  private Dictionary<ChampionInstance, Image> respawnBarsByChamp = new Dictionary<ChampionInstance, Image>();
   private Dictionary<ChampionInstance, Image> damageBarsByChamp = new Dictionary<ChampionInstance, Image>();
   private Dictionary<ChampionInstance, TournamentAthleteBarHighlight> barHighlightsByChamp = new Dictionary<ChampionInstance, TournamentAthleteBarHighlight>();
   private Dictionary<ChampionInstance, TournamentChampionUIElements> championUIElementsByChamp = new Dictionary<ChampionInstance, TournamentChampionUIElements>();
@@ -88,7 +88,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
     this.team = team;  
     this.toughnessBarsByChamp.Clear();
     this.toughnessBarColorsByChamp.Clear();
-    this.respawnBarsBarsByChamp.Clear();
+    this.respawnBarsByChamp.Clear();
     this.damageBarsByChamp.Clear();
     this.barHighlightsByChamp.Clear();
     this.statusIconsByChamp.Clear();
@@ -116,9 +116,9 @@ public class TournamentTeamWorldUI : MonoBehaviour{
       this.barHighlightsByChamp[champion] = this.barHighlights[i];
       barHighlights[i].updatedParticleDuration(highlightIconDuration);
 
-      this.respawnBarsBarsByChamp[champion] = this.respawnBars[i];
+      this.respawnBarsByChamp[champion] = this.respawnBars[i];
       this.respawnBars[i].fillAmount = 0.0f;
-      this.respawnBarsBarsByChamp[champion].gameObject.SetActive(false);
+      this.respawnBarsByChamp[champion].gameObject.SetActive(false);
       
 
       var statusIcon = statusIcons[i];
@@ -161,7 +161,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
       return;
     }
     foreach(var champion in team.champions){
-      if(this.respawnBarsBarsByChamp.ContainsKey(champion) == false) continue;
+      if(this.respawnBarsByChamp.ContainsKey(champion) == false) continue;
       if(champion.championState == ChampionState.dead){
         // The icon check makes the pop animation play only once per knockout rather than every
         // frame.
@@ -173,15 +173,15 @@ public class TournamentTeamWorldUI : MonoBehaviour{
           });
         }
         this.toughnessBarsByChamp[champion].fillAmount = 0.0f;
-        this.respawnBarsBarsByChamp[champion].gameObject.SetActive(true);
+        this.respawnBarsByChamp[champion].gameObject.SetActive(true);
         // Fills from 0 at the knockout round to 1 at the respawn round; e.g. knocked out on round
         // 2, respawning on 6, at fractional round 3.0 gives (4-2)/(6-2) = 0.5.
-        this.respawnBarsBarsByChamp[champion].fillAmount = Mathf.InverseLerp(champion.knockedOutOnRound, champion.respawnOnRound, TournamentMatch.current.fractionalRound + 1);
+        this.respawnBarsByChamp[champion].fillAmount = Mathf.InverseLerp(champion.knockedOutOnRound, champion.respawnOnRound, TournamentMatch.current.fractionalRound + 1);
       }else{
         // Hides the bar only once, on the first frame after a champion stops being knocked out.
-        if(this.respawnBarsBarsByChamp[champion].fillAmount > 0.0){
-          this.respawnBarsBarsByChamp[champion].fillAmount = 0.0f;
-          this.respawnBarsBarsByChamp[champion].gameObject.SetActive(false);
+        if(this.respawnBarsByChamp[champion].fillAmount > 0.0){
+          this.respawnBarsByChamp[champion].fillAmount = 0.0f;
+          this.respawnBarsByChamp[champion].gameObject.SetActive(false);
         }
       }
     }
