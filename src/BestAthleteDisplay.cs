@@ -24,13 +24,13 @@ public class BestAthleteDisplay : MonoBehaviour
 	{
 		isValidSetup = false;
 
-		var bestKills = TeamController.instance.bestValueForKey(bestValueKey);
+		var best = TeamController.instance.bestValueForKey(bestValueKey);
 
-		Athlete killer = AthleteRoster.instance.athleteWithName(bestKills.athleteName);
+		Athlete bestAthlete = AthleteRoster.instance.athleteWithName(best.athleteName);
 		
-		if (killer != null)
+		if (bestAthlete != null)
 		{
-			SetupBestAthlete(parentPanel, killer, bestKills.value, statLabelKey);
+			SetupBestAthlete(parentPanel, bestAthlete, best.value, statLabelKey);
 		}
 	}
 	

@@ -167,10 +167,10 @@ public class EndOfGamePanel : PanelBuilder
 			if(bestAthleteDisplays[i].gameObject.activeInHierarchy == false && bestAthleteDisplays[i].isValidSetup == true)
 			{
 				bestAthleteDisplays[i].gameObject.SetActive(true);
-				AnimationHelper.playAfterDelay(this, 0.1f, (System.Action)(() =>
+				AnimationHelper.playAfterDelay(this, 0.1f, () =>
 	            {
 	                NotificationServer.instance.postNotification("PlaySoundKeyNotification", "UI_slide_long");
-	            }));
+	            });
 				// Reveals one display per call.
 				return;
 			}
@@ -187,20 +187,20 @@ public class EndOfGamePanel : PanelBuilder
 
 		totalPoints += FillValue(followers, followersPoints, TeamController.instance.totalFollowers, "points per team followers");
 
-		int ravenAverageHeadspace = TeamController.instance.playersTeam.getAverageTeamHeadspace();
-		totalPoints += FillValue(headspace, headspacePoints, ravenAverageHeadspace, "points per team headspace");
+		int teamAverageHeadspace = TeamController.instance.playersTeam.getAverageTeamHeadspace();
+		totalPoints += FillValue(headspace, headspacePoints, teamAverageHeadspace, "points per team headspace");
 
-		int ravenToxicity = TeamController.instance.playersTeam.getAverageTeamToxicity();
+		int teamToxicity = TeamController.instance.playersTeam.getAverageTeamToxicity();
 		string toxicityKey = "label_season_end_supportive";
 		// A negative average toxicity switches the label; the value is still scored, so its points
 		// come out negative when the multiplier is positive.
-		if(ravenToxicity < 0)
+		if(teamToxicity < 0)
 		{
 			toxicityKey = "label_season_end_toxicity";
 		}
 		toxicityLabel.key = toxicityKey;
 		toxicityLabel.updateText();
-		totalPoints += FillValue(toxicity, toxicityPoints, ravenToxicity, "points per team toxicity");
+		totalPoints += FillValue(toxicity, toxicityPoints, teamToxicity, "points per team toxicity");
 
 		totalScore.text = totalPoints.ToString();
 
@@ -219,7 +219,7 @@ public class EndOfGamePanel : PanelBuilder
 	int FillValue(Text valueText, Text pointsText, int value, string pointsMultiplierKey)
 	{
 		valueText.text = value.ToString();
-		int points = Mathf.RoundToInt((float)value * EnvironmentController.floatForKey(pointsMultiplierKey));
+		int points = Mathf.RoundToInt(value * EnvironmentController.floatForKey(pointsMultiplierKey));
 		pointsText.text = (points >= 0 ? "+ " : "- ") + Mathf.Abs(points).ToString();
 		pointsText.color = getColorForPointsValue(points);
 

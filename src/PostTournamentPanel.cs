@@ -182,12 +182,12 @@ public class PostTournamentPanel : PanelBuilder
             if(i >= match.rankedHighlights.Count)
                 continue;
 
-            var round = match.rankedHighlights.ElementAt(i).Value;
-            highlightTabLabels[i].text = "ROUND " + round.round;
-            foreach(var text in round.bubbles)
+            var highlight = match.rankedHighlights.ElementAt(i).Value;
+            highlightTabLabels[i].text = "ROUND " + highlight.round;
+            foreach(var bubble in highlight.bubbles)
             {
-                var newBubble = Instantiate(text.isFlavour ? flavourBubblePrefab : explanationBubblePrefab, highlightParents[i]);
-                newBubble.Setup(text.text, athleteNames, this);
+                var newBubble = Instantiate(bubble.isFlavour ? flavourBubblePrefab : explanationBubblePrefab, highlightParents[i]);
+                newBubble.Setup(bubble.text, athleteNames, this);
             }
         }
 #endregion
@@ -353,9 +353,9 @@ public class PostTournamentPanel : PanelBuilder
     {
         for(int i = 0; i < 10; i++)
         {
-            PostGameAthleteBox athlete = usedBoxes[i];
-            athlete.highlight.SetActive(athleteNames.Contains(athlete.athleteName.text));
-            athlete.backing.gameObject.SetActive(!athleteNames.Contains(athlete.athleteName.text));
+            PostGameAthleteBox box = usedBoxes[i];
+            box.highlight.SetActive(athleteNames.Contains(box.athleteName.text));
+            box.backing.gameObject.SetActive(!athleteNames.Contains(box.athleteName.text));
         }
     }
 #endregion

@@ -630,8 +630,8 @@ public class TournamentController : SingletonMono<TournamentController>, IBootab
 
             // Throws if the player has no finished tournament yet. A last finished round at 19 or
             // later means the player is already in the finals.
-            int fifthRoundNumber = getLastPlayerTournament().tournamentRound.roundIndex + 1;
-            if (fifthRoundNumber >= 19) {
+            int lastRoundNumber = getLastPlayerTournament().tournamentRound.roundIndex + 1;
+            if (lastRoundNumber >= 19) {
                 kickOffProgressNarrative("game_progress_round_21", "round_21_already_in_finals");
             } else {
                 kickOffProgressNarrative("game_progress_round_21", "round_21");

@@ -61,15 +61,13 @@ public class WinFinalPanel : MonoBehaviour {
       // Rebuild the text from its rendered lines in reverse order so that texts
       // with leading/tailing spaces keep the correct RTL order
       AnimationHelper.playAfterDelay(this, 0.1f, () => {
-        string tourneyCompleteTextForm = myContent;
-
         MDebug.Log("GENERATOR1: " + myText.cachedTextGenerator.lineCount);
-        int lastIndex = tourneyCompleteTextForm.Length;
+        int lastIndex = myContent.Length;
         StringBuilder sb = new StringBuilder();
         for (int l = myText.cachedTextGenerator.lineCount - 1; l >= 0; l--) {
           int startIndex = myText.cachedTextGenerator.lines[l].startCharIdx;
-          MDebug.Log("GENERATOR1: " + tourneyCompleteTextForm.Substring(startIndex, lastIndex - startIndex));
-          sb.Append(tourneyCompleteTextForm.Substring(startIndex, lastIndex - startIndex));
+          MDebug.Log("GENERATOR1: " + myContent.Substring(startIndex, lastIndex - startIndex));
+          sb.Append(myContent.Substring(startIndex, lastIndex - startIndex));
           if (l > 0) {// this is so we don't put an extra \n at the end
 
             sb.Append("\n");
