@@ -144,39 +144,39 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		string affectedStatsString = theCommand[index++];
 		if (affectedStatsString != "none")
 		{
-			string[] array = affectedStatsString.Split(',');
-			for (int i = 0; i < array.Length; i++)
+			string[] affectedStatEntries = affectedStatsString.Split(',');
+			for (int i = 0; i < affectedStatEntries.Length; i++)
 			{
 				AffectedStatCommand affectedStatCommand = new AffectedStatCommand();
-				string text = array[i].Trim();
-				string[] array2 = text.Split(':');
-				if (array2.Length > 1)
+				string entry = affectedStatEntries[i].Trim();
+				string[] entryParts = entry.Split(':');
+				if (entryParts.Length > 1)
 				{
-					affectedStatCommand.target = array2[0];
-					affectedStatCommand.statAffected = array2[1];
-					if (array2.Length > 2)
+					affectedStatCommand.target = entryParts[0];
+					affectedStatCommand.statAffected = entryParts[1];
+					if (entryParts.Length > 2)
 					{
-						affectedStatCommand.incrementAmount = float.Parse(array2[2], CultureInfo.InvariantCulture);
+						affectedStatCommand.incrementAmount = float.Parse(entryParts[2], CultureInfo.InvariantCulture);
 					}
 				}
 				statusTag.affectedStats.Add(affectedStatCommand);
 			}
 		}
 		// With no colon here the tag has no command and does nothing each tick.
-		string[] array3 = theCommand[index++].Split(':');
-		if (array3.Length > 1)
+		string[] commandParts = theCommand[index++].Split(':');
+		if (commandParts.Length > 1)
 		{
-			statusTag.affectCommand = array3[0];
-			statusTag.affectValue = float.Parse(array3[1], CultureInfo.InvariantCulture);
+			statusTag.affectCommand = commandParts[0];
+			statusTag.affectValue = float.Parse(commandParts[1], CultureInfo.InvariantCulture);
 		}
 		statusTag.tagExclusions = new List<string>();
 		string exclusionsString = theCommand[index++];
 		if (exclusionsString != "none")
 		{
-			string[] array4 = exclusionsString.Split(',');
-			for (int j = 0; j < array4.Length; j++)
+			string[] exclusions = exclusionsString.Split(',');
+			for (int j = 0; j < exclusions.Length; j++)
 			{
-				string item = array4[j].Trim();
+				string item = exclusions[j].Trim();
 				statusTag.tagExclusions.Add(item);
 			}
 		}
@@ -197,15 +197,15 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		int index = 1;
 		statCheck.statID = theCommand[index++];
 		statCheck.statsAffectedBy = new List<string>();
-		string[] array = theCommand[index++].Split(',');
-		for (int i = 0; i < array.Length; i++)
+		string[] sourceStatIds = theCommand[index++].Split(',');
+		for (int i = 0; i < sourceStatIds.Length; i++)
 		{
-			string item = array[i].Trim();
+			string item = sourceStatIds[i].Trim();
 			statCheck.statsAffectedBy.Add(item);
 		}
-		string[] array2 = theCommand[index++].Split(':');
-		statCheck.actionGrouping = array2[0];
-		statCheck.action = array2[1];
+		string[] actionParts = theCommand[index++].Split(':');
+		statCheck.actionGrouping = actionParts[0];
+		statCheck.action = actionParts[1];
 		statCheck.affectValue = theCommand.floatForArg(index++);
 		finalStatChecks.Add(statCheck);
 	}
@@ -216,15 +216,15 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		int index = 1;
 		statCheck.statID = theCommand[index++];
 		statCheck.statsAffectedBy = new List<string>();
-		string[] array = theCommand[index++].Split(',');
-		for (int i = 0; i < array.Length; i++)
+		string[] sourceStatIds = theCommand[index++].Split(',');
+		for (int i = 0; i < sourceStatIds.Length; i++)
 		{
-			string item = array[i].Trim();
+			string item = sourceStatIds[i].Trim();
 			statCheck.statsAffectedBy.Add(item);
 		}
-		string[] array2 = theCommand[index++].Split(':');
-		statCheck.actionGrouping = array2[0];
-		statCheck.action = array2[1];
+		string[] actionParts = theCommand[index++].Split(':');
+		statCheck.actionGrouping = actionParts[0];
+		statCheck.action = actionParts[1];
 		statCheck.affectValue = theCommand.floatForArg(index++);
 		ongoingStatChecks.Add(statCheck);
 	}
@@ -322,11 +322,11 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 
 	private void fillupRelationshipCalculationList()
 	{
-		string text = EnvironmentController.stringForKey("statsForRelationshipCalculation");
-		string[] array = text.Split(',');
-		for (int i = 0; i < array.Length; i++)
+		string statList = EnvironmentController.stringForKey("statsForRelationshipCalculation");
+		string[] statIds = statList.Split(',');
+		for (int i = 0; i < statIds.Length; i++)
 		{
-			statsForRelationshipCalculation.Add(array[i].Trim());
+			statsForRelationshipCalculation.Add(statIds[i].Trim());
 		}
 	}
 
@@ -408,37 +408,26 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public AthleteLane getLaneForAthlete(Athlete athlete)
 	{
-		MappedList<float> mappedList = new MappedList<float>();
-		float value = getPointsForLane("top", athlete);
-		mappedList.Add(value, "top");
-		float value2 = getPointsForLane("mid", athlete);
-		mappedList.Add(value2, "mid");
-		float value3 = getPointsForLane("bottom", athlete);
-		mappedList.Add(value3, "bottom");
+		MappedList<float> lanePoints = new MappedList<float>();
+		lanePoints.Add(getPointsForLane("top", athlete), "top");
+		lanePoints.Add(getPointsForLane("mid", athlete), "mid");
+		lanePoints.Add(getPointsForLane("bottom", athlete), "bottom");
 		// Both "bottomsupport" and "support" parse to the support lane.
-		float value4 = getPointsForLane("bottomsupport", athlete);
-		mappedList.Add(value4, "bottomsupport");
-		float value5 = getPointsForLane("roam", athlete);
-		mappedList.Add(value5, "roam");
-		string key = returnKeyWithHighestPoints(mappedList);
-		AthleteLane result = fastParseAthleteLane(key);
-		return result;
+		lanePoints.Add(getPointsForLane("bottomsupport", athlete), "bottomsupport");
+		lanePoints.Add(getPointsForLane("roam", athlete), "roam");
+		string key = returnKeyWithHighestPoints(lanePoints);
+		return fastParseAthleteLane(key);
 	}
 
 	public ChampionClass getChampionClassForAthlete(Athlete athlete)
 	{
-		MappedList<float> mappedList = new MappedList<float>();
-		float value = getPointsForClass("fighter", athlete);
-		mappedList.Add(value, "fighter");
-		float value2 = getPointsForClass("carry", athlete);
-		mappedList.Add(value2, "carry");
-		float value3 = getPointsForClass("support", athlete);
-		mappedList.Add(value3, "support");
-		float value4 = getPointsForClass("tank", athlete);
-		mappedList.Add(value4, "tank");
-		string key = returnKeyWithHighestPoints(mappedList);
-		ChampionClass result = ChampionManager.fastChampionClassParse(key);
-		return result;
+		MappedList<float> classPoints = new MappedList<float>();
+		classPoints.Add(getPointsForClass("fighter", athlete), "fighter");
+		classPoints.Add(getPointsForClass("carry", athlete), "carry");
+		classPoints.Add(getPointsForClass("support", athlete), "support");
+		classPoints.Add(getPointsForClass("tank", athlete), "tank");
+		string key = returnKeyWithHighestPoints(classPoints);
+		return ChampionManager.fastChampionClassParse(key);
 	}
 
 	public static Champion getChampionForAthlete(Athlete athlete)
@@ -458,12 +447,12 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 			MDebug.LogError("Couldn't find a holder with the key " + key);
 			return 0f;
 		}
-		float num = 0f;
+		float points = 0f;
 		for (int i = 0; i < pointsHolder.modifiers.Count; i++)
 		{
-			num += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
+			points += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
 		}
-		return num;
+		return points;
 	}
 
 	private float getPointsForClass(string key, Athlete athlete)
@@ -474,12 +463,12 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 			MDebug.LogError("Couldn't find a holder with the key " + key);
 			return 0f;
 		}
-		float num = 0f;
+		float points = 0f;
 		for (int i = 0; i < pointsHolder.modifiers.Count; i++)
 		{
-			num += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
+			points += athlete.valueForStat(pointsHolder.modifiers[i].statId) * pointsHolder.modifiers[i].modifier;
 		}
-		return num;
+		return points;
 	}
 
 	public StatusTag getStatusTagMeta(string tagId)
@@ -509,23 +498,23 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	private string returnKeyWithHighestPoints(MappedList<float> points)
 	{
 		string result = string.Empty;
-		float num = 0f;
+		float highestPoints = 0f;
 		for (int i = 0; i < points.keys().Count; i++)
 		{
-			float num2 = points.itemWithKey(points.keys()[i]);
-			if (num2 > num)
+			float keyPoints = points.itemWithKey(points.keys()[i]);
+			if (keyPoints > highestPoints)
 			{
-				num = num2;
+				highestPoints = keyPoints;
 				result = points.keys()[i];
 			}
-			else if (num2 == num)
+			else if (keyPoints == highestPoints)
 			{
 				// Tie-break per key, not uniform: with three equal scores the last key wins half
 				// the time, the second a quarter and the first a quarter.
-				float value = UnityEngine.Random.Range(0f, 1f);
-				if (value > 0.5f)
+				float coinFlip = UnityEngine.Random.Range(0f, 1f);
+				if (coinFlip > 0.5f)
 				{
-					num = num2;
+					highestPoints = keyPoints;
 					result = points.keys()[i];
 				}
 			}
@@ -538,14 +527,14 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public void addNewStatsToExistingAthletes()
 	{
-		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
+		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
 		for (int i = 0; i < statMetaMap.Count; i++)
 		{
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < roster.Count; j++)
 			{
-				if (!list[j].hasStat(statMetaMap[i]))
+				if (!roster[j].hasStat(statMetaMap[i]))
 				{
-					list[j] = addNewStat(statMetaMap[i], list[j]);
+					roster[j] = addNewStat(statMetaMap[i], roster[j]);
 				}
 			}
 		}
@@ -574,29 +563,29 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public float getStartingRelationshipScoreForAthlete(Athlete athlete, Athlete otherAthlete)
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float totalGap = 0f;
+		float totalModifier = 0f;
 		// Gap scale: friendliness 0 keeps gaps whole, 100 halves them, 200 zeroes them. Example:
 		// friendliness 50 gives 1 - 0.25 = 0.75.
-		float num3 = 1f - otherAthlete.valueForStat("friendliness") / 200f;
+		float gapScale = 1f - otherAthlete.valueForStat("friendliness") / 200f;
 		for (int i = 0; i < statsForRelationshipCalculation.Count; i++)
 		{
 			// The scaled gap is made positive after scaling, so only distance counts, not which
 			// athlete is higher.
-			float num4 = (athlete.valueForStat(statsForRelationshipCalculation[i]) - otherAthlete.valueForStat(statsForRelationshipCalculation[i])) * num3;
-			num4 = Mathf.Abs(num4);
-			float relationshipModiferForValue = getRelationshipModiferForValue(num4);
-			num += num4;
-			num2 += relationshipModiferForValue;
+			float gap = (athlete.valueForStat(statsForRelationshipCalculation[i]) - otherAthlete.valueForStat(statsForRelationshipCalculation[i])) * gapScale;
+			gap = Mathf.Abs(gap);
+			float relationshipModiferForValue = getRelationshipModiferForValue(gap);
+			totalGap += gap;
+			totalModifier += relationshipModiferForValue;
 		}
 		// Example: two stats with scaled gaps 20 and 40 and modifiers 5 and 10 give 60 / 10 = 6,
 		// then 100 - (6 + 15) = 79.
-		float num5 = num / 10f;
-		float num6 = 100f - (num5 + num2);
+		float gapPenalty = totalGap / 10f;
+		float score = 100f - (gapPenalty + totalModifier);
 		// The result is kept within -80 to 100; identical stats with no matching modifier give the
 		// full 100.
-		num6 = Mathf.Clamp(num6, -80f, 100f);
-		return num6;
+		score = Mathf.Clamp(score, -80f, 100f);
+		return score;
 	}
 
 	public string tagForValue(string statID, float value)
@@ -742,13 +731,13 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public float getRollForStatWithinMetric(StatMetric metric, AthleteStatMeta statMeta)
 	{
-		float num = getRollForStat(statMeta);
-		float result = num;
+		float roll = getRollForStat(statMeta);
+		float result = roll;
 		for (int i = 0; i < statMetricRanges.Count; i++)
 		{
 			if (metric == statMetricRanges[i].statMetric)
 			{
-				result = statMetricRanges[i].mapValueToMetric(statMeta, num);
+				result = statMetricRanges[i].mapValueToMetric(statMeta, roll);
 				break;
 			}
 		}
@@ -760,9 +749,8 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public float getRollForStat(AthleteStatMeta statMeta)
 	{
-		float num = UnityEngine.Random.Range(statMeta.lowerRangeValue, statMeta.upperRangeValue);
-		float valueFromCurve = getValueFromCurve(statMeta, num, statMeta.lowerRangeValue, statMeta.upperRangeValue);
-		return valueFromCurve;
+		float roll = UnityEngine.Random.Range(statMeta.lowerRangeValue, statMeta.upperRangeValue);
+		return getValueFromCurve(statMeta, roll, statMeta.lowerRangeValue, statMeta.upperRangeValue);
 	}
 
 	/// <summary>
@@ -770,7 +758,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public float getValueFromCurve(AthleteStatMeta statMeta, float value, float lowerRangeValue, float upperRangeValue)
 	{
-		float value2 = MathfExtensions.Map(value, lowerRangeValue, upperRangeValue, 0f, 1f);
+		float normalisedValue = MathfExtensions.Map(value, lowerRangeValue, upperRangeValue, 0f, 1f);
 		AnimationCurve curve = defaultStatRollCurve.curve;
 		// A curve whose id matches the stat's grouping is applied after the per-stat match, so a
 		// grouping curve overrides a stat-specific one. Ids are lowered before comparing, while
@@ -789,8 +777,8 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 				curve = statRollCurves[j].curve;
 			}
 		}
-		float value3 = curve.Evaluate(value2);
-		float result = MathfExtensions.Map(value3, 0f, 1f, lowerRangeValue, upperRangeValue);
+		float curvedValue = curve.Evaluate(normalisedValue);
+		float result = MathfExtensions.Map(curvedValue, 0f, 1f, lowerRangeValue, upperRangeValue);
 		return result;
 	}
 
@@ -827,13 +815,13 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 
 	private void performStatCheck()
 	{
-		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
-		for (int i = 0; i < list.Count; i++)
+		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+		for (int i = 0; i < roster.Count; i++)
 		{
-			calculateStatChecks(list[i], ongoingStatChecks);
-			calculateStatusTagAffects(list[i]);
-			list[i].calculateTeamStanding();
-			list[i].calculateAttitudeTowardsTeam();
+			calculateStatChecks(roster[i], ongoingStatChecks);
+			calculateStatusTagAffects(roster[i]);
+			roster[i].calculateTeamStanding();
+			roster[i].calculateAttitudeTowardsTeam();
 		}
 	}
 
@@ -919,13 +907,13 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		}
 		else if (target == "others")
 		{
-			List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
-			for (int i = 0; i < list.Count; i++)
+			List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+			for (int i = 0; i < roster.Count; i++)
 			{
 				// Reference comparison, so only this same athlete object is skipped.
-				if ((object)list[i] != athlete)
+				if (roster[i] != athlete)
 				{
-					incrementAction(statToUpdate, increment, list[i]);
+					incrementAction(statToUpdate, increment, roster[i]);
 				}
 			}
 		}
@@ -940,23 +928,23 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	{
 		if (target == "others")
 		{
-			float num = athlete.valueForStat(statToUpdate);
-			List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
-			for (int i = 0; i < list.Count; i++)
+			float targetValue = athlete.valueForStat(statToUpdate);
+			List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+			for (int i = 0; i < roster.Count; i++)
 			{
-				if ((object)list[i] != athlete)
+				if (roster[i] != athlete)
 				{
-					float num2 = list[i].valueForStat(statToUpdate);
+					float teammateValue = roster[i].valueForStat(statToUpdate);
 					float step = increment;
-					if (num2 > num)
+					if (teammateValue > targetValue)
 					{
-						step = 0f - increment;
+						step = -increment;
 					}
-					else if (num2 == num)
+					else if (teammateValue == targetValue)
 					{
 						step = 0f;
 					}
-					incrementAction(statToUpdate, step, list[i]);
+					incrementAction(statToUpdate, step, roster[i]);
 				}
 			}
 		}
@@ -977,9 +965,9 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 			MDebug.LogError("We can't do the subtract action in the stat check for " + statcheckData.statID);
 			return;
 		}
-		float num = athlete.valueForStat(statcheckData.statsAffectedBy[0]);
-		float num2 = athlete.valueForStat(statcheckData.statsAffectedBy[1]);
-		float value = num - num2;
+		float firstValue = athlete.valueForStat(statcheckData.statsAffectedBy[0]);
+		float secondValue = athlete.valueForStat(statcheckData.statsAffectedBy[1]);
+		float value = firstValue - secondValue;
 		athlete.setStat(statcheckData.statID, value);
 	}
 
@@ -994,13 +982,13 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 			MDebug.LogError("We can't do the average action in the stat check for " + statcheckData.statID);
 			return;
 		}
-		float num = 0f;
+		float total = 0f;
 		for (int i = 0; i < statcheckData.statsAffectedBy.Count; i++)
 		{
 			string stat = statcheckData.statsAffectedBy[i];
-			num += athlete.valueForStat(stat);
+			total += athlete.valueForStat(stat);
 		}
-		float value = num / (float)statcheckData.statsAffectedBy.Count;
+		float value = total / statcheckData.statsAffectedBy.Count;
 		athlete.setStat(statcheckData.statID, value);
 	}
 
@@ -1020,17 +1008,17 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	{
 		for (int i = 0; i < headspaceEvents.Count; i++)
 		{
-			if (!(activityId == headspaceEvents[i].activityId))
+			if (activityId != headspaceEvents[i].activityId)
 			{
 				continue;
 			}
 			string wantStatId = headspaceEvents[i].wantStatId;
-			float num = headspaceEvents[i].wellbeingEffect;
-			float num2 = headspaceEvents[i].distressEffect;
+			float wellbeingEffect = headspaceEvents[i].wellbeingEffect;
+			float distressEffect = headspaceEvents[i].distressEffect;
 			// A "general" want stat keeps a multiplier of 1; otherwise the athlete's want stat,
 			// placed within its own range, is mapped onto the configured multiplier range.
 			// Example: stat range 0..100, value 75, multiplier range 0.5..1.5 gives 1.25.
-			float num3 = 1f;
+			float multiplier = 1f;
 			if (wantStatId != "general")
 			{
 				WantStatMultiplierRange wantStatMultiplierRange = wantStatMultiplierRanges.itemWithKey(wantStatId);
@@ -1043,25 +1031,25 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 					return;
 				}
 				float value = athlete.valueForStat(wantStatId);
-				num3 = MathfExtensions.Map(value, statMeta.lowerRangeValue, statMeta.upperRangeValue, wantStatMultiplierRange.lowerRange, wantStatMultiplierRange.higherRange);
+				multiplier = MathfExtensions.Map(value, statMeta.lowerRangeValue, statMeta.upperRangeValue, wantStatMultiplierRange.lowerRange, wantStatMultiplierRange.higherRange);
 			}
 			// Wellbeing and distress are scaled by the same multiplier.
-			num *= num3;
-			num2 *= num3;
-			athlete.adjustWellbeingPoints(num, headspaceEvents[i].activityGroup);
-			athlete.adjustDistressPoints(num2, headspaceEvents[i].activityGroup);
-			athlete.addWellbeingTrackingPoints(num, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
-			athlete.addDistressTrackingPoints(num2, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
+			wellbeingEffect *= multiplier;
+			distressEffect *= multiplier;
+			athlete.adjustWellbeingPoints(wellbeingEffect, headspaceEvents[i].activityGroup);
+			athlete.adjustDistressPoints(distressEffect, headspaceEvents[i].activityGroup);
+			athlete.addWellbeingTrackingPoints(wellbeingEffect, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
+			athlete.addDistressTrackingPoints(distressEffect, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
 		}
 	}
 
 	private void checkHeadspaceThreshold()
 	{
-		List<Athlete> list = SingletonMono<TeamController>.instance.currentRoster();
-		for (int i = 0; i < list.Count; i++)
+		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+		for (int i = 0; i < roster.Count; i++)
 		{
-			list[i].checkWellbeingTrackingPoints();
-			list[i].checkDistressTrackingPoints();
+			roster[i].checkWellbeingTrackingPoints();
+			roster[i].checkDistressTrackingPoints();
 		}
 	}
 
