@@ -22,16 +22,16 @@ public class FixtureRound
         stateList = new GameStateList("FixRnd" + index, false);
         // The saved reconciled flag is read only to keep the read position aligned; the value is
         // recomputed from fixtures.
-        var theBool = stateList.nextBool();
+        var savedReconciled = stateList.nextBool();
         var count = stateList.nextInt(0);
         for (int loop = 0; loop < count; ++loop)
         {
-            var tA = stateList.nextInt(-1);
-            var tB = stateList.nextInt(-1);
-            var tW = stateList.nextInt(-1);
-            var tL = stateList.nextInt(-1);
+            var teamA = stateList.nextInt(-1);
+            var teamB = stateList.nextInt(-1);
+            var winner = stateList.nextInt(-1);
+            var loser = stateList.nextInt(-1);
             // Loading does not save, to avoid rewriting state while reading it.
-            addFixture(new Fixture(tA, tB, tW, tL), false);
+            addFixture(new Fixture(teamA, teamB, winner, loser), false);
         }
     }
 
@@ -65,9 +65,9 @@ public class FixtureRound
     {
         stateList.reset();
         stateList.pushState(hasBeenReconciled);
-        var thisMany = fixturesInRound.Count;
-        stateList.pushState(thisMany);
-        for (int loop = 0; loop < thisMany; ++loop)
+        var count = fixturesInRound.Count;
+        stateList.pushState(count);
+        for (int loop = 0; loop < count; ++loop)
         {
             stateList.pushState(fixturesInRound[loop].teamA);
             stateList.pushState(fixturesInRound[loop].teamB);
@@ -151,23 +151,23 @@ public class FixtureRound
     /// Winners outside the list bounds, including unset -1, are skipped; the list must be sized to
     /// the team count beforehand.
     /// </summary>
-    public void addWinsToList(List<int> source)
+    public void addWinsToList(List<int> teamWins)
     {
         for (int index = 0; index < fixturesInRound.Count; ++index)
         {
             var id = fixturesInRound[index].winner;
-            if (id < 0 || source.Count <= id) continue;
-            source[id] += 1;
+            if (id < 0 || teamWins.Count <= id) continue;
+            teamWins[id] += 1;
         }
     }
 
-    public void addLossesToList(List<int> source)
+    public void addLossesToList(List<int> teamLosses)
     {
         for (int index = 0; index < fixturesInRound.Count; ++index)
         {
             var id = fixturesInRound[index].loser;
-            if (id < 0 || source.Count <= id) continue;
-            source[id] += 1;
+            if (id < 0 || teamLosses.Count <= id) continue;
+            teamLosses[id] += 1;
         }
     }
 

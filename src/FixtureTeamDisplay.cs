@@ -81,15 +81,15 @@ public class FixtureTeamDisplay : MonoBehaviour
 			teamName.text = theTeam.teamName.ToUpper();
 		}
 		showWinLoss(doShow: false);
-		if ((bool)wins)
+		if (wins)
 		{
 			wins.text = team.wins.ToString();
 		}
-		if ((bool)losses)
+		if (losses)
 		{
 			losses.text = team.losses.ToString();
 		}
-		if ((bool)rank && showRank.HasValue)
+		if (rank && showRank.HasValue)
 		{
 			rank.text = showRank.Value.ToString();
 		}
@@ -138,7 +138,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 
 	public void showWinLoss(bool doShow, bool didWin = false)
 	{
-		if (!(win == null) && !(loss == null))
+		if (win != null && loss != null)
 		{
 			win.SetActive(doShow && didWin);
 			loss.SetActive(doShow && !didWin);
@@ -147,7 +147,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 
 	public void showVS(bool doShow)
 	{
-		if (!(vs == null))
+		if (vs != null)
 		{
 			vs.SetActive(doShow);
 		}
@@ -170,7 +170,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 	private void setHighlightedTeamFromFinalsVsFixture(object note)
 	{
 		FixtureFinalsVsDisplay fixtureFinalsVsDisplay = note as FixtureFinalsVsDisplay;
-		if (!(fixtureFinalsVsDisplay.teamA.team.teamName != team.teamName) || !(fixtureFinalsVsDisplay.teamB.team.teamName != team.teamName))
+		if (fixtureFinalsVsDisplay.teamA.team.teamName == team.teamName || fixtureFinalsVsDisplay.teamB.team.teamName == team.teamName)
 		{
 			if (highlightAnimator != null)
 			{
@@ -184,7 +184,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 	{
 		Team team = note as Team;
 		// Rows with an empty name, such as TBC or bye rows, never highlight.
-		if (!(team.teamName != this.team.teamName) && !rolledOverSelf && !string.IsNullOrEmpty(team.teamName) && highlightAnimator != null)
+		if (team.teamName == this.team.teamName && !rolledOverSelf && !string.IsNullOrEmpty(team.teamName) && highlightAnimator != null)
 		{
 			highlightAnimator.ResetTrigger("Normal without trigger");
 			highlightAnimator.SetTrigger("Highlighted fixture without trigger");
@@ -194,7 +194,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 	private void resetStateFromFinalsVsFixture(object note)
 	{
 		FixtureFinalsVsDisplay fixtureFinalsVsDisplay = note as FixtureFinalsVsDisplay;
-		if (!(fixtureFinalsVsDisplay.teamA.team.teamName != team.teamName) || !(fixtureFinalsVsDisplay.teamB.team.teamName != team.teamName))
+		if (fixtureFinalsVsDisplay.teamA.team.teamName == team.teamName || fixtureFinalsVsDisplay.teamB.team.teamName == team.teamName)
 		{
 			if (highlightAnimator != null)
 			{
@@ -207,7 +207,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 	private void resetStateFromTeamDisplay(object note)
 	{
 		Team team = note as Team;
-		if (!(team.teamName != this.team.teamName) && highlightAnimator != null)
+		if (team.teamName == this.team.teamName && highlightAnimator != null)
 		{
 			highlightAnimator.ResetTrigger("Highlighted fixture without trigger");
 			highlightAnimator.SetTrigger("Normal without trigger");

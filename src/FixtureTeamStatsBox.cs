@@ -70,14 +70,14 @@ public class FixtureTeamStatsBox : MonoBehaviour
 		{
 			// The tooltip total counts mobility and control in full, unlike the halved values in
 			// the bars.
-			string[] customStats = new string[4]
+			string[] attackStats = new string[4]
 			{
 				teamdamage.ToString(),
 				teammobility.ToString(),
 				teamcontrol.ToString(),
 				Mathf.RoundToInt((teamdamage + teammobility + teamcontrol) * team.teamplayBonus).ToString()
 			};
-			attackTooltip.configureForStats("Attack", customStats);
+			attackTooltip.configureForStats("Attack", attackStats);
 		}
 		else
 		{
@@ -89,14 +89,14 @@ public class FixtureTeamStatsBox : MonoBehaviour
 		}
 		if (defenceTooltip != null)
 		{
-			string[] customStats2 = new string[4]
+			string[] defenceStats = new string[4]
 			{
 				teamtoughness.ToString(),
 				teammobility.ToString(),
 				teamsupport.ToString(),
 				Mathf.RoundToInt((teamtoughness + teammobility + teamsupport + teamcontrol) * team.teamplayBonus).ToString()
 			};
-			defenceTooltip.configureForStats("Defence", customStats2);
+			defenceTooltip.configureForStats("Defence", defenceStats);
 		}
 		else
 		{
@@ -160,12 +160,12 @@ public class FixtureTeamStatsBox : MonoBehaviour
 		}
 	}
 
-	private float LerpSegment(Image segment, float newWidth, ref float val)
+	private float LerpSegment(Image segment, float newWidth, ref float target)
 	{
 		// Converts stat units to fill fraction: 20 stat at 5 units per stat on a 200-wide bar
 		// gives 0.5.
 		newWidth *= unitsPerStatValue / segment.rectTransform.rect.width;
-		val = newWidth + xPosition;
+		target = newWidth + xPosition;
 		return newWidth;
 	}
 
@@ -175,15 +175,15 @@ public class FixtureTeamStatsBox : MonoBehaviour
 		{
 			// Frame-rate-scaled easing towards the target; it moves closer each frame without
 			// landing exactly.
-			attackSegments[i].fillAmount = Mathf.Lerp(attackSegments[i].fillAmount, attackTargets[i], lerpValue * (float)Time.deltaTime);
+			attackSegments[i].fillAmount = Mathf.Lerp(attackSegments[i].fillAmount, attackTargets[i], lerpValue * Time.deltaTime);
 		}
 		for (int j = 0; j < 5; j++)
 		{
-			defenceSegments[j].fillAmount = Mathf.Lerp(defenceSegments[j].fillAmount, defenceTargets[j], lerpValue * (float)Time.deltaTime);
+			defenceSegments[j].fillAmount = Mathf.Lerp(defenceSegments[j].fillAmount, defenceTargets[j], lerpValue * Time.deltaTime);
 		}
 		for (int k = 0; k < 3; k++)
 		{
-			strategySegments[k].fillAmount = Mathf.Lerp(strategySegments[k].fillAmount, strategyTargets[k], lerpValue * (float)Time.deltaTime);
+			strategySegments[k].fillAmount = Mathf.Lerp(strategySegments[k].fillAmount, strategyTargets[k], lerpValue * Time.deltaTime);
 		}
 	}
 }

@@ -98,9 +98,9 @@ public class FixturesPanel : PanelBuilder
 			int roundCount = FixtureController.instance.numExtraRounds;
 			for (int i = 0; i < roundCount; i++)
 			{
-				FixtureRound fr = FixtureController.instance.roundAtIndex(i);
+				FixtureRound round = FixtureController.instance.roundAtIndex(i);
 
-				if (!fr.hasBeenReconciled)
+				if (!round.hasBeenReconciled)
 				{
 					lastShownRound = i;
 					break;
@@ -115,9 +115,9 @@ public class FixturesPanel : PanelBuilder
 			int matchesPerSplit = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() / 2;
 			int currentRoundForPlayer = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
 
-			float sx = ((float)currentRoundForPlayer / (float)matchesPerSplit);
+			float splitProgress = ((float)currentRoundForPlayer / matchesPerSplit);
 
-			splitIndex = Mathf.CeilToInt(sx);
+			splitIndex = Mathf.CeilToInt(splitProgress);
 		}
 
 		showRankings();
@@ -205,20 +205,20 @@ public class FixturesPanel : PanelBuilder
 
 		// Sorts by wins minus losses; the player's team gets +0.5 so it ranks above any CPU team
 		// on the same balance.
-		List<Team> list = SingletonMono<LeagueManager>.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (float)((!(t.teamName == SingletonMono<TeamController>.instance.playersTeam.teamName)) ? 0 : 1) * 0.5f).ToList();
+		List<Team> rankedTeams = SingletonMono<LeagueManager>.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (float)((!(t.teamName == SingletonMono<TeamController>.instance.playersTeam.teamName)) ? 0 : 1) * 0.5f).ToList();
 		// Assumes at least ten teams: six go to the top list, four to the bottom, with ranks 1 to
 		// 10.
 		for (int k = 0; k < 6; k++)
 		{
-			FixtureTeamDisplay fixtureTeamDisplay = top6entries.nextItem();
-			fixtureTeamDisplay.setTeam(list[k], k + 1);
-			fixtureTeamDisplay.transform.SetAsLastSibling();
+			FixtureTeamDisplay topEntry = top6entries.nextItem();
+			topEntry.setTeam(rankedTeams[k], k + 1);
+			topEntry.transform.SetAsLastSibling();
 		}
 		for (int l = 6; l < 10; l++)
 		{
-			FixtureTeamDisplay fixtureTeamDisplay2 = bottom4entries.nextItem();
-			fixtureTeamDisplay2.setTeam(list[l], l + 1);
-			fixtureTeamDisplay2.transform.SetAsLastSibling();
+			FixtureTeamDisplay bottomEntry = bottom4entries.nextItem();
+			bottomEntry.setTeam(rankedTeams[l], l + 1);
+			bottomEntry.transform.SetAsLastSibling();
 		}
 	}
 
@@ -227,22 +227,22 @@ public class FixturesPanel : PanelBuilder
 		matchupDisplay = display;
 		matchupStatsBox.SetActive(true);
 
-		Color[] colorScheme = playerColorScheme;
-		Color[] colorScheme2 = oppositionColorScheme;
+		Color[] teamAColorScheme = playerColorScheme;
+		Color[] teamBColorScheme = oppositionColorScheme;
 		// The player team always takes the player colours on whichever side it is; two CPU teams
 		// get their own pair.
 		if (!display.teamA.team.isPlayerTeam() && !display.teamB.team.isPlayerTeam())
 		{
-			colorScheme = cpu01ColorScheme;
-			colorScheme2 = cpu02ColorScheme;
+			teamAColorScheme = cpu01ColorScheme;
+			teamBColorScheme = cpu02ColorScheme;
 		}
 		else if (display.teamB.team.isPlayerTeam())
 		{
-			colorScheme = oppositionColorScheme;
-			colorScheme2 = playerColorScheme;
+			teamAColorScheme = oppositionColorScheme;
+			teamBColorScheme = playerColorScheme;
 		}
-		teamAStats.Setup(display.teamA.team, matchupLevel, colorScheme);
-		teamBStats.Setup(display.teamB.team, matchupLevel, colorScheme2);
+		teamAStats.Setup(display.teamA.team, matchupLevel, teamAColorScheme);
+		teamBStats.Setup(display.teamB.team, matchupLevel, teamBColorScheme);
 	}
 
 	private Color[] setColorScheme(FixtureTeamDisplay team)
@@ -292,11 +292,11 @@ public class FixturesPanel : PanelBuilder
 				continue;
 			}
 			// The player is fixture index 0, so the larger of the two indexes is the opponent.
-			int num = Mathf.Max(fixture.teamA, fixture.teamB);
-			Team team = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(num);
+			int opponentIndex = Mathf.Max(fixture.teamA, fixture.teamB);
+			Team team = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(opponentIndex);
 			if (team == null)
 			{
-				MDebug.LogError("Could not find team with team fixture index " + num);
+				MDebug.LogError("Could not find team with team fixture index " + opponentIndex);
 				continue;
 			}
 			scheduleTeams.Add(team);
@@ -313,29 +313,29 @@ public class FixturesPanel : PanelBuilder
 	private void showSplit(int splitNumber)
 	{
 		scheduleEntries.reset();
-		int num;
-		int num2;
+		int firstRound;
+		int endRound;
 		if (splitNumber == 1)
 		{
-			num = 0;
-			num2 = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
+			firstRound = 0;
+			endRound = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
 		}
 		else if (splitNumber == 2)
 		{
-			num = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
-			num2 = SingletonMono<LeagueManager>.instance.matchesInRegularSeason();
+			firstRound = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
+			endRound = SingletonMono<LeagueManager>.instance.matchesInRegularSeason();
 		}
 		else if (splitNumber == 3)
 		{
-			num = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() + 1;
-			num2 = 26;
+			firstRound = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() + 1;
+			endRound = 26;
 		}
 		else
 		{
 			MDebug.LogError("[FixturesPanel] Tried to get a schedule for an invalid split: " + splitNumber);
 			return;
 		}
-		for (int i = num; i < num2; i++)
+		for (int i = firstRound; i < endRound; i++)
 		{
 			FixtureTeamDisplay fixtureTeamDisplay = scheduleEntries.nextItem();
 			// Tests splitIndex, not the splitNumber argument; the two match since every caller
