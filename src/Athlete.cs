@@ -859,7 +859,7 @@ public class Athlete
 				continue;
 			}
 			string stringKeyToCheck = "athlete_" + indexOfThisAthlete;
-			string athleteStat = athletes[i].stateID + "_" + stringKeyToCheck;
+			string athleteKey = athletes[i].stateID + "_" + stringKeyToCheck;
 			List<AthleteStat> relationMap = athletes [i].grabAthleteStandingStats();
 			for (int j = 0; j < relationMap.Count; j++) {
 				if (this.stateID == athletes [i].stateID) {
@@ -868,8 +868,8 @@ public class Athlete
 				if (relationMap [j].statID == stringKeyToCheck) {
 					// A relation counts only if the other athlete's "id_athlete_N" key holds an
 					// athlete id, where -1 marks an empty slot.
-					int checkForEmployment = GameStateController.playerIntForKey (athleteStat, -1);
-					if (checkForEmployment != -1) {
+					int athleteId = GameStateController.playerIntForKey (athleteKey, -1);
+					if (athleteId != -1) {
 						runningTotalOfAthleteRelations += relationMap[j].statValue;
 						numberOfAthleteRelations++;
 					}
@@ -892,13 +892,13 @@ public class Athlete
 
 		List<AthleteStat> relationMap = grabAthleteStandingStats();
 		for (int i = 0; i < relationMap.Count; i++) {
-			string athleteStat = stateID + "_" + relationMap [i].statID;
-			int checkForEmployment = GameStateController.playerIntForKey (athleteStat, -1);
+			string athleteKey = stateID + "_" + relationMap [i].statID;
+			int athleteId = GameStateController.playerIntForKey (athleteKey, -1);
 			// A slot that maps back to this athlete's own id is left out of the average.
-			if (this.stateID == checkForEmployment) {
+			if (this.stateID == athleteId) {
 				continue;
 			}
-			if (checkForEmployment != -1) {
+			if (athleteId != -1) {
 				runningTotalOfAthleteRelations += relationMap[i].statValue;
 				numberOfAthleteRelations++;
 			}
@@ -925,9 +925,9 @@ public class Athlete
 			if (this.stateID == athletes [i].stateID) {
 				continue;
 			}
-			string athleteStat = stateID + "_" + relationMap [i].statID;
+			string athleteKey = stateID + "_" + relationMap [i].statID;
 			// The player key "stateID_statID" records which athlete fills this relation slot.
-			GameStateController.setPlayerIntForKey (athleteStat, athletes [i].stateID);
+			GameStateController.setPlayerIntForKey (athleteKey, athletes [i].stateID);
 
 			var baseLine = StatManager.instance.getStartingRelationshipScoreForAthlete (this, athletes [i]);
 			setStat (relationMap [i].statID, baseLine);
@@ -954,12 +954,12 @@ public class Athlete
 	{
 		List<AthleteStat> relationMap = grabAthleteStandingStats();
 		for (int i = 0; i < relationMap.Count; i++) {
-			string athleteStat = stateID + "_" + relationMap [i].statID;
-			int checkForEmployment = GameStateController.playerIntForKey (athleteStat, -1);
+			string athleteKey = stateID + "_" + relationMap [i].statID;
+			int athleteId = GameStateController.playerIntForKey (athleteKey, -1);
 			// The new hire takes the first free slot, one marked -1, and the loop stops there.
-			if(checkForEmployment == -1)
+			if(athleteId == -1)
 			{
-				GameStateController.setPlayerIntForKey (athleteStat, athlete.stateID);
+				GameStateController.setPlayerIntForKey (athleteKey, athlete.stateID);
 				var baseLine = StatManager.instance.getStartingRelationshipScoreForAthlete (this, athlete);
 				setStat (relationMap [i].statID, baseLine);
 				break;
@@ -975,12 +975,12 @@ public class Athlete
 	{
 		List<AthleteStat> relationMap = grabAthleteStandingStats();
 		for (int i = 0; i < relationMap.Count; i++) {
-			string athleteStat = stateID + "_" + relationMap [i].statID;
-			int checkForEmployment = GameStateController.playerIntForKey (athleteStat, -1);
+			string athleteKey = stateID + "_" + relationMap [i].statID;
+			int athleteId = GameStateController.playerIntForKey (athleteKey, -1);
 			// Only the first slot holding the fired id is cleared and set back to 0.
-			if(newFireId == checkForEmployment)
+			if(newFireId == athleteId)
 			{
-				GameStateController.setPlayerIntForKey (athleteStat, -1);
+				GameStateController.setPlayerIntForKey (athleteKey, -1);
 				setStat (relationMap [i].statID, 0);
 				break;
 			}
@@ -995,9 +995,9 @@ public class Athlete
 	{
 		List<AthleteStat> relationMap = grabAthleteStandingStats();
 		for (int i = 0; i < relationMap.Count; i++) {
-			string athleteStat = stateID + "_" + relationMap [i].statID;
-			int checkForEmployment = GameStateController.playerIntForKey (athleteStat, -1);
-			if(athleteStateID == checkForEmployment)
+			string athleteKey = stateID + "_" + relationMap [i].statID;
+			int athleteId = GameStateController.playerIntForKey (athleteKey, -1);
+			if(athleteStateID == athleteId)
 			{
 				return relationMap [i].statValue;
 			}

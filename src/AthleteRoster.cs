@@ -494,7 +494,7 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
 
         // This is the pool of unhired, not-currently-offered athletes, scanned to find which ones
         // to exclude.
-        List<Athlete> excludeAthletes = availableAthletes();
+        List<Athlete> unhiredAthletes = availableAthletes();
         List<Athlete> athletesToExclude = null;
 
         if (!GameStateController.playerBoolForKey("hasFoundFirstRoundOfRecruits", false))
@@ -502,12 +502,12 @@ public class AthleteRoster : SingletonMono<AthleteRoster>, IBootable
             athletesToExclude = new List<Athlete>();
 
             //add athletes that cannot be auto-added to a team 
-            for (int i = 0; i < excludeAthletes.Count; i++)
+            for (int i = 0; i < unhiredAthletes.Count; i++)
             {
-                if (excludeAthletes[i].dontAutofillToTeam)
+                if (unhiredAthletes[i].dontAutofillToTeam)
                 {
-                    athletesToExclude.Add(excludeAthletes[i]);
-                    MDebug.LogCarnation($"[Athlete Roster] We are removing {excludeAthletes[i].conjurerName} from the pool of hireable athletes!");
+                    athletesToExclude.Add(unhiredAthletes[i]);
+                    MDebug.LogCarnation($"[Athlete Roster] We are removing {unhiredAthletes[i].conjurerName} from the pool of hireable athletes!");
                 }
             }
         }

@@ -26,7 +26,7 @@ public class AthleteTemplate {
     /// </summary>
     public void reassignLaneClassChampion() {
         var professionalismRoll = statsToRoll.itemWithKey("professionalism");
-        float prof = getValue(professionalismRoll);
+        float professionalism = getValue(professionalismRoll);
 
         var gritRoll = statsToRoll.itemWithKey("grit");
         float grit = getValue(gritRoll);
@@ -35,17 +35,17 @@ public class AthleteTemplate {
         float wit = getValue(witRoll);
 
         var friendlinessRoll = statsToRoll.itemWithKey("friendliness");
-        float friend = getValue(friendlinessRoll);
+        float friendliness = getValue(friendlinessRoll);
 
-        var singingRoll = statsToRoll.itemWithKey("physicality");
-        float exercise = getValue(singingRoll);
+        var physicalityRoll = statsToRoll.itemWithKey("physicality");
+        float physicality = getValue(physicalityRoll);
 
         Athlete tempAthlete = new Athlete(0);
-        tempAthlete.setStat("professionalism", prof);
+        tempAthlete.setStat("professionalism", professionalism);
         tempAthlete.setStat("grit", grit);
         tempAthlete.setStat("wit", wit);
-        tempAthlete.setStat("friendliness", friend);
-        tempAthlete.setStat("physicality", exercise);
+        tempAthlete.setStat("friendliness", friendliness);
+        tempAthlete.setStat("physicality", physicality);
         lanePosition = SingletonMono<StatManager>.instance.getLaneForAthlete(tempAthlete);
         championClass = SingletonMono<StatManager>.instance.getChampionClassForAthlete(tempAthlete);
         // The class is set on the temporary athlete before the champion lookup, which reads it.

@@ -13,7 +13,7 @@ public class BestValue {
         if(existing != null) { 
             string[] split = existing.Split(',');
             athleteName = split[0];
-            value = (int)int.Parse(split[1]);
+            value = int.Parse(split[1]);
         }
     }
 

@@ -398,9 +398,9 @@ public class Team {
 	}
 
 	private float teamAverage(string statID) {
-		List<Athlete> athletesOnTimeTeam = getCurrentAthletesOnTeam();
+		List<Athlete> athletesOnTeam = getCurrentAthletesOnTeam();
 		// An empty team returns 0 instead of letting Average throw on an empty sequence.
-		if(athletesOnTimeTeam.Count == 0) {
+		if(athletesOnTeam.Count == 0) {
 			MDebug.LogError($"[Team] attempted to get the average of statID [{statID}] when there was no athletes on the team! Probaby look at previous events to see what caused this!");
 			return 0;
 		}
