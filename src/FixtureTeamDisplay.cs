@@ -64,7 +64,7 @@ public class FixtureTeamDisplay : MonoBehaviour
 		team = new Team();
 	}
 
-	public void setTeam(Team theTeam, int? showRank = default(int?))
+	public void setTeam(Team theTeam, int? showRank = null)
 	{
 		team = theTeam;
 		teamLogo.enabled = true;

@@ -115,7 +115,7 @@ public class FixturesPanel : PanelBuilder
 			int matchesPerSplit = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() / 2;
 			int currentRoundForPlayer = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
 
-			float splitProgress = ((float)currentRoundForPlayer / matchesPerSplit);
+			float splitProgress = (float)currentRoundForPlayer / matchesPerSplit;
 
 			splitIndex = Mathf.CeilToInt(splitProgress);
 		}
@@ -205,7 +205,7 @@ public class FixturesPanel : PanelBuilder
 
 		// Sorts by wins minus losses; the player's team gets +0.5 so it ranks above any CPU team
 		// on the same balance.
-		List<Team> rankedTeams = SingletonMono<LeagueManager>.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (float)((!(t.teamName == SingletonMono<TeamController>.instance.playersTeam.teamName)) ? 0 : 1) * 0.5f).ToList();
+		List<Team> rankedTeams = SingletonMono<LeagueManager>.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (t.teamName == SingletonMono<TeamController>.instance.playersTeam.teamName ? 0.5f : 0)).ToList();
 		// Assumes at least ten teams: six go to the top list, four to the bottom, with ranks 1 to
 		// 10.
 		for (int k = 0; k < 6; k++)
