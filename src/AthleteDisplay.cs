@@ -71,7 +71,7 @@ public class AthleteDisplay : MonoBehaviour
         {
             // Indexed by the lane enum's integer value, so the colour array must hold one entry
             // per lane in enum order; needs myAthlete to be non-null.
-            return SingletonMono<AthleteRoster>.instance.athleteLaneColors[(int)myAthlete.lanePosition];
+            return AthleteRoster.instance.athleteLaneColors[(int)myAthlete.lanePosition];
         }
     }
 
@@ -213,7 +213,7 @@ public class AthleteDisplay : MonoBehaviour
             showAddNewAthlete(laneNameToDisplay, isAlternate);
             if (frame != null)
             {
-                frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.normalFrame;
+                frame.vectorGraphics = AthleteRoster.instance.normalFrame;
             }
         }
         else
@@ -254,11 +254,11 @@ public class AthleteDisplay : MonoBehaviour
                 bool isSuperstar = myAthlete.hasTag("superstar");
                 if (isSuperstar)
                 {
-                    frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.superstarFrame;
+                    frame.vectorGraphics = AthleteRoster.instance.superstarFrame;
                 }
                 else
                 {
-                    frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.normalFrame;
+                    frame.vectorGraphics = AthleteRoster.instance.normalFrame;
                 }
             }
         }
@@ -368,7 +368,7 @@ public class AthleteDisplay : MonoBehaviour
         {
             return;
         }
-        SingletonMono<TeamController>.instance.playersTeam.moveAlternateIntoLineup(myAthlete);
+        TeamController.instance.playersTeam.moveAlternateIntoLineup(myAthlete);
         AthleteDisplayAnimator.ClearSelectedAthleteDisplay();
     }
 

@@ -92,7 +92,7 @@ public class AthleteFigure : MonoBehaviour {
     }
 
     private void hideDetailPanels() {
-        AnimationHelper.playAfterDelay(this, SingletonMono<RoomController>.instance.timeDisplayAthleteDetails, () => {
+        AnimationHelper.playAfterDelay(this, RoomController.instance.timeDisplayAthleteDetails, () => {
             var clips = canvasAnimator.GetCurrentAnimatorClipInfo(0);
             // The check runs again after the delay because the figure may have been picked up or
             // reset in the meantime.
@@ -130,7 +130,7 @@ public class AthleteFigure : MonoBehaviour {
 
     private void tryPlayAthleteMoveSound(string key) {
         // The grab, drop and reset sounds play only while athletes are allowed to move.
-        if (SingletonMono<RoomController>.instance.canMoveAthletes) {
+        if (RoomController.instance.canMoveAthletes) {
             NotificationServer.instance.postNotification("PlaySoundKeyNotification", key);
         }
     }

@@ -67,7 +67,7 @@ public class AthletePortraitCardDisplay : MonoBehaviour
     {
         get
         {
-            return SingletonMono<AthleteRoster>.instance.athleteLaneColors[(int)athlete.lanePosition];
+            return AthleteRoster.instance.athleteLaneColors[(int)athlete.lanePosition];
         }
     }
 
@@ -110,11 +110,11 @@ public class AthletePortraitCardDisplay : MonoBehaviour
 
     private void setGraphics()
     {
-        if (SingletonMono<AthleteRoster>.instance == null)
+        if (AthleteRoster.instance == null)
         {
             MDebug.LogError("[AthletePortraitCardDisplay] Athlete roster is null!");
         }
-        if (SingletonMono<AthleteRoster>.instance.athleteCardLaneColorGraphics == null)
+        if (AthleteRoster.instance.athleteCardLaneColorGraphics == null)
         {
             MDebug.LogError("[AthletePortraitCardDisplay] athleteCardLaneColorGraphics is null!");
         }
@@ -124,14 +124,14 @@ public class AthletePortraitCardDisplay : MonoBehaviour
         }
         // Lane indexes the graphics array just like the colour array; a missing entry leaves the
         // old graphics showing.
-        if (SingletonMono<AthleteRoster>.instance.athleteCardLaneColorGraphics[(int)athlete.lanePosition] == null)
+        if (AthleteRoster.instance.athleteCardLaneColorGraphics[(int)athlete.lanePosition] == null)
         {
             MDebug.LogError("ERROR: cannot find laneColorDiamondGraphic at index : " + (int)athlete.lanePosition);
         }
         else
         {
             initialisePortraitSizing();
-            laneColorDiamondGraphic = SingletonMono<AthleteRoster>.instance.athleteCardLaneColorGraphics[(int)athlete.lanePosition];
+            laneColorDiamondGraphic = AthleteRoster.instance.athleteCardLaneColorGraphics[(int)athlete.lanePosition];
             if (cardBackground != null)
             {
                 cardBackground.vectorGraphics = laneColorDiamondGraphic;
@@ -147,12 +147,12 @@ public class AthletePortraitCardDisplay : MonoBehaviour
             }
             // Re-enabled because hideAthleteDisplay turns the shirt off.
             shirt.gameObject.SetActive(true);
-            shirt.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
+            shirt.vectorGraphics = AthleteRoster.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
             if (avatarAboveMask != null)
             {
                 avatarAboveMask.vectorGraphics = (avatar.vectorGraphics = athlete.avatarSVG);
             }
-            shirt.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
+            shirt.vectorGraphics = AthleteRoster.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
             // Height scales with the SVG height relative to the base, stated as a sizeDelta.
             // Example: base SVG 100 high, image 200, delta 0, new SVG 150 high gives
             // 150/100*200-200+0 = 100 extra height.
@@ -167,11 +167,11 @@ public class AthletePortraitCardDisplay : MonoBehaviour
                 bool isSuperstar = athlete.hasTag("superstar");
                 if (isSuperstar)
                 {
-                    frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.superstarFrame;
+                    frame.vectorGraphics = AthleteRoster.instance.superstarFrame;
                 }
                 else
                 {
-                    frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.normalFrame;
+                    frame.vectorGraphics = AthleteRoster.instance.normalFrame;
                 }
             }
         }
@@ -226,16 +226,16 @@ public class AthletePortraitCardDisplay : MonoBehaviour
         switch (athlete.championClass)
         {
             case ChampionClass.fighter:
-                roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.fighterIcon;
+                roleIcon.vectorGraphics = AthleteRoster.instance.fighterIcon;
                 break;
             case ChampionClass.carry:
-                roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.carryIcon;
+                roleIcon.vectorGraphics = AthleteRoster.instance.carryIcon;
                 break;
             case ChampionClass.support:
-                roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.supportIcon;
+                roleIcon.vectorGraphics = AthleteRoster.instance.supportIcon;
                 break;
             case ChampionClass.tank:
-                roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.tankIcon;
+                roleIcon.vectorGraphics = AthleteRoster.instance.tankIcon;
                 break;
         }
     }
@@ -262,7 +262,7 @@ public class AthletePortraitCardDisplay : MonoBehaviour
         shirt.gameObject.SetActive(false);
         if (cardBackground != null)
         {
-            cardBackground.vectorGraphics = SingletonMono<AthleteRoster>.instance.athleteCardBlankLaneColorGraphics;
+            cardBackground.vectorGraphics = AthleteRoster.instance.athleteCardBlankLaneColorGraphics;
         }
     }
 }

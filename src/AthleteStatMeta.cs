@@ -78,7 +78,7 @@ public class AthleteStatMeta {
     public StatMetric metricForValue(float value) {
         // The value is mapped onto 0..100, so with a range of 0..20 a value of 5 becomes 25.
         float percentageValue = MathfExtensions.Map(value, lowerRangeValue, upperRangeValue, 0, 100);
-        List<StatMetricRange> metricRanges = SingletonMono<StatManager>.instance.getStatMetricRangesForStat(statID);
+        List<StatMetricRange> metricRanges = StatManager.instance.getStatMetricRangesForStat(statID);
         for (int i = 0; i < metricRanges.Count; i++) {
             if (metricRanges[i].metricIsInRange(percentageValue)) {
                 return metricRanges[i].statMetric;

@@ -46,8 +46,8 @@ public class AthleteTemplate {
         tempAthlete.setStat("wit", wit);
         tempAthlete.setStat("friendliness", friendliness);
         tempAthlete.setStat("physicality", physicality);
-        lanePosition = SingletonMono<StatManager>.instance.getLaneForAthlete(tempAthlete);
-        championClass = SingletonMono<StatManager>.instance.getChampionClassForAthlete(tempAthlete);
+        lanePosition = StatManager.instance.getLaneForAthlete(tempAthlete);
+        championClass = StatManager.instance.getChampionClassForAthlete(tempAthlete);
         // The class is set on the temporary athlete before the champion lookup, which reads it.
         tempAthlete.championClass = championClass;
         champion = StatManager.getChampionForAthlete(tempAthlete);

@@ -28,15 +28,15 @@ public class AutotestDragAthletes : AutotestTask {
 		if(isInteractionBlocked()){
 			return;
 		}
-		SingletonMono<AutotestController>.instance.queueWait();
+		AutotestController.instance.queueWait();
 
 		// Roughly half the time a drag is queued, otherwise a button press.
 		if(UnityEngine.Random.value > ChanceForDragAction) {
-			SingletonMono<AutotestController>.instance.queueTask(startDrag);
+			AutotestController.instance.queueTask(startDrag);
 		} else {
-			SingletonMono<AutotestController>.instance.queueTask(justPickAButton);
+			AutotestController.instance.queueTask(justPickAButton);
 		}
-		SingletonMono<AutotestController>.instance.queueWait();
+		AutotestController.instance.queueWait();
 	}
 
 	public override void fillActionList() {
@@ -69,30 +69,30 @@ public class AutotestDragAthletes : AutotestTask {
 		// Half the pickups start at a random spot, which tests taps that miss every athlete.
 		Vector2 whereToDrag = UnityEngine.Random.value < ChanceForRandomPickup ? getRandomPosition() : getAthletePosition();
 
-		SingletonMono<AutotestController>.instance.moveFingerToLocalPosition(whereToDrag, null, () => { tryPickupAthlete(); }, 0.2f);
+		AutotestController.instance.moveFingerToLocalPosition(whereToDrag, null, () => { tryPickupAthlete(); }, 0.2f);
 	}
 
 	void tryPickupAthlete() {
-		Vector2 pickupPos = SingletonMono<AutotestController>.instance.getFingerPosOnScreen();
-		SingletonMono<RoomController>.instance.tryToPickupAthlete(pickupPos, true);
+		Vector2 pickupPos = AutotestController.instance.getFingerPosOnScreen();
+		RoomController.instance.tryToPickupAthlete(pickupPos, true);
 		// A miss ends the drag here, since no drop or update may follow it.
-		if (!SingletonMono<RoomController>.instance.athleteWasPickedUp) {
+		if (!RoomController.instance.athleteWasPickedUp) {
 			isDragging = false;
 			return;
 		}
 
 		Vector2 whereToDrag = UnityEngine.Random.value < ChanceForRandomDrop ? getRandomPosition() : getDropPosition();
 		// updateDragAction runs as the finger moves, and endDrag drops the athlete at the end.
-		SingletonMono<AutotestController>.instance.moveFingerToLocalPosition(whereToDrag, updateDragAction, endDrag, DragDuration);
+		AutotestController.instance.moveFingerToLocalPosition(whereToDrag, updateDragAction, endDrag, DragDuration);
 	}
 
 	void updateDragAction() {
-		Vector2 dragSpot = SingletonMono<AutotestController>.instance.getFingerPosOnScreen();
-		SingletonMono<RoomController>.instance.updateDraggedAthlete(dragSpot);
+		Vector2 dragSpot = AutotestController.instance.getFingerPosOnScreen();
+		RoomController.instance.updateDraggedAthlete(dragSpot);
 	}
 
 	void endDrag() {
-		SingletonMono<RoomController>.instance.dropAthlete();
+		RoomController.instance.dropAthlete();
 		isDragging = false;
 	}
 
@@ -145,13 +145,13 @@ public class AutotestDragAthletes : AutotestTask {
 		if(isDragging) {
 			return true;
 		}
-		if(SingletonMono<TransitionPanel>.instance.isGoingBetweenDays) {
+		if(TransitionPanel.instance.isGoingBetweenDays) {
 			return true;
 		}
 		if(MenuController.instance.topPanel() != myPanelMover) {
 			return true;
 		}
-		if(SingletonMono<GameTimeManager>.instance.isAlmostEndOfDay()) {
+		if(GameTimeManager.instance.isAlmostEndOfDay()) {
 			return true;
 		}
 		return false;

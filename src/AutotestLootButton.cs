@@ -7,8 +7,8 @@ using UnityEngine.UI;
 public class AutotestLootButton : AutotestTask {
 
 	public override void queueTasks() {
-		SingletonMono<AutotestController>.instance.queueTask(pickButton);
-		SingletonMono<AutotestController>.instance.queueWait();
+		AutotestController.instance.queueTask(pickButton);
+		AutotestController.instance.queueWait();
 	}
 
 	public void pickButton() {

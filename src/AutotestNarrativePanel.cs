@@ -3,9 +3,9 @@ using UnityEngine.UI;
 
 public class AutotestNarrativePanel : AutotestTask {
 	public override void queueTasks() {
-		SingletonMono<AutotestController>.instance.queueWait();
-		SingletonMono<AutotestController>.instance.queueTask(pickButton);
-		SingletonMono<AutotestController>.instance.queueWait();
+		AutotestController.instance.queueWait();
+		AutotestController.instance.queueTask(pickButton);
+		AutotestController.instance.queueWait();
 	}
 
 	public override void fillActionList() {

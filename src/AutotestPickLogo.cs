@@ -8,10 +8,10 @@ public class AutotestPickLogo : AutotestTask {
 	public string confirmButtonName;
 
 	public override void queueTasks() {
-		SingletonMono<AutotestController>.instance.queueTask(pickLogo);
-		SingletonMono<AutotestController>.instance.queueWait();
+		AutotestController.instance.queueTask(pickLogo);
+		AutotestController.instance.queueWait();
 		if(UnityEngine.Random.value < 0.5f) {
-			SingletonMono<AutotestController>.instance.queueTask(pressConfirmButton);
+			AutotestController.instance.queueTask(pressConfirmButton);
 		}
 	}
 
@@ -28,8 +28,8 @@ public class AutotestPickLogo : AutotestTask {
 		int logoNumber = UnityEngine.Random.Range(0, logos.Length);
 		SelectableLogo logo = logos[logoNumber];
 		// The finger moves first, and the logo is pressed only once it arrives.
-		SingletonMono<AutotestController>.instance.moveFingerToPosition(logo.gameObject.transform.position, null, () => {
-			SingletonMono<AutotestController>.instance.downFinger();
+		AutotestController.instance.moveFingerToPosition(logo.gameObject.transform.position, null, () => {
+			AutotestController.instance.downFinger();
 			logo.logoWasPressed();
 		});
 	}

@@ -24,7 +24,7 @@ public class BinUpgradeSection : UpgradeSection
         // Get ahold of our Athlete
         Athlete myAthlete = athleteFigure.currentAthlete;
          
-        if(SingletonMono<TeamController>.instance.canFireAthlete(myAthlete))
+        if(TeamController.instance.canFireAthlete(myAthlete))
         {
             // Destroy Athlete
             System.Action fireCallback = () =>
@@ -112,7 +112,7 @@ public class BinUpgradeSection : UpgradeSection
 
     private void fireAthlete(Athlete myAthlete)
     {
-        SingletonMono<TeamController>.instance.fireAthlete(myAthlete);
+        TeamController.instance.fireAthlete(myAthlete);
         AthleteDisplayAnimator.ClearSelectedAthleteDisplay();
         MenuController.popUI();
     }

@@ -13,9 +13,9 @@ public class Coach {
     public Coach() {
         string name = "coach";
         string shirtName = "coachShirt";
-        portraitSVG = SingletonMono<AthleteRoster>.instance.athletePortraitWithName(name);
-        var shirtSize = SingletonMono<AthleteRoster>.instance.getShirtSizeForAthletePortrait(name);
-        shirtSVG = SingletonMono<AthleteRoster>.instance.getShirt(shirtName, shirtSize).portraitImage;
+        portraitSVG = AthleteRoster.instance.athletePortraitWithName(name);
+        var shirtSize = AthleteRoster.instance.getShirtSizeForAthletePortrait(name);
+        shirtSVG = AthleteRoster.instance.getShirt(shirtName, shirtSize).portraitImage;
     }
 
     public string name {

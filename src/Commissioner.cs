@@ -13,9 +13,9 @@ public class Commissioner {
     public Commissioner() {
         string name = "commissioner";
         string shirtName = "commissionerShirt";
-        portraitSVG = SingletonMono<AthleteRoster>.instance.athletePortraitWithName(name);
-        var shirtSize = SingletonMono<AthleteRoster>.instance.getShirtSizeForAthletePortrait(name);
-        shirtSVG = SingletonMono<AthleteRoster>.instance.getShirt(shirtName, shirtSize).portraitImage;
+        portraitSVG = AthleteRoster.instance.athletePortraitWithName(name);
+        var shirtSize = AthleteRoster.instance.getShirtSizeForAthletePortrait(name);
+        shirtSVG = AthleteRoster.instance.getShirt(shirtName, shirtSize).portraitImage;
     }
 
     public string name {

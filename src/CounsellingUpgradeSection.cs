@@ -62,7 +62,7 @@ public class CounsellingUpgradeSection : UpgradeSection
 			{
 				float randomShowGainValue = EnvironmentController.floatForKey("randomShowGainValue");
                 float startingTimeDelayPercentage = Random.Range(0, randomShowGainValue);
-                float timeDelay = SingletonMono<FacilityController>.instance.secondsPerTrainingTick * startingTimeDelayPercentage;
+                float timeDelay = FacilityController.instance.secondsPerTrainingTick * startingTimeDelayPercentage;
 
 				// Increment our stats one by one along with the visual cue, pausing here to do so
 				for (int j = 0; j < statIncreases.Count; j++)
@@ -94,7 +94,7 @@ public class CounsellingUpgradeSection : UpgradeSection
 						continue;
 					}
 
-					float changeChance = SingletonMono<FacilityController>.instance.getStatChangeChance(statIncreases[j].statAffected, athlete);
+					float changeChance = FacilityController.instance.getStatChangeChance(statIncreases[j].statAffected, athlete);
 					float randomChance = Random.Range(0f, 1f);
 
 					if(randomChance > changeChance)
@@ -113,7 +113,7 @@ public class CounsellingUpgradeSection : UpgradeSection
 					// checked in the while loop lags behind by the delay.
 					AnimationHelper.playAfterDelay(this, timeDelay, () =>
 					{
-						SingletonMono<FeedbackManager>.instance.showStatIcon(statParent, stat, maxed);
+						FeedbackManager.instance.showStatIcon(statParent, stat, maxed);
 						athlete.incrementStat(statIncreases[statIndex].statAffected, statIncreases[statIndex].rateAffected);
 					});
 
@@ -157,7 +157,7 @@ public class CounsellingUpgradeSection : UpgradeSection
 					checkForHeadspaceEvents(stat, false, athlete);
 				}
 
-				yield return new WaitForSeconds(SingletonMono<FacilityController>.instance.secondsPerTrainingTick);
+				yield return new WaitForSeconds(FacilityController.instance.secondsPerTrainingTick);
 			}
 		}
 	}

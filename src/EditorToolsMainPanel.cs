@@ -29,7 +29,7 @@ public class EditorToolsMainPanel : MonoBehaviour
         PlayerPrefs.SetString("esports-editor-mode", "YES");
         fileListParent.SetActive(true);
         NotificationServer.instance.addObserver(this.gameObject, "ApplicationDidRefreshFromAwayNotification", refreshFromAway);
-        SingletonMono<GameTimeManager>.instance.pauseTimeEvents = true;
+        GameTimeManager.instance.pauseTimeEvents = true;
 
         if (PlayerPrefs.HasKey("editModeCachedRootDirectory"))
         {
@@ -61,20 +61,20 @@ public class EditorToolsMainPanel : MonoBehaviour
     public void gameModeButtonWasPressed()
     {
         PlayerPrefs.DeleteKey("esports-editor-mode");
-        SingletonMono<GameTimeManager>.instance.pauseTimeEvents = false;
-        SingletonMono<GameSaveController>.instance.unloadGame();
-        SingletonMono<PlaytimeController>.instance.playtimeShouldBegin();
+        GameTimeManager.instance.pauseTimeEvents = false;
+        GameSaveController.instance.unloadGame();
+        PlaytimeController.instance.playtimeShouldBegin();
     }
 
     public void clearCacheButtonWasPressed()
     {
         ConfigurationController.sandblastCachedNarrative();
-        SingletonMono<NarrativeController>.instance.parseNarratives();
+        NarrativeController.instance.parseNarratives();
     }
 
     public void clearRosterButtonWasPressed()
     {
-        SingletonMono<TeamController>.instance.clearRoster();
+        TeamController.instance.clearRoster();
 
         NotificationServer.instance.postNotification("RosterDidChangeNotification");
     }
@@ -368,7 +368,7 @@ public class EditorToolsMainPanel : MonoBehaviour
             }
         }
 
-        List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+        List<Athlete> roster = TeamController.instance.currentRoster();
         for (int i = 0; i < roster.Count; i++)
         {
             // Files are numbered by roster position, so uploads map back by order, not by athlete.
@@ -384,7 +384,7 @@ public class EditorToolsMainPanel : MonoBehaviour
 
     public void uploadAthleteStats()
     {
-        List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+        List<Athlete> roster = TeamController.instance.currentRoster();
 
         string path = PlayerPrefs.GetString("editModeCacheDirectory", string.Empty);
 

@@ -31,17 +31,17 @@ public class FacilityController : SingletonMono<FacilityController>, IBootable
 
     void loadState()
     {
-        SingletonMono<RoomController>.instance.loadRoom();
+        RoomController.instance.loadRoom();
     }
 
     void saveState()
     {
-        SingletonMono<RoomController>.instance.saveRoom();
+        RoomController.instance.saveRoom();
     }
 
     void unloadState()
     {
-        SingletonMono<RoomController>.instance.unloadRoom();
+        RoomController.instance.unloadRoom();
     }
 
     public void bootstrapDidComplete(System.Action completion)

@@ -23,7 +23,7 @@ public class FacilityShopButton : MonoBehaviour
         // "C0" formats as whole currency in the current culture.
         cost.text = myUpgrade.cost.ToString("C0");
         lvlText.updateReplacements(myUpgrade.tier.ToString(), string.Empty, string.Empty);
-        buyButton.interactable = SingletonMono<TeamController>.instance.canAfford(myUpgrade.cost);
+        buyButton.interactable = TeamController.instance.canAfford(myUpgrade.cost);
     }
 
     public void setFullyUpgraded(string upgradeType)
@@ -62,9 +62,9 @@ public class FacilityShopButton : MonoBehaviour
     {
             // Affordability is checked again on press, since the cash shown when the row was set
             // may be out of date.
-            if (SingletonMono<TeamController>.instance.canAfford(myUpgrade.cost))
+            if (TeamController.instance.canAfford(myUpgrade.cost))
             {
-                SingletonMono<TeamController>.instance.spend(myUpgrade.cost, "Facility Upgrades", true);
+                TeamController.instance.spend(myUpgrade.cost, "Facility Upgrades", true);
 
                 string tierKey = myUpgrade.upgradeKey + "_tierReached";
                 // Saving the tier is what unlocks the next one; the parent then rebuilds its rows

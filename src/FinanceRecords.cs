@@ -169,10 +169,10 @@ public static class FinanceRecords
     /// </summary>
     private static void CheckCurrentWeek()
     {
-        while (SingletonMono<TeamController>.instance.currentWeek > weeks.Count)
+        while (TeamController.instance.currentWeek > weeks.Count)
         {
             weeks.Add(new WeekRecords());
-            weeks[weeks.Count - 1].finalCash = SingletonMono<TeamController>.instance.cash;
+            weeks[weeks.Count - 1].finalCash = TeamController.instance.cash;
         }
     }
 
@@ -205,7 +205,7 @@ public static class FinanceRecords
         AddOrAccumulateItem(salaries, athlete.conjurerName, -athlete.salary);
         var week = weeks[weeks.Count - 1];
         week.moneyOut += athlete.salary;
-        week.finalCash = SingletonMono<TeamController>.instance.cash;
+        week.finalCash = TeamController.instance.cash;
     }
 
     public static void RecordSpecial(string description, int moneyChange)
@@ -222,7 +222,7 @@ public static class FinanceRecords
         {
             week.moneyOut += -moneyChange;
         }
-        week.finalCash = SingletonMono<TeamController>.instance.cash;
+        week.finalCash = TeamController.instance.cash;
     }
 
     public static void RecordLeagueIncome(int amount)
@@ -251,6 +251,6 @@ public static class FinanceRecords
         week.prizePurseIncome += prizePurseAmount;
         week.streamingIncome += streamingAmount;
         week.leagueIncome += leagueAmount;
-        week.finalCash = SingletonMono<TeamController>.instance.cash;
+        week.finalCash = TeamController.instance.cash;
     }
 }

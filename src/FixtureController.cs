@@ -48,8 +48,8 @@ public class FixtureController : SingletonMono<FixtureController>, IBootable {
 	public static void Restart() {
 		instance.unloadState();
 
-		int teamCount = SingletonMono<LeagueManager>.instance.teamsInLeague.Count + 1;
-		int leagueRounds = SingletonMono<LeagueManager>.instance.matchesInRegularSeason();
+		int teamCount = LeagueManager.instance.teamsInLeague.Count + 1;
+		int leagueRounds = LeagueManager.instance.matchesInRegularSeason();
 		for (int i = 0; i < leagueRounds + fixturesPerFinalsRound.Length; i++) {
 			FixtureRound round = new FixtureRound(i);
 			if (i < leagueRounds) {
@@ -130,7 +130,7 @@ public class FixtureController : SingletonMono<FixtureController>, IBootable {
 	/// they are defined.
 	/// </summary>
 	public FixtureRound roundWithKey(string tournamentKey) {
-		return roundAtIndex(SingletonMono<TournamentController>.instance.tournaments.keys().IndexOf(tournamentKey));
+		return roundAtIndex(TournamentController.instance.tournaments.keys().IndexOf(tournamentKey));
 	}
 
 	/// <summary>
@@ -160,8 +160,8 @@ public class FixtureController : SingletonMono<FixtureController>, IBootable {
 	/// The league rank of a team from the results so far; 1 is first.
 	/// </summary>
 	int leagueRank(int teamIndex) {
-		SingletonMono<LeagueManager>.instance.markRankingsDirty();
-		return SingletonMono<LeagueManager>.instance.rankForTeam(teamIndex);
+		LeagueManager.instance.markRankingsDirty();
+		return LeagueManager.instance.rankForTeam(teamIndex);
 	}
 
 	/// <summary>
@@ -174,7 +174,7 @@ public class FixtureController : SingletonMono<FixtureController>, IBootable {
 			return;
 		}
 
-		int teamCount = SingletonMono<LeagueManager>.instance.teamsInLeague.Count + 1;
+		int teamCount = LeagueManager.instance.teamsInLeague.Count + 1;
 		// seed[rank] is the team ranked there, for ranks 1 to 6.
 		int[] seed = Enumerable.Repeat(-1, 7).ToArray();
 		for (int team = 0; team < teamCount; team++) {

@@ -137,12 +137,12 @@ public class FixtureRound
             if (thisFixture.isAssigned() && !thisFixture.isReconciled())
             {
                 MDebug.LogLtBlue($"[TOURNAMENTS] Running background match  #{roundIndex + 1}-{f}");
-                yield return SingletonMono<TournamentController>.instance.StartCoroutine(reconcileFunction(this,thisFixture));
+                yield return TournamentController.instance.StartCoroutine(reconcileFunction(this,thisFixture));
                 saveState();
             }
         }
         // Rankings and finals are refreshed once after all fixtures rather than per match.
-        SingletonMono<LeagueManager>.instance.markRankingsDirty();
+        LeagueManager.instance.markRankingsDirty();
         FixtureController.instance.calculateFinals(false);
         saveState();
     }

@@ -71,9 +71,9 @@ public class FixtureTeamDisplay : MonoBehaviour
 		// A null team means the player's team, whose logo and name come from TeamController.
 		if (theTeam == null)
 		{
-			team = SingletonMono<TeamController>.instance.playersTeam;
-			teamLogo.vectorGraphics = SingletonMono<TeamController>.instance.teamLogo();
-			teamName.text = SingletonMono<TeamController>.instance.teamName();
+			team = TeamController.instance.playersTeam;
+			teamLogo.vectorGraphics = TeamController.instance.teamLogo();
+			teamName.text = TeamController.instance.teamName();
 		}
 		else
 		{
@@ -100,10 +100,10 @@ public class FixtureTeamDisplay : MonoBehaviour
 	{
 		// Numbers past the regular season are finals rounds, shown by tournament title instead of
 		// a number; a round with no tournament shows no title.
-		if (rankVal > SingletonMono<LeagueManager>.instance.matchesInRegularSeason())
+		if (rankVal > LeagueManager.instance.matchesInRegularSeason())
 		{
 			FixtureRound finalsRound = FixtureController.instance.roundAtIndex(rankVal - 1);
-			Tournament tournamentWithRound = SingletonMono<TournamentController>.instance.getTournamentWithRound(finalsRound);
+			Tournament tournamentWithRound = TournamentController.instance.getTournamentWithRound(finalsRound);
 			rank.text = tournamentWithRound?.localizedTitle().ToUpper() ?? string.Empty;
 			shiftAndResizeFields();
 		}

@@ -112,8 +112,8 @@ public class FixturesPanel : PanelBuilder
 		// round 10 and ceil(10/9) = 2.
 		if (splitIndex == -1)
 		{
-			int matchesPerSplit = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() / 2;
-			int currentRoundForPlayer = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
+			int matchesPerSplit = LeagueManager.instance.matchesInRegularSeason() / 2;
+			int currentRoundForPlayer = TournamentController.instance.nextPlayerRoundIndex() + 1;
 
 			float splitProgress = (float)currentRoundForPlayer / matchesPerSplit;
 
@@ -190,22 +190,22 @@ public class FixturesPanel : PanelBuilder
 		// through teamWithFixtureIndex.
 		List<int> wins = FixtureController.wins(FixtureController.instance.rounds, 10);
 		List<int> losses = FixtureController.losses(FixtureController.instance.rounds, 10);
-		SingletonMono<TeamController>.instance.playersTeam.wins = wins[0];
-		SingletonMono<TeamController>.instance.playersTeam.losses = losses[0];
+		TeamController.instance.playersTeam.wins = wins[0];
+		TeamController.instance.playersTeam.losses = losses[0];
 
 		for (int i = 1; i < wins.Count; i++)
 		{
-			SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(i).wins = wins[i];
+			LeagueManager.instance.teamWithFixtureIndex(i).wins = wins[i];
 		}
 
 		for (int j = 1; j < losses.Count; j++)
 		{
-			SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(j).losses = losses[j];
+			LeagueManager.instance.teamWithFixtureIndex(j).losses = losses[j];
 		}
 
 		// Sorts by wins minus losses; the player's team gets +0.5 so it ranks above any CPU team
 		// on the same balance.
-		List<Team> rankedTeams = SingletonMono<LeagueManager>.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (t.teamName == SingletonMono<TeamController>.instance.playersTeam.teamName ? 0.5f : 0)).ToList();
+		List<Team> rankedTeams = LeagueManager.instance.allTeamsInLeague().OrderByDescending((Team t) => t.wins - t.losses + (t.teamName == TeamController.instance.playersTeam.teamName ? 0.5f : 0)).ToList();
 		// Assumes at least ten teams: six go to the top list, four to the bottom, with ranks 1 to
 		// 10.
 		for (int k = 0; k < 6; k++)
@@ -293,7 +293,7 @@ public class FixturesPanel : PanelBuilder
 			}
 			// The player is fixture index 0, so the larger of the two indexes is the opponent.
 			int opponentIndex = Mathf.Max(fixture.teamA, fixture.teamB);
-			Team team = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(opponentIndex);
+			Team team = LeagueManager.instance.teamWithFixtureIndex(opponentIndex);
 			if (team == null)
 			{
 				MDebug.LogError("Could not find team with team fixture index " + opponentIndex);
@@ -318,16 +318,16 @@ public class FixturesPanel : PanelBuilder
 		if (splitNumber == 1)
 		{
 			firstRound = 0;
-			endRound = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
+			endRound = LeagueManager.instance.teamsInLeague.Count;
 		}
 		else if (splitNumber == 2)
 		{
-			firstRound = SingletonMono<LeagueManager>.instance.teamsInLeague.Count;
-			endRound = SingletonMono<LeagueManager>.instance.matchesInRegularSeason();
+			firstRound = LeagueManager.instance.teamsInLeague.Count;
+			endRound = LeagueManager.instance.matchesInRegularSeason();
 		}
 		else if (splitNumber == 3)
 		{
-			firstRound = SingletonMono<LeagueManager>.instance.matchesInRegularSeason() + 1;
+			firstRound = LeagueManager.instance.matchesInRegularSeason() + 1;
 			endRound = 26;
 		}
 		else
@@ -393,11 +393,11 @@ public class FixturesPanel : PanelBuilder
 		Team team = null;
 		if (thePlayerFixture.teamA == 0)
 		{
-			team = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(thePlayerFixture.teamB);
+			team = LeagueManager.instance.teamWithFixtureIndex(thePlayerFixture.teamB);
 		}
 		else if (thePlayerFixture.teamB == 0)
 		{
-			team = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(thePlayerFixture.teamA);
+			team = LeagueManager.instance.teamWithFixtureIndex(thePlayerFixture.teamA);
 		}
 		else
 		{
@@ -433,7 +433,7 @@ public class FixturesPanel : PanelBuilder
 			scheduleBtnNext.interactable = false;
 		}
 
-		int currentRoundForPlayer = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
+		int currentRoundForPlayer = TournamentController.instance.nextPlayerRoundIndex() + 1;
 
 		// Until the regular season is finished the finals split stays closed, so Next stays off
 		// past split 1.
@@ -487,7 +487,7 @@ public class FixturesPanel : PanelBuilder
 			upcomingBtnNext.interactable = false;
 		}
 
-		int currentRoundForPlayer = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
+		int currentRoundForPlayer = TournamentController.instance.nextPlayerRoundIndex() + 1;
 
 		// During the regular season Next stops when the bottom row reaches the last league round,
 		// hiding the finals.

@@ -31,7 +31,7 @@ public class GameSlotPanel : PanelBuilder
             this.createButtons();
             this.hasSetupButtons = true;
         }
-        int totalSlotCount = SingletonMono<GameSaveController>.instance.totalSaveSlots;
+        int totalSlotCount = GameSaveController.instance.totalSaveSlots;
         // Clones are made only on the first show, so a change to totalSaveSlots after that is not
         // picked up.
         if(this.saveSlots.Count == 0)

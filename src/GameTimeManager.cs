@@ -338,20 +338,20 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
 
                 if (currentHour() == endOfDay.hour && getMeridiem() == endOfDay.meridiem) {
                     bool hasShownEndOfDay = GameStateController.playerBoolForKey("hasShownEndOfDay", false);
-                    SingletonMono<TransitionPanel>.instance.fadeToBlack();
+                    TransitionPanel.instance.fadeToBlack();
                     if(!hasShownEndOfDay) {
                         // The first end of day plays the tutorial narrative; later ones pause the
                         // game and show an OK panel instead.
-                        SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime( 0.1f, "tute_intro_game_time", "intro_game_time_day1", delegate() {
-                            SingletonMono<TransitionPanel>.instance.fadeToClear(delegate() {
+                        TutorialNarrativeController.instance.kickOffNarrativeInTime( 0.1f, "tute_intro_game_time", "intro_game_time_day1", delegate() {
+                            TransitionPanel.instance.fadeToClear(delegate() {
                                 // Jumps 12 game hours forward to reach the next morning, then
                                 // counts the day and saves.
                                 addSimulatedTimeHours(12);
                                 dayHasPassed();
                                 NotificationServer.instance.postNotification("UpdateTimeDisplays");
                                 GameStateController.setPlayerBoolForKey("hasShownEndOfDay", true);
-                                SingletonMono<TeamController>.instance.restoreRestToTeam();
-                                SingletonMono<AthleteRoster>.instance.generateTodaysScoutingRoster();
+                                TeamController.instance.restoreRestToTeam();
+                                AthleteRoster.instance.generateTodaysScoutingRoster();
                                 NotificationServer.instance.postNotification("HourHasChanged");
                             });
                         }, false);
@@ -360,13 +360,13 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
                         AreYouSurePanel.showOk(LocalizationController.stringForKey("menu_end_of_day"),
                             delegate {
                                 MenuController.hideUI("okPanel");
-                                SingletonMono<TransitionPanel>.instance.fadeToClear(delegate {
+                                TransitionPanel.instance.fadeToClear(delegate {
                                     addSimulatedTimeHours(12);
                                     dayHasPassed();
                                     NotificationServer.instance.postNotification("UpdateTimeDisplays");
                                     TimeController.instance.gamePaused = false;
-                                    SingletonMono<TeamController>.instance.restoreRestToTeam();
-                                    SingletonMono<AthleteRoster>.instance.generateTodaysScoutingRoster();
+                                    TeamController.instance.restoreRestToTeam();
+                                    AthleteRoster.instance.generateTodaysScoutingRoster();
                                     // Posted a frame later, after the unpause and roster refresh
                                     // above.
                                     AnimationHelper.playOnNextFrame(this, delegate {
@@ -391,12 +391,12 @@ public class GameTimeManager : SingletonMono<GameTimeManager>, IBootable {
         GameStateController.incrementPlayerIntForKey("daysSinceLastTournament", 1);
     
 
-        SingletonMono<GameSaveController>.instance.saveState();
+        GameSaveController.instance.saveState();
     }
 
 	void setupTutorialTimeTriggers()
     {
-        scoutTutorialTime = SingletonMono<GameTimeManager>.instance.getTimeForKey("scoutTutorialTime");
+        scoutTutorialTime = GameTimeManager.instance.getTimeForKey("scoutTutorialTime");
 
         if (scoutTutorialTime == null)
         { MDebug.LogError("[GameTimeManager] scoutTutorialTime is not being set up correctly, check the config"); }

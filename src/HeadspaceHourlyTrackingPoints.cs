@@ -12,7 +12,7 @@ public class HeadspaceHourlyTrackingPoints {
 	/// Drops the points whose hour lies outside the last windowHours of game time.
 	/// </summary>
 	public void knockOffOutdatedPoints(int windowHours) {
-		points.RemoveAll(point => !SingletonMono<GameTimeManager>.instance.timeIsInWindow(point.hour, point.meridiem, windowHours));
+		points.RemoveAll(point => !GameTimeManager.instance.timeIsInWindow(point.hour, point.meridiem, windowHours));
 	}
 
 	public float totalPoints() {

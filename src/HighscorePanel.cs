@@ -43,7 +43,7 @@ public class HighscorePanel : PanelBuilder
         {
             this.populateHighscoreList();
         }
-        var topScores = SingletonMono<HighscoreManager>.instance.topTenHighscores();
+        var topScores = HighscoreManager.instance.topTenHighscores();
         for(int i = 0; i < elements.Count; i ++)
         {
             // With fewer than ten scores, the extra rows keep whatever they showed before.
@@ -52,7 +52,7 @@ public class HighscorePanel : PanelBuilder
                 break;
             }
             int rank = i + 1;
-            var logo = SingletonMono<LeagueManager>.instance.playerLogoWithName(topScores[i].logoName);
+            var logo = LeagueManager.instance.playerLogoWithName(topScores[i].logoName);
             elements[i].setupElement(rank, logo, topScores[i].teamName, topScores[i].dateCompleted, topScores[i].score);
         }
     }

@@ -35,7 +35,7 @@ public class HomeBasePanel : PanelBuilder
                 var keyHolder = this.builtButtons[i].GetComponent<ButtonKeyHolder>();
                 // Demo builds hide the Facilities and Training buttons; this runs once, with the
                 // first button setup.
-                if(SingletonMono<DemoController>.instance.isDemoVersion)
+                if(DemoController.instance.isDemoVersion)
                 {
                     if(keyHolder.buttonKey == "Facilities" || keyHolder.buttonKey == "Training")
                     {
@@ -51,7 +51,7 @@ public class HomeBasePanel : PanelBuilder
         this.updatePlayingMusic();
 		// After a tournament, the animators are rewound so they can play in panelDidMoveIn;
 		// otherwise they sit at their end pose.
-		if (SingletonMono<TournamentController>.instance.tournamentPlayComplete)
+		if (TournamentController.instance.tournamentPlayComplete)
 		{
 			for (int i = 0; i < this.moveInAnimators.Length; i++)
 			{
@@ -78,14 +78,14 @@ public class HomeBasePanel : PanelBuilder
     {
         TimeController.instance.gamePaused = false;
         NotificationServer.instance.postNotification("StartMovingAthletes");
-		if (SingletonMono<TournamentController>.instance.tournamentPlayComplete)
+		if (TournamentController.instance.tournamentPlayComplete)
 		{
 			for (int i = 0; i < this.moveInAnimators.Length; i++)
 			{
 				this.moveInAnimators[i].goForward();
 			}
 			// Cleared here so the post-tournament animation plays only once.
-			SingletonMono<TournamentController>.instance.tournamentPlayComplete = false;
+			TournamentController.instance.tournamentPlayComplete = false;
 		}
         AnimationHelper.playOnNextFrame(this, this.checkForAutoSwitchToOtherPanel);
         // Removed again in panelDidMoveOut, so the scout tutorial is only checked while the hub is
@@ -97,15 +97,15 @@ public class HomeBasePanel : PanelBuilder
     /// </summary>
     void checkForAutoSwitchToOtherPanel()
     {
-        if(SingletonMono<TournamentController>.instance.checkForNextTournamentMatchStart())
+        if(TournamentController.instance.checkForNextTournamentMatchStart())
         {
             return;
         }
-        if (SingletonMono<TournamentController>.instance.tryKickOffSeasonProgressNarrativeEvent())
+        if (TournamentController.instance.tryKickOffSeasonProgressNarrativeEvent())
         {
             return;
         }
-        if(SingletonMono<TeamController>.instance.isSalaryDueNow())
+        if(TeamController.instance.isSalaryDueNow())
         {
             MenuController.instance.showPanel("PayDaySummaryPanel", null);
             return;
@@ -123,7 +123,7 @@ public class HomeBasePanel : PanelBuilder
 
     public void playNextMatchWasPressed()
     {
-        SingletonMono<TournamentController>.instance.updateRoundIndexWeHavePlayed();
+        TournamentController.instance.updateRoundIndexWeHavePlayed();
         MenuController.showUI("PreMatchReportPanel");
     }
     void checkIfTutorialTime()
@@ -133,12 +133,12 @@ public class HomeBasePanel : PanelBuilder
         {
             // Needs three things together: near the next tournament, unseen, and at or past the
             // set hour in the same meridiem.
-            if(SingletonMono<GameTimeManager>.instance.daysLeftUntilNextTournament() <= SingletonMono<GameTimeManager>.instance.gameDayToShowScoutTutorial)
+            if(GameTimeManager.instance.daysLeftUntilNextTournament() <= GameTimeManager.instance.gameDayToShowScoutTutorial)
             {
-                if(SingletonMono<GameTimeManager>.instance.currentHour() >= SingletonMono<GameTimeManager>.instance.scoutTutorialTime.hour
-                   && SingletonMono<GameTimeManager>.instance.scoutTutorialTime.meridiem == SingletonMono<GameTimeManager>.instance.getMeridiem())
+                if(GameTimeManager.instance.currentHour() >= GameTimeManager.instance.scoutTutorialTime.hour
+                   && GameTimeManager.instance.scoutTutorialTime.meridiem == GameTimeManager.instance.getMeridiem())
                 {
-                    SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(1, "tute_intro_house", "intro_house_superstar", () =>
+                    TutorialNarrativeController.instance.kickOffNarrativeInTime(1, "tute_intro_house", "intro_house_superstar", () =>
                     {
                         GameStateController.setPlayerBoolForKey("seenScoutIntroTutorial", true);
                         MenuController.showUI("RecruitPanel");
@@ -152,7 +152,7 @@ public class HomeBasePanel : PanelBuilder
         bool alreadySeenHouseTutorial = GameStateController.playerBoolForKey("seenHouseIntroTutorial", false);
         if (!alreadySeenHouseTutorial)
         {
-            SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(2f, "tute_intro_house", "intro_house", () =>
+            TutorialNarrativeController.instance.kickOffNarrativeInTime(2f, "tute_intro_house", "intro_house", () =>
             {
 
             }, false);
@@ -164,7 +164,7 @@ public class HomeBasePanel : PanelBuilder
     }
     void updatePlayingMusic()
     {
-        if (SingletonMono<TeamController>.instance.isTeamStressedOut())
+        if (TeamController.instance.isTeamStressedOut())
         {
             // Stressed teams get the tense music track.
             NotificationServer.instance.postNotification("PlaySoundKeyNotification", "MUSIC_thinking_crucial");
@@ -173,11 +173,11 @@ public class HomeBasePanel : PanelBuilder
         {
             NotificationServer.instance.postNotification("PlaySoundKeyNotification", "MUSIC_thinking_normal");
         }
-        SingletonMono<SoundController>.instance.setMusicMixToStandard();
+        SoundController.instance.setMusicMixToStandard();
     }
     public void ResetToCouchWasPressed()
     {
-        SingletonMono<RoomController>.instance.returnAthletesToCouch();
+        RoomController.instance.returnAthletesToCouch();
         NotificationServer.instance.postNotification("CloseAthleteFigureHeadSpace");
     }
     public void showFullTeam()

@@ -145,7 +145,7 @@ public class LeagueManager : SingletonMono<LeagueManager>, IBootable {
         }
 
         if (index == 0)
-            return SingletonMono<TeamController>.instance.playersTeam;
+            return TeamController.instance.playersTeam;
 
         // An index past the end of the list returns null.
         if (teamsInLeague.Count < index) // players team can be in the list, watch out
@@ -205,7 +205,7 @@ public class LeagueManager : SingletonMono<LeagueManager>, IBootable {
     public List<Team> allTeamsInLeague() {
         List<Team> retVal = new List<Team>();
         retVal.AddRange(teamsInLeague);
-        retVal.Add(SingletonMono<TeamController>.instance.playersTeam);
+        retVal.Add(TeamController.instance.playersTeam);
         return retVal;
     }
 

@@ -34,10 +34,10 @@ public class LogoSelectorPanel : PanelBuilder
         if(this.logoPool == null)
         {
             this.logoPool = new TypedObjectPool<SelectableLogo>(this.logoTemplate, 10);
-            for(int i = 0; i < SingletonMono<LeagueManager>.instance.playerLogos.Length; i ++)
+            for(int i = 0; i < LeagueManager.instance.playerLogos.Length; i ++)
             {
                 var newLogo = this.logoPool.nextItem();
-                newLogo.changeLogo(SingletonMono<LeagueManager>.instance.playerLogos[i]);
+                newLogo.changeLogo(LeagueManager.instance.playerLogos[i]);
             }
         }
         this.setSelectedLogo(this.selectedLogoName);

@@ -17,7 +17,7 @@ public class MainMenuPanel : PanelBuilder
             for(int i = 0; i < this.builtButtons.Count; i ++)
             {
                 var keyHolder = this.builtButtons[i].GetComponent<ButtonKeyHolder>();
-                if(SingletonMono<DemoController>.instance.isDemoVersion)
+                if(DemoController.instance.isDemoVersion)
                 {
                     if(keyHolder.buttonKey == "LoadGame" || keyHolder.buttonKey == "Options")
                     {
@@ -51,7 +51,7 @@ public class MainMenuPanel : PanelBuilder
         });
         
         // Reaching the menu should have unloaded any save; this only logs the case.
-        if(SingletonMono<GameSaveController>.instance.isGameSaveLoaded)
+        if(GameSaveController.instance.isGameSaveLoaded)
         {
             MDebug.LogError("[MainMenu] We are in the main menu and the game still has a save loaded! Check our unloading code!");
         }
@@ -64,15 +64,15 @@ public class MainMenuPanel : PanelBuilder
     {
         if(this.hasSetupButtons)
         {
-            this.loadButton.interactable = SingletonMono<GameSaveController>.instance.areThereSavesToLoad();
+            this.loadButton.interactable = GameSaveController.instance.areThereSavesToLoad();
         }
-        SingletonMono<SoundController>.instance.setMusicMixToStandard();
+        SoundController.instance.setMusicMixToStandard();
 
     }
     public void startNewGame()
     {
         // The intro story opens only once a free slot is found via the callback.
-        SingletonMono<GameSaveController>.instance.findFreeSaveSlot(() =>
+        GameSaveController.instance.findFreeSaveSlot(() =>
         {
             this.showPanel("GameIntroStoryPanel");
         });

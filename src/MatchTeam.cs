@@ -53,8 +53,8 @@ public class MatchTeam
             // With no athlete free, the draw is from every athlete. Draws again only when an
             // athlete with a champion is already in the lineup. A champion-less duplicate is
             // accepted as it comes.
-            do athlete = SingletonMono<AthleteRoster>.instance.availableAthletes().PickRandom() ??
-                         SingletonMono<AthleteRoster>.instance.getAllAthletes().PickRandom();
+            do athlete = AthleteRoster.instance.availableAthletes().PickRandom() ??
+                         AthleteRoster.instance.getAllAthletes().PickRandom();
             while (athlete != null && (athlete.champion != null && athletes.Contains(athlete)));
             athletes.Add(athlete);
         }

@@ -90,7 +90,7 @@ public class NarrativeChatBubble : MonoBehaviour
             if (i == index)
             {
                 this.athletePortraits[i].gameObject.SetActive(true);
-                this.athletePortraits[i].vectorGraphics = SingletonMono<AthleteRoster>.instance.coachPortrait;
+                this.athletePortraits[i].vectorGraphics = AthleteRoster.instance.coachPortrait;
                 if (this.objects.Length > i)
                 {
                     this.objects[i].SetActive(true);
@@ -126,7 +126,7 @@ public class NarrativeChatBubble : MonoBehaviour
             if (i == index)
             {
                 this.athletePortraits[i].gameObject.SetActive(true);
-                this.athletePortraits[i].vectorGraphics = SingletonMono<AthleteRoster>.instance.commissionerPortrait;
+                this.athletePortraits[i].vectorGraphics = AthleteRoster.instance.commissionerPortrait;
                 if (this.objects.Length > i)
                 {
                     this.objects[i].SetActive(true);

@@ -66,7 +66,7 @@ public class NarrativeChatPanel : MonoBehaviour
 	//called from the _UIController
 	public void panelWillReShow()
 	{
-		SingletonMono<SoundController>.instance.lowerMusicMix();
+		SoundController.instance.lowerMusicMix();
 		resetBubbles();
 		updatePanelContents();
 	}
@@ -107,7 +107,7 @@ public class NarrativeChatPanel : MonoBehaviour
 	//called from the _UIController
 	public void panelWillMoveIn ()
 	{
-		SingletonMono<SoundController>.instance.lowerMusicMix();
+		SoundController.instance.lowerMusicMix();
 		resetBubbles();
 		updatePanelContents();
 		NotificationServer.instance.postNotification("PlaySoundKeyNotification", "UI_popup_normal");
@@ -115,7 +115,7 @@ public class NarrativeChatPanel : MonoBehaviour
 
 	public void panelWillMoveOut()
 	{
-		SingletonMono<SoundController>.instance.setMusicMixToStandard();
+		SoundController.instance.setMusicMixToStandard();
 	}
 
 	/// <summary>
@@ -219,7 +219,7 @@ public class NarrativeChatPanel : MonoBehaviour
 		showBubble(newBubble);
 
 		//switch to new section if necessary
-		var nextSection = SingletonMono<NarrativeController>.instance.sectionWithKey(theOption.destinationKey());
+		var nextSection = NarrativeController.instance.sectionWithKey(theOption.destinationKey());
 		section = NarrativeController.processNarrative(nextSection);
 		// A missing or terminal next section closes the panel instead of showing an empty chat.
 		if (section == null || section.isTerminal())
@@ -379,7 +379,7 @@ public class NarrativeChatPanel : MonoBehaviour
 		{
 			completion();
 		}
-		SingletonMono<GameSaveController>.instance.saveState();
+		GameSaveController.instance.saveState();
 	}
 }
 

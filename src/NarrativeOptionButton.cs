@@ -39,7 +39,7 @@ public class NarrativeOptionButton : MonoBehaviour
         if (costIndex >= 0)
         {            
             var cost = costFromString(content.text.Substring(costIndex));
-            myButton.interactable = SingletonMono<TeamController>.instance.canAfford(cost);
+            myButton.interactable = TeamController.instance.canAfford(cost);
         }
         else
         {

@@ -40,14 +40,14 @@ public class NarrativePanel : MonoBehaviour
     //called from the _UIController
     public void panelWillReShow()
     {
-        SingletonMono<SoundController>.instance.lowerMusicMix();
+        SoundController.instance.lowerMusicMix();
         updatePanelContents();
     }
 
     //called from the _UIController
     public void panelWillMoveIn ()
     {
-        SingletonMono<SoundController>.instance.lowerMusicMix();
+        SoundController.instance.lowerMusicMix();
         updatePanelContents();
         NotificationServer.instance.postNotification("PlaySoundKeyNotification", "UI_popup_normal");
     }

@@ -60,7 +60,7 @@ public class OptionsPanel : PanelBuilder
 		updateMusicDisplay();
 		updateSoundDisplay();
 
-		if (!SingletonMono<DemoController>.instance.isDemoVersion)
+		if (!DemoController.instance.isDemoVersion)
 		{
 			editorModeButton.SetActive(PlaytimeController.canEnableEditTool());
 		}
@@ -184,7 +184,7 @@ public class OptionsPanel : PanelBuilder
 			//try to save, and unload no matter what
 			if (TournamentMatch.inProgress == false)
 			{
-				SingletonMono<GameSaveController>.instance.saveState();
+				GameSaveController.instance.saveState();
 				GameStateController.save();
 				MDebug.LogOrange("[OptionsPanel] attempted to save on exit when current match is not in progress so yay");
 			}
@@ -193,13 +193,13 @@ public class OptionsPanel : PanelBuilder
 				MDebug.LogPurple("[OptionsPanel] attempted to save on exit when current match is in progress so don't do that");
 			}
 			
-			SingletonMono<GameSaveController>.instance.unloadGame();
+			GameSaveController.instance.unloadGame();
 
 			//fix loading loop when leaving the game
 			SoundController.stopLoopingEvent("MUSIC_thinking_normal");
 			SoundController.stopLoopingEvent("MUSIC_thinking_crucial");
 
-			SingletonMono<TutorialNarrativeController>.instance.killTutorialEvents();
+			TutorialNarrativeController.instance.killTutorialEvents();
 			
 			clearPauseFlags();
 			MenuController.clearToMain();
@@ -228,7 +228,7 @@ public class OptionsPanel : PanelBuilder
             return;
         }
         // Saves before the confirmation, so cancelling still leaves a saved state.
-        SingletonMono<GameSaveController>.instance.saveState();
+        GameSaveController.instance.saveState();
 
         Action okWasPressed = () => {
             Application.Quit();

@@ -29,11 +29,11 @@ public class PayDayFinances : MonoBehaviour
     {
         // The localized string holds the placeholder "AAA", which is replaced by the team's cash
         // formatted as currency with no decimals.
-        string addedMoney = LocalizationController.stringForKey("label_payday_moneyInBank").Replace("AAA", SingletonMono<TeamController>.instance.cash.ToString("C0"));
+        string addedMoney = LocalizationController.stringForKey("label_payday_moneyInBank").Replace("AAA", TeamController.instance.cash.ToString("C0"));
 
         totalInBank.text = addedMoney;
 
-        weekEnding = SingletonMono<TeamController>.instance.currentWeek;
+        weekEnding = TeamController.instance.currentWeek;
 
         weeksRecords = FinanceRecords.RecordsForWeek(weekEnding);
 

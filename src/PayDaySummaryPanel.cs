@@ -48,7 +48,7 @@ public class PayDaySummaryPanel : MonoBehaviour
     /// </summary>
     void setupPreviousWeekSummary ()
     {
-        List<bool> history = SingletonMono<TournamentController>.instance.getPlayerWinHistory();
+        List<bool> history = TournamentController.instance.getPlayerWinHistory();
 
         int resultCount = history.Count;
 
@@ -94,17 +94,17 @@ public class PayDaySummaryPanel : MonoBehaviour
     {
         // The balance must be captured before endOfWeekSalaryAndUpdates runs, because that call
         // changes cash. The after-cycle figure is read once it has returned.
-        bankBeforeCycle.text = string.Format("{0:C0}", SingletonMono<TeamController>.instance.cash);
+        bankBeforeCycle.text = string.Format("{0:C0}", TeamController.instance.cash);
 
-        SingletonMono<TeamController>.instance.endOfWeekSalaryAndUpdates();
+        TeamController.instance.endOfWeekSalaryAndUpdates();
 
         // league money
-        int lastWeekIndex = SingletonMono<TeamController>.instance.currentWeek;
+        int lastWeekIndex = TeamController.instance.currentWeek;
         WeekRecords lastWeeksRecord = FinanceRecords.RecordsForWeek(lastWeekIndex);
 
         leagueMoneyInAmount.text = string.Format("+{0:C0}", lastWeeksRecord.leagueIncome);
         salaryMoneyOutAmount.text = string.Format("-{0:C0}", finances.getTotalForFinanceRecords(FinanceRecords.SalariesForWeek(lastWeekIndex)));
-        bankAfterCycle.text = string.Format("{0:C0}", SingletonMono<TeamController>.instance.cash);
+        bankAfterCycle.text = string.Format("{0:C0}", TeamController.instance.cash);
 
 
         // setup the button label
@@ -112,7 +112,7 @@ public class PayDaySummaryPanel : MonoBehaviour
 
         // When the team is out of money for the first time, the button shows a warning. If the
         // negative-money warning has already been received, it shows the fail text instead.
-        if (SingletonMono<TeamController>.instance.isOutOfMoney())
+        if (TeamController.instance.isOutOfMoney())
         {
             if (TeamController.hasReceivedNegativeMoneyWarning())
             {
@@ -155,14 +155,14 @@ public class PayDaySummaryPanel : MonoBehaviour
         if (paydaySummaryParent.activeInHierarchy)
         {
             TimeController.instance.gamePaused = false;
-            SingletonMono<RoomTransition>.instance.SwitchToTraining();
+            RoomTransition.instance.SwitchToTraining();
             MenuController.clearToHomeBase();
-            SingletonMono<RoomController>.instance.assignAthletesToSlots();
-            SingletonMono<NarrativeEventManager>.instance.clearNarrativesThisWeek();
+            RoomController.instance.assignAthletesToSlots();
+            NarrativeEventManager.instance.clearNarrativesThisWeek();
 
-            SingletonMono<TeamController>.instance.playCashAwardedSound(EnvironmentController.intForKey("salaryFromLeague"));
+            TeamController.instance.playCashAwardedSound(EnvironmentController.intForKey("salaryFromLeague"));
 
-            SingletonMono<TeamController>.instance.checkForOutOfMoney();
+            TeamController.instance.checkForOutOfMoney();
         }
         else
         {

@@ -78,7 +78,7 @@ public class PostTournamentPanel : PanelBuilder
             loseMessage.SetActive(false);
 
             winText.text = LocalizationController.stringForKey("label_win_amount").Replace("<1>", match.meta.winningPrize.ToString("C0"));
-            SingletonMono<TournamentController>.instance.finishedTournamentRound(true);
+            TournamentController.instance.finishedTournamentRound(true);
         }
         else
         {
@@ -86,7 +86,7 @@ public class PostTournamentPanel : PanelBuilder
             loseMessage.SetActive(true);
 
             loseText.text = LocalizationController.stringForKey("label_defeat_amount").Replace("<1>", match.meta.losingPrize.ToString("C0"));
-            SingletonMono<TournamentController>.instance.finishedTournamentRound(false);
+            TournamentController.instance.finishedTournamentRound(false);
         }
     }
 
@@ -141,9 +141,9 @@ public class PostTournamentPanel : PanelBuilder
 
             // Season stats and toxicity are updated only for the player's athletes. The CPU loop
             // below only draws boxes.
-            SingletonMono<TeamController>.instance.checkForBestValue("kills in a match", champ.athlete, champ.kills);
+            TeamController.instance.checkForBestValue("kills in a match", champ.athlete, champ.kills);
             champ.athlete.incrementIntForKey("total assists", champ.assists);
-            SingletonMono<TeamController>.instance.checkForBestValue("assists", champ.athlete, champ.assists);
+            TeamController.instance.checkForBestValue("assists", champ.athlete, champ.assists);
             champ.athlete.determineToxicity();
             if(mvp == champ)
             {
@@ -152,7 +152,7 @@ public class PostTournamentPanel : PanelBuilder
                 // Reads back the stored counter right after incrementing it, so the field matches
                 // the saved value.
                 champ.athlete.mvpAwards = champ.athlete.storedIntForKey("mvp awards");
-                SingletonMono<TeamController>.instance.checkForBestValue("mvps per athlete", champ.athlete, champ.athlete.storedIntForKey("mvp awards"));
+                TeamController.instance.checkForBestValue("mvps per athlete", champ.athlete, champ.athlete.storedIntForKey("mvp awards"));
             }
         }
 
@@ -263,7 +263,7 @@ public class PostTournamentPanel : PanelBuilder
         playerAthleteMover.moveToFront();
         computerAthleteMover.moveToFront();
 
-        SingletonMono<SoundController>.instance.setMusicMixToStandard();
+        SoundController.instance.setMusicMixToStandard();
     }
 
     /// <summary>
@@ -302,7 +302,7 @@ public class PostTournamentPanel : PanelBuilder
         AnimationHelper.playAfterDelay(this, 1f, () => {
             playerAthleteMover.goForward(() => {
                 
-                SingletonMono<TournamentController>.instance.runTheNonPlayerMatches(true);
+                TournamentController.instance.runTheNonPlayerMatches(true);
                 
             });
         });
@@ -328,8 +328,8 @@ public class PostTournamentPanel : PanelBuilder
         if(!playerAthleteMover.isAtFront() && !playerAthleteMover.animationIsPlaying() && 
             !computerAthleteMover.isAtFront() && !computerAthleteMover.animationIsPlaying())
         {
-            continueButton.gameObject.SetActive(!SingletonMono<TournamentController>.instance.runningBackgroundMatches);
-            loadingIcon.SetActive(SingletonMono<TournamentController>.instance.runningBackgroundMatches);
+            continueButton.gameObject.SetActive(!TournamentController.instance.runningBackgroundMatches);
+            loadingIcon.SetActive(TournamentController.instance.runningBackgroundMatches);
         }
     }
 
@@ -368,7 +368,7 @@ public class PostTournamentPanel : PanelBuilder
         continueButton.gameObject.SetActive(false);
         loadingIcon.SetActive(true);
 
-        AnimationHelper.playWhenFalse(this, () => SingletonMono<TournamentController>.instance.runningBackgroundMatches, () => {
+        AnimationHelper.playWhenFalse(this, () => TournamentController.instance.runningBackgroundMatches, () => {
             TimeController.instance.gamePaused = false;
 
             if(win) 
@@ -378,16 +378,16 @@ public class PostTournamentPanel : PanelBuilder
             
             // Set after handleWin or handleLoss, because both read it to pick the intro-tournament
             // path.
-            SingletonMono<TournamentController>.instance.hasPlayedFirstTournament = true; // this is basically a hack
+            TournamentController.instance.hasPlayedFirstTournament = true; // this is basically a hack
             
-            SingletonMono<GameSaveController>.instance.saveState();
+            GameSaveController.instance.saveState();
         });
     }
 
     void handleWin()
     {
         //special case for intro tournament
-        if(!SingletonMono<TournamentController>.instance.hasPlayedFirstTournament)
+        if(!TournamentController.instance.hasPlayedFirstTournament)
         {
             runIntroTournamentResult("intro_tournament_win");
             return;
@@ -395,7 +395,7 @@ public class PostTournamentPanel : PanelBuilder
         
         if(FixtureController.instance.didPlayerWinGrandFinal()) //beat the whole game
         {
-            SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(0, "game_progress_round_25", "round_25_win", () => {
+            TutorialNarrativeController.instance.kickOffNarrativeInTime(0, "game_progress_round_25", "round_25_win", () => {
 				
 	            MenuController.showUI("WinFinalsPanel");
             });
@@ -406,7 +406,7 @@ public class PostTournamentPanel : PanelBuilder
         }
         else //keep playing
         {
-            if(SingletonMono<DemoController>.instance.isDemoVersion) 
+            if(DemoController.instance.isDemoVersion) 
                 runDemoEnd();
             else
                 returnToHomeBase();
@@ -421,7 +421,7 @@ public class PostTournamentPanel : PanelBuilder
     {
         // A true result means the controller has started a losing narrative that takes over the
         // flow.
-        if(SingletonMono<TournamentController>.instance.checkForLosingNarrativeEvent())
+        if(TournamentController.instance.checkForLosingNarrativeEvent())
         { 
             return;
         }
@@ -435,7 +435,7 @@ public class PostTournamentPanel : PanelBuilder
     void handleLoss()
     {
         //special case for intro tournament
-        if(!SingletonMono<TournamentController>.instance.hasPlayedFirstTournament)
+        if(!TournamentController.instance.hasPlayedFirstTournament)
         {
             runIntroTournamentResult("intro_tournament_lose");
             return;
@@ -447,7 +447,7 @@ public class PostTournamentPanel : PanelBuilder
         }
         else //keep playing
         {
-            if(SingletonMono<DemoController>.instance.isDemoVersion) 
+            if(DemoController.instance.isDemoVersion) 
                 runDemoEnd();
             else
                 returnToHomeBase();
@@ -471,16 +471,16 @@ public class PostTournamentPanel : PanelBuilder
             MenuController.popUI();
             MenuController.clearToMain();
 
-            SingletonMono<GameSaveController>.instance.unloadGame();
+            GameSaveController.instance.unloadGame();
             SoundController.stopLoopingEvent("MUSIC_thinking_normal");
-            SingletonMono<TutorialNarrativeController>.instance.killTutorialEvents();
+            TutorialNarrativeController.instance.killTutorialEvents();
         });
     }
 
     void returnToHomeBase()
     {
         // You won or lost a tournament, time to return to home base
-        if(SingletonMono<TeamController>.instance.isSalaryDueNow())
+        if(TeamController.instance.isSalaryDueNow())
         {
             // Payday takes priority over returning to training.
             MenuController.instance.showPanel("PayDaySummaryPanel");
@@ -488,12 +488,12 @@ public class PostTournamentPanel : PanelBuilder
         else
         {
             // Transition to the main screen - this will leave the game in the state it was before
-            SingletonMono<RoomTransition>.instance.SwitchToTraining();
+            RoomTransition.instance.SwitchToTraining();
 
             // Clear any 'normal' panels we might have been in, like collection or whatever
             MenuController.clearToHomeBase();
 
-            SingletonMono<RoomController>.instance.assignAthletesToSlots();
+            RoomController.instance.assignAthletesToSlots();
         }
     }
 }

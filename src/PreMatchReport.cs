@@ -61,7 +61,7 @@ public class PreMatchReport : PanelBuilder
 		// If the final is lost and no losing narrative takes over, the game ends here instead of
 		// showing the report.
 		if(FixtureController.instance.didPlayerLoseFinal() && 
-			!SingletonMono<TournamentController>.instance.checkForLosingNarrativeEvent())
+			!TournamentController.instance.checkForLosingNarrativeEvent())
 		{
 			MenuController.hideUI(GetComponentInParent<PanelMover>()); //easiest way to keep things from destorying each other while end game text animates in
             EndOfGamePanel.ShowEndOfTheGame("end_of_game_tournament_end"); //lost the game
@@ -73,7 +73,7 @@ public class PreMatchReport : PanelBuilder
 
 		// Ego readiness falls from 25 as average ego drifts from the target 2*lane skill-100. For
 		// example, lane skill 60 gives a target of 20. The result is clamped to 0..25.
-		float egoReadiness = Mathf.Clamp(25f * (1f - SingletonMono<TeamController>.instance.currentRoster().Average(athlete => Mathf.Abs(athlete.valueForStat("ego") - (athlete.valueForStat("lane skill") * 2f - 100f)))
+		float egoReadiness = Mathf.Clamp(25f * (1f - TeamController.instance.currentRoster().Average(athlete => Mathf.Abs(athlete.valueForStat("ego") - (athlete.valueForStat("lane skill") * 2f - 100f)))
 			/ EnvironmentController.floatForKey("optimal ego division factor")), 0f, 25f);
         fillBar(egoBar, egoValue, egoReadiness);
         
@@ -108,14 +108,14 @@ public class PreMatchReport : PanelBuilder
 
         coachAssessmentPhrase.text = LocalizationController.stringForKey(assessmentKey);
 
-		var thisRound = SingletonMono<TournamentController>.instance.getNextPlayerTournament().tournamentRound;
+		var thisRound = TournamentController.instance.getNextPlayerTournament().tournamentRound;
 		// First throws if the round has no player fixture. Index 0 is taken to be the player's
 		// team.
 		Fixture playerFixture = thisRound.fixturesInRound.First(f => f.isPlayerFixture());
         int cpuTeamIndex = playerFixture.teamA == 0 ? playerFixture.teamB : playerFixture.teamA;
 
-		Team cpuTeam = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(cpuTeamIndex);
-		Team playerTeam = SingletonMono<TeamController>.instance.playersTeam;
+		Team cpuTeam = LeagueManager.instance.teamWithFixtureIndex(cpuTeamIndex);
+		Team playerTeam = TeamController.instance.playersTeam;
 
 		playerRank.text = "#" + playerTeam.rank;
 		cpuRank.text = "#" + cpuTeam.rank;
@@ -137,11 +137,11 @@ public class PreMatchReport : PanelBuilder
     void setTeamIcons(SVGImage[] icons, Team team)
     {
         // Icon order must follow lanes: top, mid, bottom, support, roam.
-        updateAthleteIcon(icons[0], SingletonMono<AthleteRoster>.instance.getAthleteByID(team.topLane));
-        updateAthleteIcon(icons[1], SingletonMono<AthleteRoster>.instance.getAthleteByID(team.midLane));
-        updateAthleteIcon(icons[2], SingletonMono<AthleteRoster>.instance.getAthleteByID(team.bottomLane));
-        updateAthleteIcon(icons[3], SingletonMono<AthleteRoster>.instance.getAthleteByID(team.supportLane));
-        updateAthleteIcon(icons[4], SingletonMono<AthleteRoster>.instance.getAthleteByID(team.roamLane));
+        updateAthleteIcon(icons[0], AthleteRoster.instance.getAthleteByID(team.topLane));
+        updateAthleteIcon(icons[1], AthleteRoster.instance.getAthleteByID(team.midLane));
+        updateAthleteIcon(icons[2], AthleteRoster.instance.getAthleteByID(team.bottomLane));
+        updateAthleteIcon(icons[3], AthleteRoster.instance.getAthleteByID(team.supportLane));
+        updateAthleteIcon(icons[4], AthleteRoster.instance.getAthleteByID(team.roamLane));
     }
 
     void updateAthleteIcon(SVGImage icon, Athlete athlete)
@@ -162,7 +162,7 @@ public class PreMatchReport : PanelBuilder
 	float statValue(string stat)
 	{
 		// Maps the roster average from -100..100 onto 0..25, one quarter of total readiness.
-		return MathfExtensions.Map(SingletonMono<TeamController>.instance.currentRoster().Average(athlete => athlete.valueForStat(stat)), -100, 100, 0, 25);
+		return MathfExtensions.Map(TeamController.instance.currentRoster().Average(athlete => athlete.valueForStat(stat)), -100, 100, 0, 25);
 	}
 
 	/// <summary>

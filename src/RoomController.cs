@@ -54,7 +54,7 @@ public class RoomController : SingletonMono<RoomController> {
         var roster = TeamController.instance.currentRoster();
         for (int i = 0; i < roster.Count; i++) {
             bool wasAssignedToUpgrade = false;
-            var figure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+            var figure = Instantiate(RoomController.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
             figure.setAthlete(roster[i]);
             athleteFigures.Add(figure);
             for (int j = 0; j < upgradeSections.Count; j++) {
@@ -92,7 +92,7 @@ public class RoomController : SingletonMono<RoomController> {
             emptyAthleteSlots();
             for (int i = 0; i < roster.Count; i++) {
                 bool wasAssignedToUpgrade = false;
-                var figure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+                var figure = Instantiate(RoomController.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
                 figure.setAthlete(roster[i]);
                 athleteFigures.Add(figure);
                 for (int j = 0; j < upgradeSections.Count; j++) {
@@ -130,7 +130,7 @@ public class RoomController : SingletonMono<RoomController> {
     /// </summary>
     public void assignNewAthlete(Athlete athlete) {
         if(isAthleteAlreadySomewhere(athlete.stateID)) return;
-        var newFigure = Instantiate(SingletonMono<RoomController>.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
+        var newFigure = Instantiate(RoomController.instance.athleteTemplate, Vector3.zero, Quaternion.identity, this.transform);
         newFigure.setAthlete(athlete);
         athleteFigures.Add(newFigure);
         automaticUpgradeToAssignTo.seatAthlete(newFigure, false); 

@@ -433,7 +433,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	public static Champion getChampionForAthlete(Athlete athlete)
 	{
 		ChampionClass championClass = athlete.championClass;
-		return SingletonMono<ChampionManager>.instance.getChampionForClass(championClass);
+		return ChampionManager.instance.getChampionForClass(championClass);
 	}
 
 	/// <summary>
@@ -527,7 +527,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public void addNewStatsToExistingAthletes()
 	{
-		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+		List<Athlete> roster = TeamController.instance.currentRoster();
 		for (int i = 0; i < statMetaMap.Count; i++)
 		{
 			for (int j = 0; j < roster.Count; j++)
@@ -538,7 +538,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 				}
 			}
 		}
-		SingletonMono<GameSaveController>.instance.saveState();
+		GameSaveController.instance.saveState();
 	}
 
 	/// <summary>
@@ -652,11 +652,11 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	/// </summary>
 	public static AthleteStatMeta getStatMeta(string id)
 	{
-		for (int i = 0; i < SingletonMono<StatManager>.instance.statMetaMap.Count; i++)
+		for (int i = 0; i < StatManager.instance.statMetaMap.Count; i++)
 		{
-			if (id == SingletonMono<StatManager>.instance.statMetaMap[i].statID)
+			if (id == StatManager.instance.statMetaMap[i].statID)
 			{
-				return SingletonMono<StatManager>.instance.statMetaMap[i];
+				return StatManager.instance.statMetaMap[i];
 			}
 		}
 		return null;
@@ -665,11 +665,11 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 	public static List<string> getStatIdsForGrouping(string groupingID)
 	{
 		List<string> list = new List<string>();
-		for (int i = 0; i < SingletonMono<StatManager>.instance.statMetaMap.Count; i++)
+		for (int i = 0; i < StatManager.instance.statMetaMap.Count; i++)
 		{
-			if (groupingID == SingletonMono<StatManager>.instance.statMetaMap[i].grouping)
+			if (groupingID == StatManager.instance.statMetaMap[i].grouping)
 			{
-				list.Add(SingletonMono<StatManager>.instance.statMetaMap[i].statID);
+				list.Add(StatManager.instance.statMetaMap[i].statID);
 			}
 		}
 		return list;
@@ -677,11 +677,11 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 
 	public static Color getTagColour(StatMetric metric)
 	{
-		for (int i = 0; i < SingletonMono<StatManager>.instance.tagColours.Count; i++)
+		for (int i = 0; i < StatManager.instance.tagColours.Count; i++)
 		{
-			if (metric == SingletonMono<StatManager>.instance.tagColours[i].metricTag)
+			if (metric == StatManager.instance.tagColours[i].metricTag)
 			{
-				return SingletonMono<StatManager>.instance.tagColours[i].colouring;
+				return StatManager.instance.tagColours[i].colouring;
 			}
 		}
 		return Color.white;
@@ -805,7 +805,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		while (updateAthleteStats)
 		{
 			// Ticks while paused or before the roster is ready are skipped, not queued.
-			if (!TimeController.instance.gamePaused && SingletonMono<TeamController>.instance.isReady)
+			if (!TimeController.instance.gamePaused && TeamController.instance.isReady)
 			{
 				performStatCheck();
 			}
@@ -815,7 +815,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 
 	private void performStatCheck()
 	{
-		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+		List<Athlete> roster = TeamController.instance.currentRoster();
 		for (int i = 0; i < roster.Count; i++)
 		{
 			calculateStatChecks(roster[i], ongoingStatChecks);
@@ -907,7 +907,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		}
 		else if (target == "others")
 		{
-			List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+			List<Athlete> roster = TeamController.instance.currentRoster();
 			for (int i = 0; i < roster.Count; i++)
 			{
 				// Reference comparison, so only this same athlete object is skipped.
@@ -929,7 +929,7 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 		if (target == "others")
 		{
 			float targetValue = athlete.valueForStat(statToUpdate);
-			List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+			List<Athlete> roster = TeamController.instance.currentRoster();
 			for (int i = 0; i < roster.Count; i++)
 			{
 				if (roster[i] != athlete)
@@ -1038,14 +1038,14 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 			distressEffect *= multiplier;
 			athlete.adjustWellbeingPoints(wellbeingEffect, headspaceEvents[i].activityGroup);
 			athlete.adjustDistressPoints(distressEffect, headspaceEvents[i].activityGroup);
-			athlete.addWellbeingTrackingPoints(wellbeingEffect, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
-			athlete.addDistressTrackingPoints(distressEffect, headspaceEvents[i].activityId, SingletonMono<GameTimeManager>.instance.currentHour(), SingletonMono<GameTimeManager>.instance.getMeridiem());
+			athlete.addWellbeingTrackingPoints(wellbeingEffect, headspaceEvents[i].activityId, GameTimeManager.instance.currentHour(), GameTimeManager.instance.getMeridiem());
+			athlete.addDistressTrackingPoints(distressEffect, headspaceEvents[i].activityId, GameTimeManager.instance.currentHour(), GameTimeManager.instance.getMeridiem());
 		}
 	}
 
 	private void checkHeadspaceThreshold()
 	{
-		List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+		List<Athlete> roster = TeamController.instance.currentRoster();
 		for (int i = 0; i < roster.Count; i++)
 		{
 			roster[i].checkWellbeingTrackingPoints();

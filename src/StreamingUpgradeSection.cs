@@ -39,13 +39,13 @@ public class StreamingUpgradeSection : UpgradeSection
 
 				float randomShowGainValue = EnvironmentController.floatForKey("randomShowGainValue");
 				float startingTimeDelayPercentage = Random.Range(0, randomShowGainValue);
-				float timeDelay = SingletonMono<FacilityController>.instance.secondsPerTrainingTick * startingTimeDelayPercentage;
+				float timeDelay = FacilityController.instance.secondsPerTrainingTick * startingTimeDelayPercentage;
 
 				if (TimeController.instance.gamePaused == false)
 				{
 					for (int j = 0; j < statIncreases.Count; j++)
 					{
-						float changeChance = SingletonMono<FacilityController>.instance.getStatChangeChance(statIncreases[j].statAffected, athlete);
+						float changeChance = FacilityController.instance.getStatChangeChance(statIncreases[j].statAffected, athlete);
 						float rest = athlete.valueForStat("rest");
 
 						// Negative rest lowers the chance in a straight line: at rest -100 a 0.8
@@ -74,12 +74,12 @@ public class StreamingUpgradeSection : UpgradeSection
                             if (athlete.hasMaxedStat(stat))
 							{
 								maxed = true;
-								SingletonMono<FeedbackManager>.instance.showStatIcon(statParent, stat, maxed);
+								FeedbackManager.instance.showStatIcon(statParent, stat, maxed);
 							}
 							else
 							{
 								maxed = false;
-								SingletonMono<FeedbackManager>.instance.showStatIcon(statParent, stat, maxed);
+								FeedbackManager.instance.showStatIcon(statParent, stat, maxed);
 								athlete.incrementStat(statIncreases[statIndex].statAffected, statIncreases[statIndex].rateAffected);
 							}
 						});
@@ -101,7 +101,7 @@ public class StreamingUpgradeSection : UpgradeSection
 						checkForHeadspaceEvents(stat, false, athlete);
 					}
 
-					float moneyChangeChance = SingletonMono<FacilityController>.instance.getStatChangeChance("money", athlete);
+					float moneyChangeChance = FacilityController.instance.getStatChangeChance("money", athlete);
 
 					float restValue = athlete.valueForStat("rest");
 
@@ -127,12 +127,12 @@ public class StreamingUpgradeSection : UpgradeSection
 						// Money is worked out when the callback runs, so it uses the athlete's
 						// stats at that moment.
 						int amount = calculateMoney(athlete);
-						SingletonMono<FeedbackManager>.instance.showMoneyFeedback(theParent, theStat, false, amount);
+						FeedbackManager.instance.showMoneyFeedback(theParent, theStat, false, amount);
 
 						// Only every third payout plays the effect, counting across all slots.
 						bool playFX = (payDropsCount % 3 == 0);
 						payDropsCount++;
-						SingletonMono<TeamController>.instance.getPaid(amount, playFX);
+						TeamController.instance.getPaid(amount, playFX);
 						FinanceRecords.RecordStreamingIncome(amount);
 					});
 
@@ -140,7 +140,7 @@ public class StreamingUpgradeSection : UpgradeSection
 				}
 			}
 
-			yield return new WaitForSeconds(SingletonMono<FacilityController>.instance.secondsPerTrainingTick);
+			yield return new WaitForSeconds(FacilityController.instance.secondsPerTrainingTick);
 		}
 
 		MDebug.LogCarnation("[Stats Updating] We have broken out of our loop");

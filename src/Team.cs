@@ -28,7 +28,7 @@ public class Team {
     public int losses = 0;
 	private bool isLoaded = false;
 
-	public int rank { get { return SingletonMono<LeagueManager>.instance.rankForTeam(fixtureIndex); } }
+	public int rank { get { return LeagueManager.instance.rankForTeam(fixtureIndex); } }
 
 #region === State =============================================================================
 	public void loadState() {
@@ -44,7 +44,7 @@ public class Team {
 		// empty team is never written) and five lanes. Returning here leaves isLoaded false, so the
 		// next call tries again.
 		if(stateCount < 7) { // if there is no state, then no data has been saved. so the team is a new un initialized one.
-			if (!SingletonMono<GameSaveController>.instance.isCreatingANewGame) {
+			if (!GameSaveController.instance.isCreatingANewGame) {
 				MDebug.LogError($"[Team] [{teamName}] loadState called when stateList not ready to load data properly statelist = [{statelist}]");
 			}
 			return;
@@ -248,11 +248,11 @@ public class Team {
 			MDebug.LogError($"[Team] Attempt to retrieve athletes in lineup had a null entry");
 		}
 
-		return SingletonMono<AthleteRoster>.instance.getAthletesFromIDs(athletesInLineup);
+		return AthleteRoster.instance.getAthletesFromIDs(athletesInLineup);
 	}
 
 	private void addAthleteToLineup(int stateID) {
-		AthleteLane lanePosition = SingletonMono<AthleteRoster>.instance.getAthleteByID(stateID).lanePosition;
+		AthleteLane lanePosition = AthleteRoster.instance.getAthleteByID(stateID).lanePosition;
 		addAthleteToLineup(stateID, lanePosition);
 	}
 
@@ -293,23 +293,23 @@ public class Team {
 	public void moveAlternateIntoLineup(Athlete athlete) {
 		Athlete athleteRemoved = null;
 		if (athlete.lanePosition == AthleteLane.top) { // we assume every athlete had a valid lane position
-			athleteRemoved = SingletonMono<AthleteRoster>.instance.getAthleteByID(topLane);
+			athleteRemoved = AthleteRoster.instance.getAthleteByID(topLane);
 			topLane = athlete.stateID;
 
 		} else if (athlete.lanePosition == AthleteLane.mid) {
-			athleteRemoved = SingletonMono<AthleteRoster>.instance.getAthleteByID(midLane);
+			athleteRemoved = AthleteRoster.instance.getAthleteByID(midLane);
 			midLane = athlete.stateID;
 
 		} else if (athlete.lanePosition == AthleteLane.bottom) {
-			athleteRemoved = SingletonMono<AthleteRoster>.instance.getAthleteByID(bottomLane);
+			athleteRemoved = AthleteRoster.instance.getAthleteByID(bottomLane);
 			bottomLane = athlete.stateID;
 
 		} else if (athlete.lanePosition == AthleteLane.support) {
-			athleteRemoved = SingletonMono<AthleteRoster>.instance.getAthleteByID(supportLane);
+			athleteRemoved = AthleteRoster.instance.getAthleteByID(supportLane);
 			supportLane = athlete.stateID;
 
 		} else if (athlete.lanePosition == AthleteLane.roam) {
-			athleteRemoved = SingletonMono<AthleteRoster>.instance.getAthleteByID(roamLane);
+			athleteRemoved = AthleteRoster.instance.getAthleteByID(roamLane);
 			roamLane = athlete.stateID;
 		} else {
 			MDebug.LogError($"[Team] Couldn't find lane position to assign alternate athlete: " + athlete.conjurerName);
@@ -318,7 +318,7 @@ public class Team {
 		saveState(); // the receiver of this notification will be who was moved out of the line up into the alternate pool. therefore should be removed from the team.
 		NotificationServer.instance.postNotification("SwapAthleteNotification", athleteRemoved);
 		// Roster change is posted 0.1s after the swap notification, so its handlers run first.
-		AnimationHelper.playAfterDelay(SingletonMono<AnimationHelper>.instance, 0.1f, () => {
+		AnimationHelper.playAfterDelay(AnimationHelper.instance, 0.1f, () => {
 			NotificationServer.instance.postNotification("RosterDidChangeNotification");
 		});
 	}
@@ -333,14 +333,14 @@ public class Team {
 		athletesInUse.Add(bottomLane);
 		athletesInUse.Add(supportLane);
 		athletesInUse.Add(roamLane);
-		return SingletonMono<AthleteRoster>.instance.getAthletesFromIDs(athletesInUse);
+		return AthleteRoster.instance.getAthletesFromIDs(athletesInUse);
 	}
 
 #endregion
 
 #region === Current alternate Operations
 	public List<Athlete> getAlternates() {
-		return SingletonMono<AthleteRoster>.instance.getAthletesFromIDs(getAlternatesStateIDs());
+		return AthleteRoster.instance.getAthletesFromIDs(getAlternatesStateIDs());
 	}
 
 	public int getAlternateCount() {
@@ -410,7 +410,7 @@ public class Team {
 	}
 
 	public List<Athlete> getCurrentAthletesOnTeam() {
-		return SingletonMono<AthleteRoster>.instance.getAthletesFromIDs(athletesOnTeamIds);
+		return AthleteRoster.instance.getAthletesFromIDs(athletesOnTeamIds);
 	}
 
 #endregion

@@ -85,7 +85,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 			incrementCurrentWeekCounter();
 			getPaidFromLeague();
 			payAthletesSalary();
-			SingletonMono<GameSaveController>.instance.saveState();
+			GameSaveController.instance.saveState();
 		}
 		else
 		{
@@ -107,16 +107,16 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 		{
 			if (hasReceivedNegativeMoneyWarning())
 			{
-				SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(0f, "game_end_run_out_of_money", "run_out_of_money", () =>
+				TutorialNarrativeController.instance.kickOffNarrativeInTime(0f, "game_end_run_out_of_money", "run_out_of_money", () =>
 				{
-					SingletonMono<GameSaveController>.instance.completeGameLost();
+					GameSaveController.instance.completeGameLost();
 					EndOfGamePanel.ShowEndOfTheGame("end_of_game_money");
 				});
 			}
 			else
 			{
 				GameStateController.setPlayerBoolForKey("hasGoneIntoNegatives", true);
-				SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(0f, "tute_intro_money", "intro_moneyRunOut");
+				TutorialNarrativeController.instance.kickOffNarrativeInTime(0f, "tute_intro_money", "intro_moneyRunOut");
 			}
 		}
 	}
@@ -143,7 +143,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
     {
         // Only rounds after the first count toward salary. With a frequency of 2, rounds 2 and 3
         // bring the counter to 0 and make salary due.
-        if (SingletonMono<TournamentController>.instance.getRoundNumberWeJustPlayed() > 1)
+        if (TournamentController.instance.getRoundNumberWeJustPlayed() > 1)
         {
             matchesLeftUntilSalaryDue--;
         }
@@ -157,8 +157,8 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         playersTeam.fixtureIndex = PlayerTeamFixtureIndex;
         playersTeam.teamName = team;
         logoAssetName = logoName;
-        playersTeam.teamLogo = SingletonMono<LeagueManager>.instance.playerLogoWithName(logoAssetName);
-        playersTeam.shirtName = SingletonMono<LeagueManager>.instance.getShirtNameForLogoName(logoAssetName);
+        playersTeam.teamLogo = LeagueManager.instance.playerLogoWithName(logoAssetName);
+        playersTeam.shirtName = LeagueManager.instance.getShirtNameForLogoName(logoAssetName);
         cash = EnvironmentController.intForKey("team starting cash");
 
 
@@ -166,11 +166,11 @@ public class TeamController : SingletonMono<TeamController>, IBootable
 
         foreach (var startingAthleteStateId in startingAthleteStateIds)
         {
-            var startingAthlete = SingletonMono<AthleteRoster>.instance.getAthleteByID(startingAthleteStateId);
+            var startingAthlete = AthleteRoster.instance.getAthleteByID(startingAthleteStateId);
             addAthleteToRoster(startingAthlete, false);
         }
 
-        SingletonMono<RoomController>.instance.emptyAthleteSlots();
+        RoomController.instance.emptyAthleteSlots();
 
         // The founding roster is charged its first salary at once, and this also resets
         // matchesLeftUntilSalaryDue to the configured frequency.
@@ -197,8 +197,8 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         matchesLeftUntilSalaryDue = statelist.nextInt(EnvironmentController.intForKey("salaryMatchFrequency"));
         currentWeek = statelist.nextInt(1);
 
-        playersTeam.teamLogo = SingletonMono<LeagueManager>.instance.playerLogoWithName(logoAssetName);
-        playersTeam.shirtName = SingletonMono<LeagueManager>.instance.getShirtNameForLogoName(logoAssetName);
+        playersTeam.teamLogo = LeagueManager.instance.playerLogoWithName(logoAssetName);
+        playersTeam.shirtName = LeagueManager.instance.getShirtNameForLogoName(logoAssetName);
 
         playersTeam.loadState();
 
@@ -313,7 +313,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         if (athleteOne == null && playersTeam.athletesOnTeamIds.Count > 0)
         {
             var id = playersTeam.athletesOnTeamIds[0];
-            return SingletonMono<AthleteRoster>.instance.getAthleteByID(id);
+            return AthleteRoster.instance.getAthleteByID(id);
         }
         else
         {
@@ -326,7 +326,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         if (athleteTwo == null && playersTeam.athletesOnTeamIds.Count > 1)
         {
             var id = playersTeam.athletesOnTeamIds[1];
-            return SingletonMono<AthleteRoster>.instance.getAthleteByID(id);
+            return AthleteRoster.instance.getAthleteByID(id);
         }
         else
         {
@@ -365,7 +365,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         // Followers are recomputed after assignment so the new athlete's followers are included in
         // the sum.
         playersTeam.assignAthlete(theAthlete.stateID);
-        SingletonMono<RoomController>.instance.assignNewAthlete(theAthlete);
+        RoomController.instance.assignNewAthlete(theAthlete);
         assignTotalFollowers();
         theAthlete.applyRecruitBiasPoints();
         theAthlete.setOptimalEgo();
@@ -432,7 +432,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         if (playersTeam.athletesOnTeamIds.Count > index)
         {
             var id = playersTeam.athletesOnTeamIds[index];
-            return SingletonMono<AthleteRoster>.instance.getAthleteByID(id);
+            return AthleteRoster.instance.getAthleteByID(id);
         }
         else
         {
@@ -739,7 +739,7 @@ public class TeamController : SingletonMono<TeamController>, IBootable
         }
         saveState();
         MenuController.hideUI("teamMemberDetailPanel");
-        SingletonMono<RoomController>.instance.removeAthlete(athlete);
+        RoomController.instance.removeAthlete(athlete);
         athlete.applyReverseBiasPoints();
         assignTotalFollowers();
     }

@@ -39,21 +39,21 @@ public class TeamNameAndLogoPanel : PanelBuilder
 
     public void randomizeNameWasPressed() {
         // Stored upper-cased, so the team is configured with the upper-cased name.
-        teamNameText.text = SingletonMono<TeamController>.instance
+        teamNameText.text = TeamController.instance
                                                          .randomTeamName()
                                                          .ToUpper();
     }
 
     public void randomizeLogoWasPressed() {
-        teamLogo.vectorGraphics = SingletonMono<LeagueManager>.instance.randomPlayerLogo();
+        teamLogo.vectorGraphics = LeagueManager.instance.randomPlayerLogo();
     }
 
     public void nextButtonWasPressed() {
         // Roster generation and team setup run inside the save-creation callback, so they happen
         // only once the new save exists.
-        SingletonMono<GameSaveController>.instance.createNewSave(() => {
-            SingletonMono<AthleteRoster>.instance.generateNewGameData();
-            SingletonMono<TeamController>.instance.configurePlayerTeam(teamNameText.text,
+        GameSaveController.instance.createNewSave(() => {
+            AthleteRoster.instance.generateNewGameData();
+            TeamController.instance.configurePlayerTeam(teamNameText.text,
                                                                        teamLogo.vectorGraphics.name);
             MenuController.showUI("TuteTournamentSetup");
         });

@@ -84,7 +84,7 @@ public class TeamSummaryPanel : PanelBuilder
 
     private void panelWillMoveIn()
     {
-        List<Athlete> roster = SingletonMono<TeamController>.instance.currentRoster();
+        List<Athlete> roster = TeamController.instance.currentRoster();
 
         List<MappedList<AthleteStat>> stats = roster.Select(athlete => athlete.getStats())
                                                     .ToList();
@@ -129,13 +129,13 @@ public class TeamSummaryPanel : PanelBuilder
             }
         }
 
-        Team playerTeam = SingletonMono<TeamController>.instance.playersTeam;
+        Team playerTeam = TeamController.instance.playersTeam;
         // The card order is fixed by the index: TOP, MID, BOTTOM, SUPPORT, ROAM.
-        squadCards[0].setup(SingletonMono<AthleteRoster>.instance.getAthleteByID(playerTeam.topLane), "TOP", false);
-        squadCards[1].setup(SingletonMono<AthleteRoster>.instance.getAthleteByID(playerTeam.midLane), "MID", false);
-        squadCards[2].setup(SingletonMono<AthleteRoster>.instance.getAthleteByID(playerTeam.bottomLane), "BOTTOM", false);
-        squadCards[3].setup(SingletonMono<AthleteRoster>.instance.getAthleteByID(playerTeam.supportLane), "SUPPORT", false);
-        squadCards[4].setup(SingletonMono<AthleteRoster>.instance.getAthleteByID(playerTeam.roamLane), "ROAM", false);
+        squadCards[0].setup(AthleteRoster.instance.getAthleteByID(playerTeam.topLane), "TOP", false);
+        squadCards[1].setup(AthleteRoster.instance.getAthleteByID(playerTeam.midLane), "MID", false);
+        squadCards[2].setup(AthleteRoster.instance.getAthleteByID(playerTeam.bottomLane), "BOTTOM", false);
+        squadCards[3].setup(AthleteRoster.instance.getAthleteByID(playerTeam.supportLane), "SUPPORT", false);
+        squadCards[4].setup(AthleteRoster.instance.getAthleteByID(playerTeam.roamLane), "ROAM", false);
 
         List<Athlete> alternates = playerTeam.getAlternates();
 

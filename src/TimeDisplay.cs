@@ -17,7 +17,7 @@ public class TimeDisplay : MonoBehaviour {
 	}
 
 	void updateTime() {
-		GameTimeManager clock = SingletonMono<GameTimeManager>.instance;
+		GameTimeManager clock = GameTimeManager.instance;
 		timeLabel.text = string.Format("{0}:{1:00} {2}", clock.timeToDisplay(), clock.minutesToDisplay(), clock.getMeridiem());
 	}
 }

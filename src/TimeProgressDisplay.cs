@@ -65,13 +65,13 @@ public class TimeProgressDisplay : MonoBehaviour
 
     private void updateDisplays() {
         // Nothing is drawn until a save is loaded, because every value below comes from save data.
-        if (!SingletonMono<GameSaveController>.instance.isGameSaveLoaded) {
+        if (!GameSaveController.instance.isGameSaveLoaded) {
             return;
         }
 
         // Counts whole days already passed; for example with 3 sections and 1 day left, 2 sections
         // are full.
-        int daysPassed = fillSectionCount - SingletonMono<GameTimeManager>.instance.daysLeftUntilNextTournament();
+        int daysPassed = fillSectionCount - GameTimeManager.instance.daysLeftUntilNextTournament();
         float filledSections = 0;
 
         for (int i = 0; i < fillSectionCount; i++) {
@@ -80,7 +80,7 @@ public class TimeProgressDisplay : MonoBehaviour
             if (i < daysPassed) {
                 filledSections++;
             } else if (i == daysPassed) {
-                filledSections += SingletonMono<GameTimeManager>.instance.getTodayProgressAlpha();
+                filledSections += GameTimeManager.instance.getTodayProgressAlpha();
             }
         }
             
@@ -130,11 +130,11 @@ public class TimeProgressDisplay : MonoBehaviour
     }
 
     private void updatePayDayIndicator() {
-        if (!SingletonMono<GameSaveController>.instance.isGameSaveLoaded) {
+        if (!GameSaveController.instance.isGameSaveLoaded) {
             return;
         }
 
-        paydayIndicator.SetActive(SingletonMono<TeamController>.instance.isSalaryDueThisCycle());
+        paydayIndicator.SetActive(TeamController.instance.isSalaryDueThisCycle());
     }
 
     private bool canRunMomentumAnimation() {

@@ -32,7 +32,7 @@ public class Tooltips : SingletonMono<Tooltips>
     /// straight to another element keeps the tooltip up.
     /// </summary>
     public void Show(string header, string desc, Color colour, GameObject associatedObject) {
-        if (SingletonMono<RoomTransition>.instance.isTransitioning) {
+        if (RoomTransition.instance.isTransitioning) {
             return;
         }
 

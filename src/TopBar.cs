@@ -89,10 +89,10 @@ public class TopBar : PanelBuilder
 
         if(isVisible)
         {
-            teamNameField.text = SingletonMono<TeamController>.instance.teamName().ToUpper();
-            teamLogo.vectorGraphics = SingletonMono<TeamController>.instance.teamLogo();
+            teamNameField.text = TeamController.instance.teamName().ToUpper();
+            teamLogo.vectorGraphics = TeamController.instance.teamLogo();
             // "C0" formats as currency with no decimals, using the current culture.
-            cashDisplay.text = SingletonMono<TeamController>.instance.cash.ToString("C0");
+            cashDisplay.text = TeamController.instance.cash.ToString("C0");
             updateMatchLabel();
         }
 
@@ -125,16 +125,16 @@ public class TopBar : PanelBuilder
     private void updateMatchLabel() {
         // Shown as 1-based. On the post-game panel it shows the round just played rather than the
         // next one.
-        int nextRoundIndex = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1;
+        int nextRoundIndex = TournamentController.instance.nextPlayerRoundIndex() + 1;
         if(MenuController.panelIsShowing("tournamentPostGamePanel")) {
-            nextRoundIndex = SingletonMono<TournamentController>.instance.roundIndexJustPlayed + 1;
+            nextRoundIndex = TournamentController.instance.roundIndexJustPlayed + 1;
         }
 
         // Rounds past the regular season belong to tournaments, so the label shows the tournament
         // title, looking up the round by its 0-based index.
-        if(nextRoundIndex > SingletonMono<LeagueManager>.instance.matchesInRegularSeason()) {
+        if(nextRoundIndex > LeagueManager.instance.matchesInRegularSeason()) {
             FixtureRound round = FixtureController.instance.roundAtIndex(nextRoundIndex-1);
-            Tournament tournament = SingletonMono<TournamentController>.instance.getTournamentWithRound(round);
+            Tournament tournament = TournamentController.instance.getTournamentWithRound(round);
             matchField.text = tournament.localizedTitle().ToUpper();
         } else {
             // Replaces the "<1>" placeholder in the localized string with the round number.
@@ -145,7 +145,7 @@ public class TopBar : PanelBuilder
     private void updateDisplays() {
         // Any change in cash triggers a 1.15x pop over 0.25, unless one is already running. The
         // text updates at once, with no counting animation.
-        if (trackedCashAmount != SingletonMono<TeamController>.instance.cash) {
+        if (trackedCashAmount != TeamController.instance.cash) {
             updateLastCashAmount();
 
             if (!isPopping) {
@@ -160,7 +160,7 @@ public class TopBar : PanelBuilder
     }
 
     private void updateLastCashAmount() {
-        trackedCashAmount = SingletonMono<TeamController>.instance.cash;
+        trackedCashAmount = TeamController.instance.cash;
     }
 
     public void showOptions(bool isVisible) {

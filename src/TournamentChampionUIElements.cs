@@ -94,7 +94,7 @@ public class TournamentChampionUIElements : MonoBehaviour
 	[HideInInspector]
 	private bool initialised;
 
-	private SVGAsset laneColorGraphic => SingletonMono<AthleteRoster>.instance.athleteCardLaneColorGraphics[(int)championInstance.athlete.lanePosition];
+	private SVGAsset laneColorGraphic => AthleteRoster.instance.athleteCardLaneColorGraphics[(int)championInstance.athlete.lanePosition];
 
 	public void setAthlete(Athlete athlete, ChampionInstance championInstance, int positionIndex)
 	{
@@ -102,7 +102,7 @@ public class TournamentChampionUIElements : MonoBehaviour
 		// Both face layers always show the same avatar; the shirt sprite comes from the roster's
 		// shirt lookup by name and size.
 		faceImage2.vectorGraphics = (faceImage1.vectorGraphics = athlete.avatarSVG);
-		shirtImage.vectorGraphics = SingletonMono<AthleteRoster>.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
+		shirtImage.vectorGraphics = AthleteRoster.instance.getShirt(athlete.shirtName, athlete.shirtSize).portraitImage;
 		faceImage1.rectTransform.sizeDelta = (faceImage2.rectTransform.sizeDelta = new Vector2(faceImage1.rectTransform.sizeDelta.x, athlete.avatarSVG.bounds.size.y / baseAvatarSVGSize.y * baseAvatarImageSize.y - baseAvatarImageSize.y + baseAvatarImageSizeDelta.y));
 		shirtImage.rectTransform.sizeDelta = new Vector2(shirtImage.rectTransform.sizeDelta.x, athlete.shirtSVG.bounds.size.y / baseShirtSVGSize.y * baseShirtImageSize.y - baseShirtImageSize.y + baseShirtImageSizeDelta.y);
 		// With a timer length of 4 the loop animator runs at speed 0.5; a zero setting gives an
@@ -123,19 +123,19 @@ public class TournamentChampionUIElements : MonoBehaviour
 		switch (championInstance.champion.championClass)
 		{
 		case ChampionClass.fighter:
-			roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.fighterIcon;
+			roleIcon.vectorGraphics = AthleteRoster.instance.fighterIcon;
 			skillShotTooltip.configureForSkillShot("Charge");
 			break;
 		case ChampionClass.carry:
-			roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.carryIcon;
+			roleIcon.vectorGraphics = AthleteRoster.instance.carryIcon;
 			skillShotTooltip.configureForSkillShot("Nuke");
 			break;
 		case ChampionClass.support:
-			roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.supportIcon;
+			roleIcon.vectorGraphics = AthleteRoster.instance.supportIcon;
 			skillShotTooltip.configureForSkillShot("Energise");
 			break;
 		case ChampionClass.tank:
-			roleIcon.vectorGraphics = SingletonMono<AthleteRoster>.instance.tankIcon;
+			roleIcon.vectorGraphics = AthleteRoster.instance.tankIcon;
 			skillShotTooltip.configureForSkillShot("Shield");
 			break;
 		}
@@ -145,11 +145,11 @@ public class TournamentChampionUIElements : MonoBehaviour
 
 			if (isSuperstar)
 			{
-				frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.superstarFrame;
+				frame.vectorGraphics = AthleteRoster.instance.superstarFrame;
 			}
 			else
 			{
-				frame.vectorGraphics = SingletonMono<AthleteRoster>.instance.normalFrame;
+				frame.vectorGraphics = AthleteRoster.instance.normalFrame;
 			}
 		}
 		// activated must be cleared first, or resetSkillShotAnimator below does nothing.
@@ -280,7 +280,7 @@ public class TournamentChampionUIElements : MonoBehaviour
 
 	public void ClickSkillShotIcon()
 	{
-		if (SingletonMono<TournamentController>.instance.verboseLogging)
+		if (TournamentController.instance.verboseLogging)
 		{
 			MDebug.LogFern(string.Format("[TOURNAMENT] Clicked skill shot icon for {0}", championInstance.name), this);
 		}

@@ -220,7 +220,7 @@ public class TournamentController : SingletonMono<TournamentController>, IBootab
 
     public bool readyForNextTournament() {
         // whether game time has elapsed as is set by tournament schedule
-        return SingletonMono<GameTimeManager>.instance.isTournamentTime();        
+        return GameTimeManager.instance.isTournamentTime();        
     }
 
     public int daysBetweenTournaments() {

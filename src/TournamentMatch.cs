@@ -114,7 +114,7 @@ public partial class TournamentMatch
 		this.meta = meta;
 		matchCompletionAction = onCompletion;
 
-		if(SingletonMono<TeamController>.instance.currentRoster().Count == 0) {
+		if(TeamController.instance.currentRoster().Count == 0) {
 			MDebug.LogError("[TournamentMatch] Error! Players team has no athletes assigned!");
 		}
 
@@ -123,15 +123,15 @@ public partial class TournamentMatch
 
 		if(fixture != null) {
 			isBackgroundMatch = true;
-			team1 = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(fixture.teamA);
-			team2 = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(fixture.teamB);
-			playerTeam = new MatchTeam(team1, SingletonMono<TournamentController>.instance.playerColor);
-			cpuTeam = new MatchTeam(team2, SingletonMono<TournamentController>.instance.cpuColor);
+			team1 = LeagueManager.instance.teamWithFixtureIndex(fixture.teamA);
+			team2 = LeagueManager.instance.teamWithFixtureIndex(fixture.teamB);
+			playerTeam = new MatchTeam(team1, TournamentController.instance.playerColor);
+			cpuTeam = new MatchTeam(team2, TournamentController.instance.cpuColor);
 			MDebug.Log($"[TOURNAMENT MATCH] Starting background match; team A: {fixture.teamA}, team B: {fixture.teamB}");
 		}
 		else {
-			playerTeam = new MatchTeam(SingletonMono<TeamController>.instance.playersTeam, 
-				SingletonMono<TournamentController>.instance.playerColor);
+			playerTeam = new MatchTeam(TeamController.instance.playersTeam, 
+				TournamentController.instance.playerColor);
 
 			// A player match needs the tournament data to find its fixture. Without it, the match
 			// is marked invalid and left without towers.
@@ -143,8 +143,8 @@ public partial class TournamentMatch
 			}
 
 			fixture = meta.tournamentRound.fixturesInRound.First(f => f.isPlayerFixture());
-			team2 = SingletonMono<LeagueManager>.instance.teamWithFixtureIndex(Mathf.Max(fixture.teamA, fixture.teamB));
-			cpuTeam = new MatchTeam(team2, SingletonMono<TournamentController>.instance.cpuColor);
+			team2 = LeagueManager.instance.teamWithFixtureIndex(Mathf.Max(fixture.teamA, fixture.teamB));
+			cpuTeam = new MatchTeam(team2, TournamentController.instance.cpuColor);
 		}
 
 		towers = new Tower[] {
@@ -159,7 +159,7 @@ public partial class TournamentMatch
 
 		// Registering here makes this the instance that "current" returns. The static helpers and
 		// Tower.Damage read it.
-		SingletonMono<TournamentController>.instance.match = this;
+		TournamentController.instance.match = this;
 
 		foreach(var champion in playerTeam.champions) {
 			champion.StartTravelling();
@@ -180,7 +180,7 @@ public partial class TournamentMatch
 
 	private bool isInProgress = true;
 
-	public static TournamentMatch current => SingletonMono<TournamentController>.instance.match;
+	public static TournamentMatch current => TournamentController.instance.match;
 	public static bool inProgress => current?.isInProgress ?? false;
 	public static bool isPlayerMatchInProgress => current != null && !current.isBackgroundMatch && current.isInProgress;
 
@@ -188,7 +188,7 @@ public partial class TournamentMatch
 	/// Verbose logs only for a match the player is watching. When no match is current, the
 	/// null-propagated comparison is false.
 	/// </summary>
-	public static bool debug => SingletonMono<TournamentController>.instance.verboseLogging && !current?.isBackgroundMatch == true;
+	public static bool debug => TournamentController.instance.verboseLogging && !current?.isBackgroundMatch == true;
 
 	/// <summary>
 	/// Match time in rounds. Each whole round is split into sixths, one for each phase wait in
@@ -280,7 +280,7 @@ public partial class TournamentMatch
 			KeyHighlight highlight = new KeyHighlight {
 				round = highlightRound,
 				team = this.currHighlightChampion?.team ?? playerTeam,
-				bubbles = SingletonMono<Shoutcaster>.instance.GetRecentMessages(),
+				bubbles = Shoutcaster.instance.GetRecentMessages(),
 			};
 			rankedHighlights.Add(currHighlightRanking, highlight);
 		}
@@ -557,7 +557,7 @@ public partial class TournamentMatch
 				roll = Mathf.RoundToInt(roll * activeRollMods[table].rollMultiplication);
 			}
 
-			highlight = SingletonMono<HighlightRolls>.instance.HighlightForValue(table, roll, out rankingsScore);
+			highlight = HighlightRolls.instance.HighlightForValue(table, roll, out rankingsScore);
 
 			if(!IsHighlightValid(highlight, team, highlightChampion)) {
 				highlight = null;
@@ -665,7 +665,7 @@ public partial class TournamentMatch
 
 		// Posted one frame later, so that damage done by the commands (currHighlightRanking) is
 		// included in the score.
-		AnimationHelper.playOnNextFrame(SingletonMono<TournamentController>.instance, () => {
+		AnimationHelper.playOnNextFrame(TournamentController.instance, () => {
 			var instance = new HighlightInstance {
 				table = table,
 				highlight = highlight,
@@ -1124,7 +1124,7 @@ public partial class TournamentMatch
 		bool seenTuteTwo = GameStateController.playerBoolForKey("hasShownTournTute_02");
 		if(!seenTuteTwo) {
 			narrativePause = true;
-			SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(
+			TutorialNarrativeController.instance.kickOffNarrativeInTime(
 				0,
 				"tute_tournament_prep",
 				"tute_tournament_prep2_tide",
@@ -1138,11 +1138,11 @@ public partial class TournamentMatch
 	void showTuteFive()
 	{
 		// True once nextPlayerRoundIndex is 1 or more.
-		bool sixRoundsIn = SingletonMono<TournamentController>.instance.nextPlayerRoundIndex() + 1 >= 2;
+		bool sixRoundsIn = TournamentController.instance.nextPlayerRoundIndex() + 1 >= 2;
 		bool seenTuteFive = GameStateController.playerBoolForKey("hasShownTournTute_05");
 		if(!seenTuteFive && sixRoundsIn) {
 			narrativePause = true;
-			SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(
+			TutorialNarrativeController.instance.kickOffNarrativeInTime(
 				0,
 				"tute_tournament_prep",
 				"tute_tournament_prep5_skillshots",
@@ -1168,7 +1168,7 @@ public partial class TournamentMatch
 			}
 			else {
 				NotificationServer.instance.postNotification(GameNotification.EndOfTournament, won);
-				AnimationHelper.playAfterDelay(SingletonMono<AnimationHelper>.instance, 6, () => {
+				AnimationHelper.playAfterDelay(AnimationHelper.instance, 6, () => {
 					EndTournament(won);
 					NotificationServer.instance.postNotification(GameNotification.EndOfTournamentAfterDelay);
 				});
@@ -1182,7 +1182,7 @@ public partial class TournamentMatch
 	{
 		// Cleared first, so "current" is null while the completion callback and the post-game UI
 		// run.
-		SingletonMono<TournamentController>.instance.match = null;
+		TournamentController.instance.match = null;
 
 		var winningTeam = won ? playerTeam : cpuTeam;
 
@@ -1233,7 +1233,7 @@ public partial class TournamentMatch
 		var deltaTime = Time.deltaTime;
 
 		if(fastForward) {
-			deltaTime *= SingletonMono<TournamentController>.instance.tournamentFastForwardSpeed;
+			deltaTime *= TournamentController.instance.tournamentFastForwardSpeed;
 		}
 
 		foreach(var champion in playerTeam.champions) {
@@ -1274,14 +1274,14 @@ public partial class TournamentMatch
 
 			// Starts a new round coroutine each time the rounded-up round number goes up.
 			if(Mathf.CeilToInt(fractionalRound) > startingRound) {
-				SingletonMono<TournamentController>.instance.StartCoroutine(NextRound());
+				TournamentController.instance.StartCoroutine(NextRound());
 			}
 		}
 	}
 
 	public void playTournamentMusicLoop()
 	{
-		if(SingletonMono<TournamentController>.instance.hasReachedFinals()) {
+		if(TournamentController.instance.hasReachedFinals()) {
 			NotificationServer.instance.postNotification(thirdPartySFX.PlaySoundKeyNotification, "MUSIC_tournament_03_loop");
 		}
 		else if(playerTeam.team.rank >= cpuTeam.team.rank) {
@@ -1306,7 +1306,7 @@ public partial class TournamentMatch
 		if(isLong) {
 			stringBuilder.Append("_01");
 		}
-		else if(SingletonMono<TournamentController>.instance.hasReachedFinals()) {
+		else if(TournamentController.instance.hasReachedFinals()) {
 			stringBuilder.Append("_03");
 		}
 		else if(playerTeam.team.rank >= cpuTeam.team.rank) {

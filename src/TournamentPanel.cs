@@ -72,10 +72,10 @@ public class TournamentPanel : MonoBehaviour {
 		UpdateRoundCounter(1);
 		NotificationServer.instance.addObserver(gameObject, "NewTournamentRound", UpdateRoundCounter);
 
-		SingletonMono<RoomTransition>.instance.SwitchToTournament ();
+		RoomTransition.instance.SwitchToTournament ();
 		AnimationHelper.playAfterDelay (this, 0.1f, playMusicLoop);
 		// If no match starts, setup is skipped and the panel shows whatever state it had before.
-		if (!SingletonMono<TournamentController>.instance.startNextTournament ()) {
+		if (!TournamentController.instance.startNextTournament ()) {
 			MDebug.LogError ("Could not start tournament match :(");
 			return;
 		}
@@ -103,7 +103,7 @@ public class TournamentPanel : MonoBehaviour {
 	}
 
 	public void panelWillReShow () {
-		SingletonMono<SoundController>.instance.setMusicMixToStandard();
+		SoundController.instance.setMusicMixToStandard();
 	}
 
 	public void panelWillMoveOut () {
@@ -127,7 +127,7 @@ public class TournamentPanel : MonoBehaviour {
             }
             dict["win"] = didWin.ToString();
             dict["match"] = TournamentMatch.current;
-            SingletonMono<TournamentController>.instance.match = null;
+            TournamentController.instance.match = null;
             MenuController.showUI("tournamentPostGamePanel", dict);
         }
     }
@@ -248,7 +248,7 @@ public class TournamentPanel : MonoBehaviour {
                 bool hasSeenTute = GameStateController.playerBoolForKey("hasShownTournTute_01", false);
                 if (!hasSeenTute) {
                     TournamentMatch.current.narrativePause = true;
-                    SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(0f,
+                    TutorialNarrativeController.instance.kickOffNarrativeInTime(0f,
                                                                                                 "tute_tournament_prep",
                                                                                                 "tute_tournament_prep3_towers",
                                                                                                 () => {
@@ -297,7 +297,7 @@ public class TournamentPanel : MonoBehaviour {
 		float playerLerpedScale = 0;
 		float opponentLerpedScale = 0;
 
-		AnimationHelper.lerpMe (this, battleLineMotionDuration, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.Expo_easeInOut), 
+		AnimationHelper.lerpMe (this, battleLineMotionDuration, AnimationHelper.instance.curveWithType(AnimationCurveType.Expo_easeInOut), 
 			(float alpha) => {
 				lineOfBattle.anchoredPosition = new Vector2 (Mathf.Lerp(baseLineOfBattlePosition,targetLineOfBattlePosition,alpha), 0);
 				playerBar.barFill.fillAmount = Mathf.Lerp (basePlayerFill,targetPlayerFill,alpha);
@@ -365,7 +365,7 @@ public class TournamentPanel : MonoBehaviour {
 			}
 
 			if (champ.championState == ChampionState.dead) {
-				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, 0.15f, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.Expo_easeInOut), (lerpValue) => {
+				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, 0.15f, AnimationHelper.instance.curveWithType(AnimationCurveType.Expo_easeInOut), (lerpValue) => {
 					travelMarker.localScale = Vector3.Lerp (popScale, Vector3.zero, lerpValue);
 				}, () => {
 					travelMarker.gameObject.SetActive (false);
@@ -382,7 +382,7 @@ public class TournamentPanel : MonoBehaviour {
 				// Travel position uses the same -100..100 scale as dominance.
 				var targetPos = new Vector2 (champ.travelPosition.Value * dominanceBar.rect.width * 0.005f, travelMarker.anchoredPosition.y);
 				var basePos = travelMarker.anchoredPosition;
-				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, battleLineMotionDuration, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.Expo_easeInOut),
+				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, battleLineMotionDuration, AnimationHelper.instance.curveWithType(AnimationCurveType.Expo_easeInOut),
 					(lerpValue) => {
 						travelMarker.anchoredPosition = Vector2.Lerp (basePos, targetPos, lerpValue);
 					},
@@ -398,7 +398,7 @@ public class TournamentPanel : MonoBehaviour {
 				width *= UnityEngine.Random.Range (0.5f, 1.5f);
 				var targetPos = new Vector2 (TournamentMatch.current.dominance * dominanceBar.rect.width * 0.005f - width, travelMarker.anchoredPosition.y);
 
-				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, battleLineMotionDuration, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.Expo_easeInOut),
+				bar.markerCoroutines [i] = AnimationHelper.lerpMe (this, battleLineMotionDuration, AnimationHelper.instance.curveWithType(AnimationCurveType.Expo_easeInOut),
 					(t) => {
 						travelMarker.anchoredPosition = Vector2.Lerp (basePos, targetPos, t);
 					}, () => {
@@ -470,7 +470,7 @@ public class TournamentPanel : MonoBehaviour {
 		}
 		// Runs on the AnimationHelper singleton so the delayed splash does not depend on this
 		// panel's coroutines.
-		AnimationHelper.playAfterDelay (SingletonMono<AnimationHelper>.instance, 1.5f, () => {
+		AnimationHelper.playAfterDelay (AnimationHelper.instance, 1.5f, () => {
 			if (won) { 
 				playerWonSplash.gameObject.SetActive (true);
 			} else {
@@ -483,6 +483,6 @@ public class TournamentPanel : MonoBehaviour {
 		if (TournamentMatch.current != null) {
 			TournamentMatch.current.playTournamentMusicLoop ();
 		}
-		SingletonMono<SoundController>.instance.setMusicMixToStandard();
+		SoundController.instance.setMusicMixToStandard();
 	}
 }

@@ -94,7 +94,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
     this.statusIconsByChamp.Clear();
     this.highlightIconsByChamp.Clear();
     this.championUIElementsByChamp.Clear();
-    if(SingletonMono<TournamentController>.instance.verboseLogging) MDebug.LogFern($"[TOURNAMENT] Setting up UI elements for team {team.teamName}", this);
+    if(TournamentController.instance.verboseLogging) MDebug.LogFern($"[TOURNAMENT] Setting up UI elements for team {team.teamName}", this);
     // Assumes exactly five champions and at least five entries in every bar, icon, label and UI
     // array; fewer throws.
     for(int i = 0;i < 5;++i)
@@ -139,7 +139,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
       championUI.UpdateSkillShotFill(0);
       championUI.tournamentXPBar.initializeXPBar();
       
-      if(SingletonMono<TournamentController>.instance.verboseLogging) MDebug.LogFern($"[TOURNAMENT] Set up UI elements for champion {champion.name}", championUI);
+      if(TournamentController.instance.verboseLogging) MDebug.LogFern($"[TOURNAMENT] Set up UI elements for champion {champion.name}", championUI);
       this.championUIElementsByChamp[champion] = championUI;
 
       setBarColourForTravel(champion);
@@ -168,7 +168,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
         if(this.statusIconsByChamp[champion].vectorGraphics != this.deadIcon){
           statusIconsByChamp[champion].rectTransform.localScale = Vector3.zero;
           statusIconsByChamp[champion].vectorGraphics = this.deadIcon;
-          AnimationHelper.lerpMe(this, 0.25f, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.popFromZeroAndReturn), (lerpValue) => {
+          AnimationHelper.lerpMe(this, 0.25f, AnimationHelper.instance.curveWithType(AnimationCurveType.popFromZeroAndReturn), (lerpValue) => {
             statusIconsByChamp[champion].rectTransform.localScale = Vector3.one * AnimationHelper.lerpNoClamp(0, 1, lerpValue);
           });
         }
@@ -211,7 +211,7 @@ public class TournamentTeamWorldUI : MonoBehaviour{
             if(statusIconsByChamp[champion].vectorGraphics != this.engagedIcon){
               statusIconsByChamp[champion].rectTransform.localScale = Vector3.zero;
               statusIconsByChamp[champion].vectorGraphics = this.engagedIcon;
-              AnimationHelper.lerpMe(this, 0.25f, SingletonMono<AnimationHelper>.instance.curveWithType(AnimationCurveType.popFromZeroAndReturn), (lerpValue) => {
+              AnimationHelper.lerpMe(this, 0.25f, AnimationHelper.instance.curveWithType(AnimationCurveType.popFromZeroAndReturn), (lerpValue) => {
                 statusIconsByChamp[champion].rectTransform.localScale = Vector3.one * AnimationHelper.lerpNoClamp(0, 1, lerpValue);
               });
             }

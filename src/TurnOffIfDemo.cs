@@ -10,7 +10,7 @@ public class TurnOffIfDemo : MonoBehaviour
     public List<GameObject> objectsToTurnOff = new List<GameObject>();
     public void OnEnable()
     {
-        if(SingletonMono<DemoController>.instance.isDemoVersion)
+        if(DemoController.instance.isDemoVersion)
         {
             for(int i = 0; i < objectsToTurnOff.Count; i++)
             {

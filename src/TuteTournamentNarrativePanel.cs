@@ -14,7 +14,7 @@ public class TuteTournamentNarrativePanel : MonoBehaviour{
   
   void showTournament(){
     // Marks the round as played before the tournament panel is shown, once the narrative closes.
-    SingletonMono<TournamentController>.instance.updateRoundIndexWeHavePlayed();
+    TournamentController.instance.updateRoundIndexWeHavePlayed();
     MenuController.showUI("tournamentsPanel");
   }
   

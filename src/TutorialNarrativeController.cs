@@ -110,11 +110,11 @@ public class TutorialNarrativeController : SingletonMono<TutorialNarrativeContro
                 }
 
                 // If RoomController have picked up athlete, then we want to set their position down before we show any narrative about athlete placement
-                if (SingletonMono<RoomController>.instance.athleteWasPickedUp == true)
+                if (RoomController.instance.athleteWasPickedUp == true)
                 {
                     // Lets the room controller drop the held athlete, then waits a frame so
                     // placement narratives see it seated.
-                    SingletonMono<RoomController>.instance.canFinishPlacingAthlete = true;
+                    RoomController.instance.canFinishPlacingAthlete = true;
                     yield return null;
                     continue;
                 }

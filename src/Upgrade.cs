@@ -12,6 +12,6 @@ public class Upgrade : MonoBehaviour
     {
         // Only fetches the meta when this is called; until then meta stays whatever was assigned
         // before.
-        meta = SingletonMono<FacilityController>.instance.getUpgradeMetaForTier(upgradeKey, tier);
+        meta = FacilityController.instance.getUpgradeMetaForTier(upgradeKey, tier);
     }
 }

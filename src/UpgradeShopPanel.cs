@@ -52,7 +52,7 @@ public class UpgradeShopPanel : MonoBehaviour{
     // The tutorial narrative plays only on the first opening, tracked by a saved player flag.
     var openedOnce = GameStateController.playerBoolForKey("hasOpenedUpgradesScreen", false);
     if(openedOnce == false){
-      SingletonMono<TutorialNarrativeController>.instance.kickOffNarrativeInTime(0.1f, "tute_intro_other_screens", "intro_other_screens_upgrades", null, true);
+      TutorialNarrativeController.instance.kickOffNarrativeInTime(0.1f, "tute_intro_other_screens", "intro_other_screens_upgrades", null, true);
       GameStateController.setPlayerBoolForKey("hasOpenedUpgradesScreen", true);
     }   
   }
@@ -131,12 +131,12 @@ public class UpgradeShopPanel : MonoBehaviour{
     // Entries are added for every type, including null ones for types already at their highest
     // tier, so indices line up with upgradeTypes.
     availableUpgrades = new List<UpgradeMeta>();
-    upgradeTypes = SingletonMono<FacilityController>.instance.getUpgradeTypes();
+    upgradeTypes = FacilityController.instance.getUpgradeTypes();
     for(int i = 0; i < upgradeTypes.Length; i++){
       var upgradeTierKey = upgradeTypes[i] + "_tierReached";
       // A type with no saved tier counts as tier 1, so the first offer is tier 2.
       var tierReached = GameStateController.playerIntForKey(upgradeTierKey, 1);
-      var upgrade = SingletonMono<FacilityController>.instance.getUpgradeMetaForTier(upgradeTypes[i], tierReached + 1);
+      var upgrade = FacilityController.instance.getUpgradeMetaForTier(upgradeTypes[i], tierReached + 1);
       availableUpgrades.Add(upgrade);
     }    
   }
@@ -147,7 +147,7 @@ public class UpgradeShopPanel : MonoBehaviour{
   private bool canUpgradeSlotFurther(string slotType){
     var upgradeTierKey = slotType + "_tierReached";
     var tierReached = GameStateController.playerIntForKey(upgradeTierKey, 1);
-    var upgrade = SingletonMono<FacilityController>.instance.getUpgradeMetaForTier(slotType, tierReached + 1);
+    var upgrade = FacilityController.instance.getUpgradeMetaForTier(slotType, tierReached + 1);
     if(upgrade == null){
       return false;
     }else{
