@@ -1130,58 +1130,66 @@ public class StatManager : SingletonMono<StatManager>, IBootable
 
 	static StatManager()
 	{
-		Dictionary<string, StatMetric> dictionary = new Dictionary<string, StatMetric>();
-		dictionary.Add("veryneg", StatMetric.veryNegative);
-		dictionary.Add("neg", StatMetric.negative);
-		dictionary.Add("avg", StatMetric.average);
-		dictionary.Add("pos", StatMetric.positive);
-		dictionary.Add("verypos", StatMetric.veryPositive);
-		metricParse = dictionary;
-		Dictionary<string, AAB> dictionary2 = new Dictionary<string, AAB>();
-		dictionary2.Add("afab", AAB.afab);
-		dictionary2.Add("amab", AAB.amab);
-		dictionary2.Add("intersex", AAB.intersex);
-		aabParse = dictionary2;
-		Dictionary<string, StatPronoun> dictionary3 = new Dictionary<string, StatPronoun>();
-		dictionary3.Add("neutral", StatPronoun.neutral);
-		dictionary3.Add("feminine", StatPronoun.feminine);
-		dictionary3.Add("masc", StatPronoun.masc);
-		statPronounParse = dictionary3;
-		Dictionary<string, Style> dictionary4 = new Dictionary<string, Style>();
-		dictionary4.Add("feminine", Style.feminine);
-		dictionary4.Add("masc", Style.masc);
-		dictionary4.Add("androgynous", Style.androgynous);
-		styleParse = dictionary4;
-		Dictionary<string, Sexuality> dictionary5 = new Dictionary<string, Sexuality>();
-		dictionary5.Add("asexual", Sexuality.asexual);
-		dictionary5.Add("aromantic", Sexuality.aromantic);
-		dictionary5.Add("bisexual", Sexuality.bisexual);
-		dictionary5.Add("homosexual", Sexuality.homosexual);
-		dictionary5.Add("pansexual", Sexuality.pansexual);
-		dictionary5.Add("heterosexual", Sexuality.heterosexual);
-		sexualityParse = dictionary5;
-		Dictionary<string, EthnicIdentity> dictionary6 = new Dictionary<string, EthnicIdentity>();
-		dictionary6.Add("indigenous", EthnicIdentity.indigenous);
-		dictionary6.Add("white", EthnicIdentity.white);
-		dictionary6.Add("asian", EthnicIdentity.asian);
-		dictionary6.Add("islander", EthnicIdentity.islander);
-		dictionary6.Add("black", EthnicIdentity.black);
-		dictionary6.Add("middleEastern", EthnicIdentity.middleEastern);
-		dictionary6.Add("jewish", EthnicIdentity.jewish);
-		dictionary6.Add("muslim", EthnicIdentity.muslim);
-		ethnicIdentityParse = dictionary6;
-		Dictionary<string, Gender> dictionary7 = new Dictionary<string, Gender>();
-		dictionary7.Add("nonbinary", Gender.nonbinary);
-		dictionary7.Add("female", Gender.female);
-		dictionary7.Add("male", Gender.male);
-		genderParse = dictionary7;
-		Dictionary<string, AthleteLane> dictionary8 = new Dictionary<string, AthleteLane>();
-		dictionary8.Add("top", AthleteLane.top);
-		dictionary8.Add("mid", AthleteLane.mid);
-		dictionary8.Add("bottom", AthleteLane.bottom);
-		dictionary8.Add("support", AthleteLane.support);
-		dictionary8.Add("bottomsupport", AthleteLane.support);
-		dictionary8.Add("roam", AthleteLane.roam);
-		athleteLaneParse = dictionary8;
+		metricParse = new Dictionary<string, StatMetric>
+		{
+			{ "veryneg", StatMetric.veryNegative },
+			{ "neg", StatMetric.negative },
+			{ "avg", StatMetric.average },
+			{ "pos", StatMetric.positive },
+			{ "verypos", StatMetric.veryPositive },
+		};
+		aabParse = new Dictionary<string, AAB>
+		{
+			{ "afab", AAB.afab },
+			{ "amab", AAB.amab },
+			{ "intersex", AAB.intersex },
+		};
+		statPronounParse = new Dictionary<string, StatPronoun>
+		{
+			{ "neutral", StatPronoun.neutral },
+			{ "feminine", StatPronoun.feminine },
+			{ "masc", StatPronoun.masc },
+		};
+		styleParse = new Dictionary<string, Style>
+		{
+			{ "feminine", Style.feminine },
+			{ "masc", Style.masc },
+			{ "androgynous", Style.androgynous },
+		};
+		sexualityParse = new Dictionary<string, Sexuality>
+		{
+			{ "asexual", Sexuality.asexual },
+			{ "aromantic", Sexuality.aromantic },
+			{ "bisexual", Sexuality.bisexual },
+			{ "homosexual", Sexuality.homosexual },
+			{ "pansexual", Sexuality.pansexual },
+			{ "heterosexual", Sexuality.heterosexual },
+		};
+		ethnicIdentityParse = new Dictionary<string, EthnicIdentity>
+		{
+			{ "indigenous", EthnicIdentity.indigenous },
+			{ "white", EthnicIdentity.white },
+			{ "asian", EthnicIdentity.asian },
+			{ "islander", EthnicIdentity.islander },
+			{ "black", EthnicIdentity.black },
+			{ "middleEastern", EthnicIdentity.middleEastern },
+			{ "jewish", EthnicIdentity.jewish },
+			{ "muslim", EthnicIdentity.muslim },
+		};
+		genderParse = new Dictionary<string, Gender>
+		{
+			{ "nonbinary", Gender.nonbinary },
+			{ "female", Gender.female },
+			{ "male", Gender.male },
+		};
+		athleteLaneParse = new Dictionary<string, AthleteLane>
+		{
+			{ "top", AthleteLane.top },
+			{ "mid", AthleteLane.mid },
+			{ "bottom", AthleteLane.bottom },
+			{ "support", AthleteLane.support },
+			{ "bottomsupport", AthleteLane.support },
+			{ "roam", AthleteLane.roam },
+		};
 	}
 }
