@@ -24,7 +24,7 @@ public class Fixture
 
     public bool isPlayerFixture()
     {
-        if (teamA == 0 || teamB == 0)
+        if (teamA == TeamController.PlayerTeamFixtureIndex || teamB == TeamController.PlayerTeamFixtureIndex)
         {
             return true;
         }
@@ -50,7 +50,7 @@ public class Fixture
         if (isPlayerFixture() == false) return;
         if (didWin)
         {
-            if (teamA == 0)
+            if (teamA == TeamController.PlayerTeamFixtureIndex)
             {
                 winner = teamA;
                 loser = teamB;
@@ -63,7 +63,7 @@ public class Fixture
         }
         else
         {
-            if (teamA == 0)
+            if (teamA == TeamController.PlayerTeamFixtureIndex)
             {
                 winner = teamB;
                 loser = teamA;

@@ -91,7 +91,7 @@ public class FixtureRound
     public void addFixture(Fixture f, bool save = true)
     {
         // The player's fixture goes first so it is always at index 0.
-        if(f.teamA == 0 || f.teamB == 0)
+        if(f.teamA == TeamController.PlayerTeamFixtureIndex || f.teamB == TeamController.PlayerTeamFixtureIndex)
         {
             fixturesInRound.Insert(0, f);
         }

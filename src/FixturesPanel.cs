@@ -388,14 +388,14 @@ public class FixturesPanel : PanelBuilder
 
 	private void populateFinalsRowInSchedule(FixtureRound finalsRound, FixtureTeamDisplay entry)
 	{
-		// Takes the first fixture holding team index 0, the player.
-		Fixture thePlayerFixture = finalsRound.fixturesInRound.Find((Fixture r) => r.teamA == 0 || r.teamB == 0);
+		// Takes the first fixture holding the player's team.
+		Fixture thePlayerFixture = finalsRound.fixturesInRound.Find((Fixture r) => r.teamA == TeamController.PlayerTeamFixtureIndex || r.teamB == TeamController.PlayerTeamFixtureIndex);
 		Team team = null;
-		if (thePlayerFixture.teamA == 0)
+		if (thePlayerFixture.teamA == TeamController.PlayerTeamFixtureIndex)
 		{
 			team = LeagueManager.instance.teamWithFixtureIndex(thePlayerFixture.teamB);
 		}
-		else if (thePlayerFixture.teamB == 0)
+		else if (thePlayerFixture.teamB == TeamController.PlayerTeamFixtureIndex)
 		{
 			team = LeagueManager.instance.teamWithFixtureIndex(thePlayerFixture.teamA);
 		}

@@ -799,13 +799,13 @@ public class NarrativeSectionProcessor {
             //any player fixture, return the team index that is not player team
             var lastTournament = TournamentController.instance.getLastPlayerTournament();
             // The first player fixture of the last player tournament is used, and the first
-            // nonzero team index in it gives the name. If no name is found, the text falls back to
+            // team index in it other than the player's gives the name. If no name is found, the text falls back to
             // "they".
             var playerFixture = lastTournament.tournamentRound.fixturesInRound.FirstOrDefault(fixture => fixture.isPlayerFixture());
             string nameToReturn = String.Empty;
-            if (playerFixture.teamA != 0) {
+            if (playerFixture.teamA != TeamController.PlayerTeamFixtureIndex) {
                 nameToReturn = LeagueManager.instance.teamWithFixtureIndex(playerFixture.teamA).teamName;
-            } else if (playerFixture.teamB != 0) {
+            } else if (playerFixture.teamB != TeamController.PlayerTeamFixtureIndex) {
                 nameToReturn = LeagueManager.instance.teamWithFixtureIndex(playerFixture.teamB).teamName;
             }
 

@@ -109,10 +109,9 @@ public class PreMatchReport : PanelBuilder
         coachAssessmentPhrase.text = LocalizationController.stringForKey(assessmentKey);
 
 		var thisRound = TournamentController.instance.getNextPlayerTournament().tournamentRound;
-		// First throws if the round has no player fixture. Index 0 is taken to be the player's
-		// team.
+		// First throws if the round has no player fixture.
 		Fixture playerFixture = thisRound.fixturesInRound.First(f => f.isPlayerFixture());
-        int cpuTeamIndex = playerFixture.teamA == 0 ? playerFixture.teamB : playerFixture.teamA;
+        int cpuTeamIndex = playerFixture.teamA == TeamController.PlayerTeamFixtureIndex ? playerFixture.teamB : playerFixture.teamA;
 
 		Team cpuTeam = LeagueManager.instance.teamWithFixtureIndex(cpuTeamIndex);
 		Team playerTeam = TeamController.instance.playersTeam;

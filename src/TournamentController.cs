@@ -520,7 +520,7 @@ public class TournamentController : SingletonMono<TournamentController>, IBootab
 
 
                 // and also double check that the player's fixture has a winner
-                Fixture playerFixture = tournaments[i].tournamentRound.fixturesInRound.First(f => f.teamA == 0 || f.teamB == 0);
+                Fixture playerFixture = tournaments[i].tournamentRound.fixturesInRound.First(f => f.teamA == TeamController.PlayerTeamFixtureIndex || f.teamB == TeamController.PlayerTeamFixtureIndex);
                 if (playerFixture.winner != -1) {
                     return tournaments[i];
                 }
