@@ -749,13 +749,13 @@ public partial class TournamentMatch
 	}
 
 	/// <summary>
-	/// momentumChange starts as the proposed new front line. Each standing tower that it overshoots
+	/// newFrontLine starts as the proposed front line. Each standing tower that it overshoots
 	/// absorbs the overshoot up to its HP, pulling the front back. For example: dominance 20 and
 	/// momentum 30 make 50. The tower at 33.33 absorbs 16.67, and the front stops at 33.33.
 	/// </summary>
 	private bool ApplyTowerDamage()
 	{
-		float momentumChange = dominance + momentum;
+		float newFrontLine = dominance + momentum;
 		bool inTower = false;
 
 		foreach(var tower in towers) {
@@ -763,14 +763,14 @@ public partial class TournamentMatch
 				continue;
 			}
 
-			if(tower.position < 0 && momentum < 0 && momentumChange < tower.position) {
+			if(tower.position < 0 && momentum < 0 && newFrontLine < tower.position) {
 				// Only towers at or beyond the front's old position can be hit in the direction of
 				// the push.
 				if(Mathf.Approximately(dominance, tower.position) || tower.position < dominance) {
-					float leftOverDamage = tower.position - momentumChange;
+					float leftOverDamage = tower.position - newFrontLine;
 					float trueDamage = tower.Damage(leftOverDamage);
 
-					momentumChange += trueDamage;
+					newFrontLine += trueDamage;
 
 					// True if any hit tower survived, meaning the front is still held at a tower.
 					inTower |= tower.currentHP != 0;
@@ -781,12 +781,12 @@ public partial class TournamentMatch
 				}
 			}
 
-			if(tower.position > 0 && momentum > 0 && momentumChange > tower.position) {
+			if(tower.position > 0 && momentum > 0 && newFrontLine > tower.position) {
 				if(Mathf.Approximately(dominance, tower.position) || tower.position > dominance) {
-					float leftOverDamage = momentumChange - tower.position;
+					float leftOverDamage = newFrontLine - tower.position;
 					float trueDamage = tower.Damage(leftOverDamage);
 
-					momentumChange -= trueDamage;
+					newFrontLine -= trueDamage;
 
 					inTower |= tower.currentHP != 0;
 
@@ -797,7 +797,7 @@ public partial class TournamentMatch
 			}
 		}
 
-		dominance = momentumChange;
+		dominance = newFrontLine;
 
 		return inTower;
 	}
