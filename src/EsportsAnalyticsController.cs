@@ -20,7 +20,7 @@ public class EsportsAnalyticsController : AnalyticsController {
 			if (sharedInstance == null) {
 				sharedInstance = FindObjectOfType(typeof(EsportsAnalyticsController)) as EsportsAnalyticsController;
 				if (sharedInstance == null) {
-					MDebug.LogError("[StudioAnalyticsController] Could not locate an AnalyticsController object. You have to have exactly one StudioAnalyticsController in the scene.");
+					MDebug.LogError("[EsportsAnalyticsController] Could not locate an EsportsAnalyticsController object. You have to have exactly one EsportsAnalyticsController in the scene.");
 					return null;
 				}
 			}
