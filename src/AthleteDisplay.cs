@@ -294,28 +294,17 @@ public class AthleteDisplay : MonoBehaviour
     /// </summary>
     private void setBars(Athlete athlete, float duration)
     {
-        float restPerc = athlete.percentageValueForStat("rest");
-        setRestBar(restPerc, duration);
-        float formPerc = athlete.percentageValueForStat("form");
-        setFormBar(formPerc, duration);
-        float egoPerc = athlete.percentageValueForStat("ego");
-        setEgoBar(egoPerc, duration);
-        float teamplayPerc = athlete.percentageValueForStat("teamplay");
-        setTeamplayBar(teamplayPerc, duration);
-        float laneSkillPerc = athlete.percentageValueForStat("lane skill");
-        setLaneSkillBar(laneSkillPerc, duration);
-        float cloutPerc = athlete.percentageValueForStat("clout");
-        setCloutBar(cloutPerc, duration);
-        float famePerc = athlete.percentageValueForStat("fame");
-        setFameBar(famePerc, duration);
-        float teamStandingPerc = athlete.percentageValueForStat("team standing");
-        setTeamRespectBar(teamStandingPerc, duration);
-        float attitudeTowardsTeamPerc = athlete.percentageValueForStat("attitude towards team");
-        setRespectForTeamBar(attitudeTowardsTeamPerc, duration);
-        float wellbeingPerc = athlete.percentageValueForStat("wellbeing");
-        setWellbeingBar(wellbeingPerc, duration);
-        float distressPerc = athlete.percentageValueForStat("distress");
-        setDistressBar(distressPerc, duration);
+        setRestBar(athlete.percentageValueForStat("rest"), duration);
+        setFormBar(athlete.percentageValueForStat("form"), duration);
+        setEgoBar(athlete.percentageValueForStat("ego"), duration);
+        setTeamplayBar(athlete.percentageValueForStat("teamplay"), duration);
+        setLaneSkillBar(athlete.percentageValueForStat("lane skill"), duration);
+        setCloutBar(athlete.percentageValueForStat("clout"), duration);
+        setFameBar(athlete.percentageValueForStat("fame"), duration);
+        setTeamRespectBar(athlete.percentageValueForStat("team standing"), duration);
+        setRespectForTeamBar(athlete.percentageValueForStat("attitude towards team"), duration);
+        setWellbeingBar(athlete.percentageValueForStat("wellbeing"), duration);
+        setDistressBar(athlete.percentageValueForStat("distress"), duration);
     }
 
     private void emptyBars()
